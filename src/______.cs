@@ -4,8 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 
-using DevExpress.XtraBars;
-using DevExpress.XtraGrid.Views.Grid;
 
 namespace HEALER
 {
@@ -121,7 +119,7 @@ namespace HEALER
                 try
                 {
                     var conf = ResistanceConfidenceLayer.Evaluate(candles);
-                    if (conf != null && conf.Level == ResistanceConfidenceLayer.ConfidenceLevel.낮음)
+                    if (conf != null && conf.Level == ResistanceConfidenceLayer.ConfidenceLevel.하)
                         return Make("해당없음", PatternFamily.제외, r.Resistance, r.Note + "·수평신뢰도하");
                 }
                 catch (Exception ex)

@@ -4,10 +4,6 @@ using System.Data;
 using System.Windows.Forms;
 using ScottPlot;
 using XingApiLib;
-using MultiReqApp;
-using DevExpress.Skins;
-using DevExpress.LookAndFeel;
-using DevExpress.BonusSkins;
 
 
 namespace HEALER

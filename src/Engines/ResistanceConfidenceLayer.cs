@@ -92,13 +92,13 @@ namespace HEALER
             {
                 int l = i - window;
                 int r = Math.Min(n - 1, i + window);
-                double high = candles[i].High, low = candles[i].Low;
+                double high = (double)candles[i].High, low = (double)candles[i].Low;
                 bool isH = true, isL = true;
                 for (int j = l; j <= r; j++)
                 {
                     if (j == i) continue;
-                    if (candles[j].High > high) isH = false;
-                    if (candles[j].Low  < low)  isL = false;
+                    if ((double)candles[j].High > high) isH = false;
+                    if ((double)candles[j].Low  < low)  isL = false;
                     if (!isH && !isL) break;
                 }
                 if (isH) pivots.Add(new CPivot { Index = i, Kind = "H", Price = high });
@@ -156,22 +156,22 @@ namespace HEALER
                 var c = candles[i];
                 if (fractalHigh.Contains(i))
                 {
-                    vals.Add((c.High, "fractal_high", i));
-                    vals.Add((c.Close, "fractal_close", i));
+                    vals.Add(((double)c.High, "fractal_high", i));
+                    vals.Add(((double)c.Close, "fractal_close", i));
                 }
                 if (zigzagHigh.Contains(i))
                 {
-                    vals.Add((c.High, "zigzag_high", i));
-                    vals.Add((c.Close, "zigzag_close", i));
+                    vals.Add(((double)c.High, "zigzag_high", i));
+                    vals.Add(((double)c.Close, "zigzag_close", i));
                 }
                 if (i >= recentStart)
                 {
-                    vals.Add((c.High, "recent_high", i));
-                    vals.Add((c.Close, "recent_close", i));
+                    vals.Add(((double)c.High, "recent_high", i));
+                    vals.Add(((double)c.Close, "recent_close", i));
                 }
             }
-            vals.Add((last.High, "today_high", n - 1));
-            vals.Add((last.Close, "today_close", n - 1));
+            vals.Add(((double)last.High, "today_high", n - 1));
+            vals.Add(((double)last.Close, "today_close", n - 1));
             return vals;
         }
 
@@ -229,8 +229,8 @@ namespace HEALER
             int target = n - 1;
             if (target <= 0) return null;
 
-            double closeDist = last.Close / level - 1.0;
-            double highDist = last.High  / level - 1.0;
+            double closeDist = (double)last.Close / level - 1.0;
+            double highDist = (double)last.High  / level - 1.0;
             if (closeDist < -0.30 || closeDist > 0.45 || highDist < -0.30) return null;
 
             int recentStart = Math.Max(0, target - 180);
@@ -238,7 +238,7 @@ namespace HEALER
 
             double priorHigh = double.MinValue;
             for (int i = priorStart; i < target; i++)
-                if (candles[i].High > priorHigh) priorHigh = candles[i].High;
+                if ((double)candles[i].High > priorHigh) priorHigh = (double)candles[i].High;
 
             // 1) 반복 터치
             var touchIdx = new List<int>();
@@ -248,15 +248,15 @@ namespace HEALER
             for (int i = 0; i < target; i++)
             {
                 var c = candles[i];
-                bool touchesHigh  = Math.Abs(c.High / level - 1) <= 0.03;
-                bool touchesClose = Math.Abs(c.Close / level - 1) <= 0.025;
+                bool touchesHigh  = Math.Abs((double)c.High / level - 1) <= 0.03;
+                bool touchesClose = Math.Abs((double)c.Close / level - 1) <= 0.025;
                 if (touchesHigh || touchesClose)
                 {
                     touchIdx.Add(i);
                     if (localHighIndices.Contains(i)) localTouches++;
-                    if (Math.Abs(c.High / level - 1) <= 0.003
-                     || Math.Abs(c.Close / level - 1) <= 0.003) exactTouches++;
-                    if (Math.Abs(c.Close / level - 1) <= 0.015) closeTouches++;
+                    if (Math.Abs((double)c.High / level - 1) <= 0.003
+                     || Math.Abs((double)c.Close / level - 1) <= 0.003) exactTouches++;
+                    if (Math.Abs((double)c.Close / level - 1) <= 0.015) closeTouches++;
                 }
             }
 
@@ -264,7 +264,7 @@ namespace HEALER
             foreach (var i in touchIdx)
             {
                 var c = candles[i];
-                if (c.High >= level * 0.985 && c.Close <= level * 1.025) rejections++;
+                if ((double)c.High >= level * 0.985 && (double)c.Close <= level * 1.025) rejections++;
             }
 
             int touches = 0;
@@ -281,16 +281,16 @@ namespace HEALER
             // 2) 돌파 페널티
             int violations = 0;
             for (int i = recentStart; i < target; i++)
-                if (candles[i].Close > level * 1.035) violations++;
+                if ((double)candles[i].Close > level * 1.035) violations++;
 
             int severeViolations = 0;
             for (int i = priorStart; i < target; i++)
-                if (candles[i].High > level * 1.08) severeViolations++;
+                if ((double)candles[i].High > level * 1.08) severeViolations++;
 
             double trendRatio = (priorHigh != double.MinValue && priorHigh != 0)
                 ? level / priorHigh : 1.0;
-            bool bodyTouch = Math.Min(last.Open, last.Close) <= level
-                          && level <= Math.Max(last.Open, last.Close);
+            bool bodyTouch = Math.Min((double)last.Open, (double)last.Close) <= level
+                          && level <= Math.Max((double)last.Open, (double)last.Close);
 
             // 3) 점수
             double score = 0;

@@ -79,6 +79,7 @@ namespace XingApiLib
             {
                 return new ResLayout();
             }
+            resFileName = HEALER.LocalPath.Map(resFileName); // C:\LS_SEC\xingAPI → 설정된 폴더
 
             string path = Path.IsPathRooted(resFileName)
                 ? resFileName
@@ -86,7 +87,7 @@ namespace XingApiLib
 
             if (!File.Exists(path))
             {
-                string fallback = Path.Combine("C:\\LS_SEC\\xingAPI", resFileName);
+                string fallback = Path.Combine(HEALER.LocalPath.Map("C:\\LS_SEC\\xingAPI"), resFileName);
                 if (File.Exists(fallback))
                 {
                     path = fallback;

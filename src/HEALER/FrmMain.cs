@@ -1,0 +1,13 @@
+using DevExpress.XtraEditors;
+
+namespace HEALER
+{
+    // 메인 창: 왼쪽 패널(splitContainerControl1.Panel1)과 차트 자리(Panel2)
+    public partial class FrmMain : XtraForm
+    {
+        public FrmMain()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,31 @@
+// Stand-in for DevExpress (DevExpress.XtraEditors.SplitContainerControl): the real DevExpress WinForms suite can't be had here.
+// Built on System.Windows.Forms.SplitContainer; each side is a SplitGroupPanel docked into the inner splitter panel.
+using System.Windows.Forms;
+
+namespace DevExpress.XtraEditors
+{
+    public class SplitGroupPanel : Panel
+    {
+    }
+
+    public class SplitContainerControl : Control
+    {
+        private readonly SplitContainer _split = new SplitContainer { Dock = DockStyle.Fill };
+
+        public SplitGroupPanel Panel1 { get; } = new SplitGroupPanel { Dock = DockStyle.Fill };
+        public SplitGroupPanel Panel2 { get; } = new SplitGroupPanel { Dock = DockStyle.Fill };
+
+        public SplitContainerControl()
+        {
+            _split.Panel1.Controls.Add(Panel1);
+            _split.Panel2.Controls.Add(Panel2);
+            Controls.Add(_split);
+        }
+
+        public int SplitterPosition
+        {
+            get { return _split.SplitterDistance; }
+            set { _split.SplitterDistance = value; }
+        }
+    }
+}
