@@ -15,7 +15,7 @@ namespace HEALER
         public static void WriteLinkDiag(string txt) { Write("link", txt); }    // 주문 송신/응답 상관 진단
         public static void WriteYujinOrder(string txt) { Write("yujin", txt); } // 유진 주문
 
-        private static void Write(string kind, string txt)
+        internal static void Write(string kind, string txt)
         {
             try
             {

@@ -1,4 +1,3 @@
-using HEALER.Utillitys;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,7 +5,6 @@ using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using System.Runtime.InteropServices;
 using System.Timers;
-using DevExpress.XtraEditors.Controls;
 using System.Collections.Concurrent;
 
 
