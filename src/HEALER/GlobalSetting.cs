@@ -411,7 +411,7 @@ namespace HEALER
             }
         }
 
-        private const string HEALER_DIR = @"C:\Healer";
+        private static readonly string HEALER_DIR = LocalPath.Map(@"C:\Healer");
 
         public static string ProfileDir
         {
