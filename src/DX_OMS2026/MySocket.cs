@@ -9,8 +9,9 @@ namespace HEALER
 {
     public class MySocket
     {
-        private const string HEALER_SERVER_IP = "203.0.113.10";
-        private const int HEALER_SERVER_PORT = 39180;
+        // 서버 주소는 설정(환경변수 HEALER_SERVER_HOST / HEALER_SERVER_PORT), 없으면 적힌 값
+        private static readonly string HEALER_SERVER_IP = Environment.GetEnvironmentVariable("HEALER_SERVER_HOST") ?? "203.0.113.10";
+        private static readonly int HEALER_SERVER_PORT = int.TryParse(Environment.GetEnvironmentVariable("HEALER_SERVER_PORT"), out int port) ? port : 39180;
 
         // ── BIN 레코드 사이즈 ──
         // 북마크부모 52 · 북마크자식 22 · FM 130 · JM 113 · 사선 66 · 예외주제 64 · 일봉 46
