@@ -24,8 +24,8 @@ namespace XingApiLib
 
         static NativeMethods()
         {
-            if (Directory.Exists(@"C:\LS_SEC\xingAPI"))
-                SetDllDirectory(@"C:\LS_SEC\xingAPI");
+            if (Directory.Exists(HEALER.LocalPath.Map(@"C:\LS_SEC\xingAPI")))
+                SetDllDirectory(HEALER.LocalPath.Map(@"C:\LS_SEC\xingAPI"));
         }
 
         // ETK_Connect - CharSet.Ansi
