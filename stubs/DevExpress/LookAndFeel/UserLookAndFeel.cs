@@ -6,7 +6,7 @@ namespace DevExpress.LookAndFeel
 {
     public enum LookAndFeelStyle { Flat, UltraFlat, Style3D, Office2003, Skin }
 
-    public class UserLookAndFeel
+    public partial class UserLookAndFeel
     {
         internal event Action Changed;
         private LookAndFeelStyle _style = LookAndFeelStyle.Skin;

@@ -13,12 +13,12 @@ namespace DevExpress.Utils
 
     public enum ToolTipAnchor { Default }
 
-    public class KeyShortcut
+    public partial class KeyShortcut
     {
         public KeyShortcut(Keys key) { }
     }
 
-    public class AppearanceOptions
+    public partial class AppearanceOptions
     {
         internal event Action Changed;
         private bool _useFont, _useForeColor, _useBackColor, _useTextOptions;
@@ -29,7 +29,7 @@ namespace DevExpress.Utils
         public bool UseTextOptions { get { return _useTextOptions; } set { _useTextOptions = value; Changed?.Invoke(); } }
     }
 
-    public class TextOptions
+    public partial class TextOptions
     {
         internal event Action Changed;
         private HorzAlignment _hAlignment;
@@ -37,7 +37,7 @@ namespace DevExpress.Utils
         public HorzAlignment HAlignment { get { return _hAlignment; } set { _hAlignment = value; Changed?.Invoke(); } }
     }
 
-    public class AppearanceObject
+    public partial class AppearanceObject
     {
         private Color _foreColor, _backColor;
         private Font _font;
@@ -90,7 +90,7 @@ namespace DevExpress.Utils
         }
     }
 
-    public class SerializableAppearanceObject : AppearanceObject
+    public partial class SerializableAppearanceObject : AppearanceObject
     {
     }
 }

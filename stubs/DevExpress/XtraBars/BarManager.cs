@@ -7,16 +7,16 @@ using System.Windows.Forms;
 
 namespace DevExpress.XtraBars
 {
-    public class BarDockControl : Control
+    public partial class BarDockControl : Control
     {
         public BarManager Manager { get; set; }
     }
 
-    public class BarDockControls : Collection<BarDockControl>
+    public partial class BarDockControls : Collection<BarDockControl>
     {
     }
 
-    public class BarManager : Component, ISupportInitialize
+    public partial class BarManager : Component, ISupportInitialize
     {
         public BarDockControls DockControls { get; } = new BarDockControls();
         public bool DockingEnabled { get; set; } = true;
@@ -26,7 +26,7 @@ namespace DevExpress.XtraBars
         void ISupportInitialize.EndInit() { }
     }
 
-    public class TabFormDefaultManager : BarManager
+    public partial class TabFormDefaultManager : BarManager
     {
     }
 }

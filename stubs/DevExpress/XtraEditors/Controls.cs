@@ -16,13 +16,13 @@ namespace DevExpress.XtraEditors.Controls
 
     public enum ButtonPredefines { Combo }
 
-    public class EditorButtonImageOptions
+    public partial class EditorButtonImageOptions
     {
     }
 
     // A button drawn inside a ButtonEdit. WinForms draws a combo's drop-down arrow itself (always shown),
     // so the buttons are accepted and change nothing on screen.
-    public class EditorButton
+    public partial class EditorButton
     {
         public EditorButton(ButtonPredefines kind, string caption, int width, bool enabled, bool visible, bool isLeft,
             EditorButtonImageOptions imageOptions, KeyShortcut shortcut,
@@ -32,7 +32,7 @@ namespace DevExpress.XtraEditors.Controls
         }
     }
 
-    public class EditorButtonCollection : Collection<EditorButton>
+    public partial class EditorButtonCollection : Collection<EditorButton>
     {
         public void AddRange(EditorButton[] buttons)
         {
@@ -41,7 +41,7 @@ namespace DevExpress.XtraEditors.Controls
     }
 
     // The items of a ComboBoxEdit; the editor copies them into its WinForms ComboBox.Items on every change.
-    public class ComboBoxItemCollection : Collection<object>
+    public partial class ComboBoxItemCollection : Collection<object>
     {
         internal event Action Changed;
 

@@ -10,7 +10,7 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraEditors
 {
-    public class TextEdit : TextBox
+    public partial class TextEdit : TextBox
     {
         public TextEdit()
         {
@@ -39,7 +39,7 @@ namespace DevExpress.XtraEditors
 
     public delegate void ListBoxDrawItemEventHandler(object sender, ListBoxDrawItemEventArgs e);
 
-    public class ListBoxDrawItemEventArgs : EventArgs
+    public partial class ListBoxDrawItemEventArgs : EventArgs
     {
         private readonly ComboBox _owner;
         private readonly DrawItemEventArgs _e;
@@ -73,7 +73,7 @@ namespace DevExpress.XtraEditors
         }
     }
 
-    public class ComboBoxEdit : ComboBox
+    public partial class ComboBoxEdit : ComboBox
     {
         public ComboBoxEdit()
         {
@@ -126,7 +126,7 @@ namespace DevExpress.XtraEditors
         }
     }
 
-    public class CheckEdit : CheckBox
+    public partial class CheckEdit : CheckBox
     {
         public CheckEdit()
         {

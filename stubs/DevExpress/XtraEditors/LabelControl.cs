@@ -9,7 +9,7 @@ namespace DevExpress.XtraEditors
 {
     public enum LabelAutoSizeMode { Default, None, Horizontal, Vertical }
 
-    public class LabelControl : Label
+    public partial class LabelControl : Label
     {
         private LabelAutoSizeMode _autoSizeMode;
         private bool _paintingBackground;
@@ -52,7 +52,7 @@ namespace DevExpress.XtraEditors
         }
     }
 
-    public class SimpleButton : Button
+    public partial class SimpleButton : Button
     {
         private PaintStyles _paintStyle;
         private bool _paintingFrame;

@@ -9,7 +9,7 @@ using DevExpress.XtraEditors.Controls;
 
 namespace DevExpress.XtraEditors.Repository
 {
-    public class RepositoryItem : Component, ISupportInitialize
+    public partial class RepositoryItem : Component, ISupportInitialize
     {
         private bool _autoHeight = true;
 
@@ -33,7 +33,7 @@ namespace DevExpress.XtraEditors.Repository
         void ISupportInitialize.EndInit() { OnPropertiesChanged(); }
     }
 
-    public class RepositoryItemTextEdit : RepositoryItem
+    public partial class RepositoryItemTextEdit : RepositoryItem
     {
         private BorderStyles _borderStyle;
         private int _maxLength;
@@ -51,7 +51,7 @@ namespace DevExpress.XtraEditors.Repository
         public Padding Padding { get { return _padding; } set { _padding = value; OnPropertiesChanged(); } }
     }
 
-    public class RepositoryItemComboBox : RepositoryItemTextEdit
+    public partial class RepositoryItemComboBox : RepositoryItemTextEdit
     {
         private TextEditStyles _textEditStyle;
 
@@ -70,7 +70,7 @@ namespace DevExpress.XtraEditors.Repository
         internal void RaiseDrawItem(object sender, ListBoxDrawItemEventArgs e) { DrawItem?.Invoke(sender, e); }
     }
 
-    public class RepositoryItemCheckEdit : RepositoryItem
+    public partial class RepositoryItemCheckEdit : RepositoryItem
     {
         private string _caption = "Check";
 

@@ -4,11 +4,11 @@ using System.Windows.Forms;
 
 namespace DevExpress.XtraEditors
 {
-    public class SplitGroupPanel : Panel
+    public partial class SplitGroupPanel : Panel
     {
     }
 
-    public class SplitContainerControl : Control
+    public partial class SplitContainerControl : Control
     {
         private readonly SplitContainer _split = new SplitContainer { Dock = DockStyle.Fill };
 

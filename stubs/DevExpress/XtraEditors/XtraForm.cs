@@ -9,7 +9,7 @@ namespace DevExpress.XtraEditors
 {
     public enum FormBorderEffect { Default, None, Shadow, Glow }
 
-    public class FormIconOptions
+    public partial class FormIconOptions
     {
         private readonly Form _form;
 
@@ -22,7 +22,7 @@ namespace DevExpress.XtraEditors
         }
     }
 
-    public class XtraForm : Form
+    public partial class XtraForm : Form
     {
         public XtraForm()
         {

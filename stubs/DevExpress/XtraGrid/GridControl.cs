@@ -7,7 +7,7 @@ using DevExpress.XtraGrid.Views.Base;
 
 namespace DevExpress.XtraGrid
 {
-    public class GridControl : Control
+    public partial class GridControl : Control
     {
         private BaseView _mainView;
 
@@ -27,7 +27,7 @@ namespace DevExpress.XtraGrid
 
 namespace DevExpress.XtraGrid.Views.Base
 {
-    public class BaseView : Component
+    public partial class BaseView : Component
     {
     }
 }

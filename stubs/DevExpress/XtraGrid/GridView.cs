@@ -3,7 +3,7 @@ using DevExpress.XtraGrid.Views.Base;
 
 namespace DevExpress.XtraGrid.Views.Grid
 {
-    public class GridView : BaseView
+    public partial class GridView : BaseView
     {
         public event PopupMenuShowingEventHandler PopupMenuShowing;
     }

@@ -5,16 +5,16 @@ using DevExpress.Utils.Menu;
 
 namespace DevExpress.Utils.Menu
 {
-    public class DXMenuItem
+    public partial class DXMenuItem
     {
         public string Caption { get; set; }
     }
 
-    public class DXMenuItemCollection : Collection<DXMenuItem>
+    public partial class DXMenuItemCollection : Collection<DXMenuItem>
     {
     }
 
-    public class DXPopupMenu : DXMenuItem
+    public partial class DXPopupMenu : DXMenuItem
     {
         public DXMenuItemCollection Items { get; } = new DXMenuItemCollection();
     }
@@ -24,7 +24,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 {
     public enum GridMenuType { User, Summary, Column, Group, Row }
 
-    public class PopupMenuShowingEventArgs : EventArgs
+    public partial class PopupMenuShowingEventArgs : EventArgs
     {
         public PopupMenuShowingEventArgs(GridMenuType menuType, DXPopupMenu menu)
         {

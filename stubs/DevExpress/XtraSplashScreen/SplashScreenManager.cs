@@ -9,7 +9,7 @@ using DevExpress.XtraWaitForm;
 
 namespace DevExpress.XtraSplashScreen
 {
-    public class SplashScreenManager
+    public partial class SplashScreenManager
     {
         private readonly Form _form;
 

@@ -7,7 +7,7 @@ using DevExpress.XtraEditors;
 
 namespace DevExpress.XtraWaitForm
 {
-    public class WaitForm : XtraForm
+    public partial class WaitForm : XtraForm
     {
         public WaitForm()
         {
