@@ -459,7 +459,7 @@ namespace HEALER
             return "02";
         }
 
-        private static string NormalizeLoanDt(string loandt)
+        internal static string NormalizeLoanDt(string loandt)
         {
             string l = (loandt ?? "").Trim();
             return (l.Length == 0 || l == "00000000" || l == "0") ? "" : l;
@@ -522,8 +522,14 @@ namespace HEALER
         private static void MarkNoneCredit(NONE none, JM jm, MDMSGB 매도수구분, string wireCode, string loandtNorm)
         {
             if (none == null || none.is신용) return;
-            string gub = MgntrnTo슬라이스구분(wireCode);
-            if (gub.Length == 0) return;
+            MarkNoneCreditSlice(none, jm, 매도수구분, MgntrnTo슬라이스구분(wireCode), loandtNorm);
+        }
+
+        /// <summary>미체결을 신용 슬라이스(구분 gub) 주문으로 표시 — 유진(YujinBroker) 주문통보와 공용</summary>
+        internal static void MarkNoneCreditSlice(NONE none, JM jm, MDMSGB 매도수구분, string gub, string loandtNorm)
+        {
+            if (none == null || none.is신용) return;
+            if (string.IsNullOrEmpty(gub)) return;
             none.is신용 = true;
             none.신용구분코드 = gub;
             none.대출일자 = (매도수구분 == MDMSGB.매수) ? DateTime.Today.ToString("yyyyMMdd") : loandtNorm;
@@ -841,7 +847,7 @@ namespace HEALER
             UiNotify.ShowAsync("매수 주문이 거부되었습니다.\n\n종목: " + nm + "(" + ord.종목코드 + ")  " + ord.주문수량 + "주 × " + ord.주문가격 + "\n사유: " + (msg ?? "").Trim() + "  [code " + msgCode + "]", "LS 매수주문 거부");
         }
 
-        private void RevertOrderPreDeduction(ORDER ord, string reason)
+        internal static void RevertOrderPreDeduction(ORDER ord, string reason)
         {
             if (ord == null) return;
             if (!ord.Try환원클레임())
@@ -1087,12 +1093,7 @@ namespace HEALER
             if (exchange == "KRX")
             {
                 if (string.IsNullOrEmpty(cgubun) && status == "00")
-                {
-                    jm.vi예상상방발동가 = HOGASYS.PriseViUp(Math.Truncate(price * 1.1 * 100.0) / 100.0);
-                    jm.vi예상상방발동등락률 = jm.vi예상상방발동가 / jm.기준가 * 100.0 - 100.0;
-                    jm.vi예상하방발동가 = HOGASYS.PriseViDwn(Math.Truncate(price * 0.9 * 100.0) / 100.0);
-                    jm.vi예상하방발동등락률 = jm.vi예상하방발동가 / jm.기준가 * 100.0 - 100.0;
-                }
+                    VI예상가갱신(jm, price);
                 jm.SetCheValue(price, drate, high, low, volume, value, open);
                 ChegyulReceived?.Invoke(new RealChegyul
                 {
@@ -1108,6 +1109,15 @@ namespace HEALER
                     거래소 = exchange
                 });
             }
+        }
+
+        /// <summary>체결가 기준 정적 VI 예상 발동가(±10%)와 등락률 갱신 — 유진(YujinBroker) 체결 수신과 공용</summary>
+        internal static void VI예상가갱신(JM jm, double price)
+        {
+            jm.vi예상상방발동가 = HOGASYS.PriseViUp(Math.Truncate(price * 1.1 * 100.0) / 100.0);
+            jm.vi예상상방발동등락률 = jm.vi예상상방발동가 / jm.기준가 * 100.0 - 100.0;
+            jm.vi예상하방발동가 = HOGASYS.PriseViDwn(Math.Truncate(price * 0.9 * 100.0) / 100.0);
+            jm.vi예상하방발동등락률 = jm.vi예상하방발동가 / jm.기준가 * 100.0 - 100.0;
         }
 
         /// <summary>통합호가(UH1) 수신 — KRX/NXT/통합 호가를 한 번에 채우고 HogaReceived 브로드캐스트</summary>
@@ -1245,19 +1255,7 @@ namespace HEALER
             {
                 if (trcode == "SONAT000" || trcode == "SONAT003")
                 {
-                    if (매도수구분 == MDMSGB.매도)
-                    {
-                        HAVE have = is신용 ? 신용슬라이스찾기(jm, MgntrnTo슬라이스구분(singb), loandt) : jm.have;
-                        if (have != null) have.매도가능수량조정(-ordqty);
-                    }
-                    else
-                    {
-                        long unitPrice = ordprice > 0 ? ordprice : (long)(jm.현재가 * 1.03);
-                        long amount = ordqty * unitPrice;
-                        if (is신용)
-                            amount = ApplyCreditRatio(amount, none != null ? none.적용증거금율 : 100);
-                        Boyoo.SetCash(-1, amount);
-                    }
+                    외부신규접수차감(jm, none, 매도수구분, ordqty, ordprice, is신용, MgntrnTo슬라이스구분(singb), loandt);
                 }
                 else if (trcode == "SONAT001" || trcode == "SONAT002")
                 {
@@ -1324,6 +1322,38 @@ namespace HEALER
             if (is신용 && !none.is신용)
                 MarkNoneCredit(none, jm, 매도수구분, mgntrncode, loandt);
 
+            string 구분 = MgntrnTo슬라이스구분(mgntrncode);
+            if (구분.Length == 0)
+                구분 = string.IsNullOrEmpty(none.신용구분코드) ? "02" : none.신용구분코드;
+            string 상환구분 = MgntrnTo슬라이스구분(mgntrncode);
+            if (상환구분.Length == 0) 상환구분 = none.신용구분코드;
+
+            체결반영(accno, jm, none, ordno, shcode, 매도수구분, is신용, 구분, 상환구분, loandt, execqty, execprc);
+
+            OrderReported?.Invoke(new OrderReport
+            {
+                종류 = OrderReportType.체결,
+                주문번호 = ordno,
+                원주문번호 = orgordno,
+                종목코드 = shcode,
+                매도수구분 = 매도수구분,
+                주문수량 = ordqty,
+                주문가격 = ordprc,
+                체결번호 = execno.ToString(),
+                단위체결수량 = execqty,
+                단위체결가 = execprc,
+                호가유형코드 = ordprcptncode,
+                거래소 = "KRX"
+            });
+        }
+
+        /// <summary>
+        /// 체결 1건 반영 — 미체결 차감, 보유(현금/신용 슬라이스) 반영, 매도 대금 가산.
+        /// SC1 과 유진(YujinBroker) 체결통보가 공용. 구분 = 매수 슬라이스 구분, 상환구분 = 상환매도 대상 슬라이스 구분.
+        /// </summary>
+        internal static void 체결반영(string accno, JM jm, NONE none, string ordno, string shcode, MDMSGB 매도수구분, bool is신용,
+            string 구분, string 상환구분, string loandt, long execqty, long execprc)
+        {
             none.체결수량 += execqty;
             none.미체결수량 -= execqty;
             if (none.수정가능수량 > none.미체결수량)
@@ -1331,9 +1361,6 @@ namespace HEALER
             if (none.미체결수량 < 1)
                 Boyoo.미체결제거(accno, ordno);
 
-            string 구분 = MgntrnTo슬라이스구분(mgntrncode);
-            if (구분.Length == 0)
-                구분 = string.IsNullOrEmpty(none.신용구분코드) ? "02" : none.신용구분코드;
             string 대출일 = loandt.Length > 0 ? loandt : DateTime.Today.ToString("yyyyMMdd");
 
             HAVE have;
@@ -1349,8 +1376,6 @@ namespace HEALER
             }
             else
             {
-                string 상환구분 = MgntrnTo슬라이스구분(mgntrncode);
-                if (상환구분.Length == 0) 상환구분 = none.신용구분코드;
                 string 상환대출일 = loandt.Length > 0 ? loandt : none.대출일자;
                 have = 신용슬라이스찾기(jm, 상환구분, 상환대출일);
                 if (have == null)
@@ -1414,22 +1439,6 @@ namespace HEALER
                     Boyoo.SetCash(1, (long)((double)execqty * (double)execprc * 0.982));
                 }
             }
-
-            OrderReported?.Invoke(new OrderReport
-            {
-                종류 = OrderReportType.체결,
-                주문번호 = ordno,
-                원주문번호 = orgordno,
-                종목코드 = shcode,
-                매도수구분 = 매도수구분,
-                주문수량 = ordqty,
-                주문가격 = ordprc,
-                체결번호 = execno.ToString(),
-                단위체결수량 = execqty,
-                단위체결가 = execprc,
-                호가유형코드 = ordprcptncode,
-                거래소 = "KRX"
-            });
         }
 
         /// <summary>SC2 정정확인 — 원주문 차감, 정정 미체결 생성, 매수 가격차 현금 조정</summary>
@@ -1456,43 +1465,7 @@ namespace HEALER
                 return;
             }
 
-            NONE orgNone = Boyoo.미체결찾기(accno, orgordno);
-            if (orgNone != null)
-            {
-                long 원단가 = orgNone.주문가격 > 0 ? orgNone.주문가격 : (long)(jm.현재가 * 1.03);
-                long 정정단가 = mdfyprc > 0 ? mdfyprc : (long)(jm.현재가 * 1.03);
-
-                if (orgNone.미체결수량 > mdfyqty)
-                    orgNone.미체결수량 -= mdfyqty;
-                else
-                    Boyoo.미체결제거(accno, orgordno);
-
-                NONE newNone = Boyoo.미체결생성(accno, jm, ordno, orgordno, 매도수구분, mdfyqty, 0, mdfyqty, mdfyprc, ordprcptncode, 거래소.KRX);
-                if (newNone != null && orgNone.is신용)
-                {
-                    newNone.is신용 = true;
-                    newNone.신용구분코드 = orgNone.신용구분코드;
-                    newNone.대출일자 = orgNone.대출일자;
-                    newNone.적용증거금율 = orgNone.적용증거금율;
-                }
-
-                if (매도수구분 == MDMSGB.매수)
-                {
-                    long diff = 원단가 * mdfyqty - 정정단가 * mdfyqty;
-                    diff = ApplyCreditRatio(diff, orgNone.적용증거금율);
-                    if (diff > 0)
-                    {
-                        Boyoo.SetCash(1, diff);
-                        Boyoo.운용자금원복(diff);
-                    }
-                    else if (diff < 0)
-                    {
-                        long 추가 = -diff;
-                        Boyoo.SetCash(-1, 추가);
-                        Boyoo.운용자금차감(추가);
-                    }
-                }
-            }
+            정정확인반영(accno, jm, ordno, orgordno, 매도수구분, mdfyqty, mdfyprc, ordprcptncode);
 
             OrderReported?.Invoke(new OrderReport
             {
@@ -1530,27 +1503,7 @@ namespace HEALER
                 return;
             }
 
-            NONE none = Boyoo.미체결찾기(accno, orgordno);
-            if (none != null)
-            {
-                if (none.미체결수량 > cancqty)
-                    none.미체결수량 -= cancqty;
-                else
-                    Boyoo.미체결제거(accno, orgordno);
-
-                if (매도수 == "매도")
-                {
-                    HAVE have = none.is신용 ? 신용슬라이스찾기(jm, none.신용구분코드, none.대출일자) : jm.have;
-                    if (have != null) have.매도가능수량조정(cancqty);
-                }
-                else
-                {
-                    long unitPrice = none.주문가격 > 0 ? none.주문가격 : (long)(jm.현재가 * 1.03);
-                    long refund = ApplyCreditRatio(cancqty * unitPrice, RefundMarginRatio(none, jm, "SC3취소 org=" + orgordno));
-                    Boyoo.SetCash(1, refund);
-                    Boyoo.운용자금원복(refund);
-                }
-            }
+            취소확인반영(accno, jm, orgordno, cancqty, 매도수 == "매도");
 
             OrderReported?.Invoke(new OrderReport
             {
@@ -1591,27 +1544,7 @@ namespace HEALER
 
             if (trcode == "SONAT000" || trcode == "SONAT003")
             {
-                NONE none = Boyoo.미체결찾기(accno, orgordno);
-                bool is신용 = (none != null && none.is신용) || MgntrnTo슬라이스구분(mgntrncode).Length > 0;
-                if (매도수 == "매도")
-                {
-                    HAVE have = is신용
-                        ? 신용슬라이스찾기(jm,
-                            none != null && !string.IsNullOrEmpty(none.신용구분코드) ? none.신용구분코드 : MgntrnTo슬라이스구분(mgntrncode),
-                            none != null && !string.IsNullOrEmpty(none.대출일자) ? none.대출일자 : loandt)
-                        : jm.have;
-                    if (have != null) have.매도가능수량조정(rjtqty);
-                    if (none != null) Boyoo.미체결제거(accno, orgordno);
-                }
-                else
-                {
-                    if (none != null) Boyoo.미체결제거(accno, orgordno);
-                    long refund = rjtqty * (ordprc > 0 ? ordprc : (long)(jm.현재가 * 1.03));
-                    if (is신용)
-                        refund = ApplyCreditRatio(refund, RefundMarginRatio(none, jm, "SC4거부 org=" + orgordno));
-                    Boyoo.SetCash(1, refund);
-                    Boyoo.운용자금원복(refund);
-                }
+                신규거부환원(accno, jm, orgordno, 매도수 == "매도", rjtqty, ordprc, MgntrnTo슬라이스구분(mgntrncode), loandt);
                 TradingOperation.접수후거부확인알림(shcode, 매도수 == "매도", $"SC4 거부 {rjtqty}주 org={orgordno}");
             }
             else if (trcode == "SONAT001" || trcode == "SONAT002")
@@ -1631,6 +1564,120 @@ namespace HEALER
                 주문구분 = trcode,
                 거래소 = "KRX"
             });
+        }
+
+        /// <summary>다른 매체(HTS 등)에서 낸 신규주문 접수 — 매도는 매도가능수량, 매수는 현금 사전 차감 (SC0 과 유진 주문통보 공용)</summary>
+        internal static void 외부신규접수차감(JM jm, NONE none, MDMSGB 매도수구분, long ordqty, long ordprice, bool is신용, string 구분, string loandt)
+        {
+            if (매도수구분 == MDMSGB.매도)
+            {
+                HAVE have = is신용 ? 신용슬라이스찾기(jm, 구분, loandt) : jm.have;
+                if (have != null) have.매도가능수량조정(-ordqty);
+            }
+            else
+            {
+                long unitPrice = ordprice > 0 ? ordprice : (long)(jm.현재가 * 1.03);
+                long amount = ordqty * unitPrice;
+                if (is신용)
+                    amount = ApplyCreditRatio(amount, none != null ? none.적용증거금율 : 100);
+                Boyoo.SetCash(-1, amount);
+            }
+        }
+
+        /// <summary>정정확인 반영 — 원주문 차감, 정정 미체결 생성, 매수 가격차 현금 조정 (SC2 와 유진 주문통보 공용)</summary>
+        internal static void 정정확인반영(string accno, JM jm, string ordno, string orgordno, MDMSGB 매도수구분, long mdfyqty, long mdfyprc, string ordprcptncode)
+        {
+            NONE orgNone = Boyoo.미체결찾기(accno, orgordno);
+            if (orgNone != null)
+            {
+                long 원단가 = orgNone.주문가격 > 0 ? orgNone.주문가격 : (long)(jm.현재가 * 1.03);
+                long 정정단가 = mdfyprc > 0 ? mdfyprc : (long)(jm.현재가 * 1.03);
+
+                if (orgNone.미체결수량 > mdfyqty)
+                    orgNone.미체결수량 -= mdfyqty;
+                else
+                    Boyoo.미체결제거(accno, orgordno);
+
+                NONE newNone = Boyoo.미체결생성(accno, jm, ordno, orgordno, 매도수구분, mdfyqty, 0, mdfyqty, mdfyprc, ordprcptncode, 거래소.KRX);
+                if (newNone != null && orgNone.is신용)
+                {
+                    newNone.is신용 = true;
+                    newNone.신용구분코드 = orgNone.신용구분코드;
+                    newNone.대출일자 = orgNone.대출일자;
+                    newNone.적용증거금율 = orgNone.적용증거금율;
+                }
+
+                if (매도수구분 == MDMSGB.매수)
+                {
+                    long diff = 원단가 * mdfyqty - 정정단가 * mdfyqty;
+                    diff = ApplyCreditRatio(diff, orgNone.적용증거금율);
+                    if (diff > 0)
+                    {
+                        Boyoo.SetCash(1, diff);
+                        Boyoo.운용자금원복(diff);
+                    }
+                    else if (diff < 0)
+                    {
+                        long 추가 = -diff;
+                        Boyoo.SetCash(-1, 추가);
+                        Boyoo.운용자금차감(추가);
+                    }
+                }
+            }
+        }
+
+        /// <summary>취소확인 반영 — 미체결 차감, 매도가능수량/현금 환원 (SC3 와 유진 주문통보 공용)</summary>
+        internal static void 취소확인반영(string accno, JM jm, string orgordno, long cancqty, bool is매도)
+        {
+            string 매도수 = is매도 ? "매도" : "매수";
+            NONE none = Boyoo.미체결찾기(accno, orgordno);
+            if (none != null)
+            {
+                if (none.미체결수량 > cancqty)
+                    none.미체결수량 -= cancqty;
+                else
+                    Boyoo.미체결제거(accno, orgordno);
+
+                if (매도수 == "매도")
+                {
+                    HAVE have = none.is신용 ? 신용슬라이스찾기(jm, none.신용구분코드, none.대출일자) : jm.have;
+                    if (have != null) have.매도가능수량조정(cancqty);
+                }
+                else
+                {
+                    long unitPrice = none.주문가격 > 0 ? none.주문가격 : (long)(jm.현재가 * 1.03);
+                    long refund = ApplyCreditRatio(cancqty * unitPrice, RefundMarginRatio(none, jm, "SC3취소 org=" + orgordno));
+                    Boyoo.SetCash(1, refund);
+                    Boyoo.운용자금원복(refund);
+                }
+            }
+        }
+
+        /// <summary>신규주문 거부 환원 — 매도는 매도가능수량, 매수는 현금/운용자금 (SC4 와 유진 주문통보 공용). wire구분 = 통보의 신용 슬라이스 구분("" = 현금)</summary>
+        internal static void 신규거부환원(string accno, JM jm, string orgordno, bool is매도, long rjtqty, long ordprc, string wire구분, string loandt)
+        {
+            string 매도수 = is매도 ? "매도" : "매수";
+            NONE none = Boyoo.미체결찾기(accno, orgordno);
+            bool is신용 = (none != null && none.is신용) || wire구분.Length > 0;
+            if (매도수 == "매도")
+            {
+                HAVE have = is신용
+                    ? 신용슬라이스찾기(jm,
+                        none != null && !string.IsNullOrEmpty(none.신용구분코드) ? none.신용구분코드 : wire구분,
+                        none != null && !string.IsNullOrEmpty(none.대출일자) ? none.대출일자 : loandt)
+                    : jm.have;
+                if (have != null) have.매도가능수량조정(rjtqty);
+                if (none != null) Boyoo.미체결제거(accno, orgordno);
+            }
+            else
+            {
+                if (none != null) Boyoo.미체결제거(accno, orgordno);
+                long refund = rjtqty * (ordprc > 0 ? ordprc : (long)(jm.현재가 * 1.03));
+                if (is신용)
+                    refund = ApplyCreditRatio(refund, RefundMarginRatio(none, jm, "SC4거부 org=" + orgordno));
+                Boyoo.SetCash(1, refund);
+                Boyoo.운용자금원복(refund);
+            }
         }
 
         // 차트 쿼리
