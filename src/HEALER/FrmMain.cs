@@ -8,6 +8,8 @@ namespace HEALER
         public FrmMain()
         {
             InitializeComponent();
+            if (Broker.Current != null)
+                Text = "HEALER - " + Broker.Current.BrokerName + " " + Broker.Current.ServerModeText + " · " + GlobalValue.LoginId + (Broker.Current.IsConnected ? " 로그인" : " 접속 끊김");
         }
     }
 }

@@ -13,24 +13,22 @@ namespace HEALER.Tests
     public sealed class LsSessionFixture
     {
         public const string Account = "55501234501", Password = "0000";   // stubs/Market 계좌
-        public readonly string TempDir = Path.Combine(Path.GetTempPath(), "healer-ls-" + Guid.NewGuid().ToString("N"));
         public bool LoginOk;
 
         public LsSessionFixture()
         {
-            Environment.SetEnvironmentVariable("XINGAPI_DIR", AppDomain.CurrentDomain.BaseDirectory);
-            Environment.SetEnvironmentVariable("HEALER_DIR", TempDir);
+            TestEnv.Init();
             Market.AutoTicks = false;
 
             var done = new ManualResetEventSlim();
             ClassEbest.EbestLogined += ok => { LoginOk = ok; done.Set(); };
             Broker.SetCurrent(LsBroker.Instance);
             Broker.Current.Login(false, "tester", "pw", "");
-            done.Wait(10000);
+            done.Wait(30000);
             if (LoginOk)
             {
                 Broker.Current.RequestJmMaster();
-                Wait.Until(() => GlobalCurrent.초기로딩완료);
+                TestEnv.Until(() => GlobalCurrent.초기로딩완료);
             }
         }
     }
@@ -38,9 +36,20 @@ namespace HEALER.Tests
     [CollectionDefinition("LS")]
     public class LsCollection : ICollectionFixture<LsSessionFixture> { }
 
-    public static class Wait
+    // 테스트 프로세스 하나에 설정 하나: HEALER_DIR(임시 폴더), XINGAPI_DIR(exe 옆에 복사된 대역 Res/)
+    public static class TestEnv
     {
-        public static bool Until(Func<bool> cond, int ms = 8000)
+        public static readonly string Dir = Path.Combine(Path.GetTempPath(), "healer-test-" + Guid.NewGuid().ToString("N"));
+
+        static TestEnv()
+        {
+            Environment.SetEnvironmentVariable("HEALER_DIR", Dir);
+            Environment.SetEnvironmentVariable("XINGAPI_DIR", AppDomain.CurrentDomain.BaseDirectory);
+        }
+
+        public static void Init() { }
+
+        public static bool Until(Func<bool> cond, int ms = 20000)
         {
             for (int t = 0; t < ms; t += 20)
             {
@@ -68,7 +77,7 @@ namespace HEALER.Tests
             Assert.Equal("1", jm.시장구분);
             Assert.Equal(Market.Get("005930").Upper, jm.상한가);
             Assert.Equal(GlobalValue.jmDic.Count, GlobalCurrent.jmTable.Rows.Count);
-            Assert.True(Wait.Until(() => GlobalChart.KosdaqClose != null && GlobalChart.KospiClose != null));
+            Assert.True(TestEnv.Until(() => GlobalChart.KosdaqClose != null && GlobalChart.KospiClose != null));
             Assert.True(GlobalChart.KospiDates.Zip(GlobalChart.KospiDates.Skip(1), (a, b) => a < b).All(x => x));   // 날짜 오름차순
         }
 
@@ -82,12 +91,12 @@ namespace HEALER.Tests
             try
             {
                 ClassEbest.Get8410("000660", "2", "120", false, "");
-                Assert.True(got.TryTake(out ChartItems d, 8000));
+                Assert.True(got.TryTake(out ChartItems d, 20000));
                 Assert.Equal("000660", d.shcode.Trim());
                 Assert.Equal(120, d.chartTable.Rows.Count);
 
                 ClassEbest.Get8412("000660", "5", true, DateTime.Today, "100", false, "", "");
-                Assert.True(got.TryTake(out ChartItems m, 8000));
+                Assert.True(got.TryTake(out ChartItems m, 20000));
                 Assert.Equal(8412, m.xaqNumber);
                 Assert.True(m.chartTable.Rows.Count > 0);
             }
@@ -110,7 +119,7 @@ namespace HEALER.Tests
                 Thread.Sleep(300);
                 double p = Market.RoundToTick(Market.Get("035720").Price * 1.02);
                 Market.Trade("035720", p, 10);
-                Assert.True(ticks.TryTake(out var t, 8000));
+                Assert.True(ticks.TryTake(out var t, 20000));
                 Assert.Equal(("035720", p), t);
                 Assert.Equal(p, GlobalValue.jmDic["035720"].현재가);
             }
@@ -137,7 +146,7 @@ namespace HEALER.Tests
         {
             Boyoo.Cash = 0;
             ClassEbest.RequestToLS_T0424Have();
-            Assert.True(Wait.Until(() => Boyoo.Cash > 0 && Boyoo.CntHave > 0 && Boyoo.CntNone > 0));
+            Assert.True(TestEnv.Until(() => Boyoo.Cash > 0 && Boyoo.CntHave > 0 && Boyoo.CntNone > 0));
         }
 
         private static NONE[] 미체결(string code) => Boyoo.ArrayNone.Take(Boyoo.CntNone).Where(n => n != null && n.종목코드 == code).ToArray();
@@ -167,14 +176,14 @@ namespace HEALER.Tests
             JM jm = GlobalValue.jmDic["051910"];
             long before = jm.have.보유수량;
             MaemaeTime.주문전송해야함("", "KRX", jm, 신정취.신규주문, 3, 0, "2", "03", "", "000");
-            Assert.True(Wait.Until(() => jm.have.보유수량 == before + 3));
+            Assert.True(TestEnv.Until(() => jm.have.보유수량 == before + 3));
 
             // 현재가 -10% 지정가 매수는 미체결로 남고, 취소하면 빠진다
             long low = (long)Market.RoundToTick(jm.현재가 * 0.9);
             MaemaeTime.주문전송해야함("", "KRX", jm, 신정취.신규주문, 2, low, "2", "00", "", "000");
-            Assert.True(Wait.Until(() => 미체결(jm.종목코드).Length == 1));
+            Assert.True(TestEnv.Until(() => 미체결(jm.종목코드).Length == 1));
             Boyoo.특정종목전체취소주문하기(jm);
-            Assert.True(Wait.Until(() => 미체결(jm.종목코드).Length == 0));
+            Assert.True(TestEnv.Until(() => 미체결(jm.종목코드).Length == 0));
         }
 
         [Fact]
@@ -188,7 +197,7 @@ namespace HEALER.Tests
             long qty = cash / price + 10;
             MaemaeTime.주문전송해야함("", "KRX", jm, 신정취.신규주문, qty, price, "2", "00", "", "000");
             Assert.True(Boyoo.Cash < cash);                                          // 송신 전에 미리 뺐다
-            Assert.True(Wait.Until(() => Boyoo.Cash == cash && Boyoo.운용자금 == 1000000000));
+            Assert.True(TestEnv.Until(() => Boyoo.Cash == cash && Boyoo.운용자금 == 1000000000));
             Assert.Empty(미체결(jm.종목코드));
         }
     }

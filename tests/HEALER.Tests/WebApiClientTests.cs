@@ -17,7 +17,7 @@ namespace HEALER.Tests
         public const string BotToken = "7000000001:AAStandInHealerAlarmBotToken";   // stubs/WebApi/data/webapi.json
         public const string DeepSeekKey = "sk-standin-healer-0001";
         public readonly WebApiServer Server = new WebApiServer();
-        public readonly string TempDir = Path.Combine(Path.GetTempPath(), "healer-webapi-" + Guid.NewGuid().ToString("N"));
+        public readonly string TempDir = TestEnv.Dir;
 
         public WebApiFixture()
         {
@@ -28,14 +28,12 @@ namespace HEALER.Tests
             string url = "http://127.0.0.1:" + port;
             foreach (var name in new[] { "TELEGRAM_API_BASE", "DEEPSEEK_API_BASE", "NEWS_API_BASE" })
                 Environment.SetEnvironmentVariable(name, url);
-            Environment.SetEnvironmentVariable("HEALER_DIR", TempDir);   // MyLog → {TempDir}/Log
             Server.Start(port);
         }
 
         public void Dispose()
         {
             Server.Stop();
-            try { Directory.Delete(TempDir, true); } catch { }
         }
     }
 
