@@ -1,8 +1,10 @@
+using System;
+using System.Windows.Forms;
 using DevExpress.XtraEditors;
 
 namespace HEALER
 {
-    // 메인 창: 왼쪽 패널(splitContainerControl1.Panel1)과 차트 자리(Panel2)
+    // 메인 창: 왼쪽 패널(splitContainerControl1.Panel1)에 북마크(위)·테마(아래), 차트 자리(Panel2)
     public partial class FrmMain : XtraForm
     {
         public FrmMain()
@@ -10,6 +12,23 @@ namespace HEALER
             InitializeComponent();
             if (Broker.Current != null)
                 Text = "HEALER - " + Broker.Current.BrokerName + " " + Broker.Current.ServerModeText + " · " + GlobalValue.LoginId + (Broker.Current.IsConnected ? " 로그인" : " 접속 끊김");
+
+            // 북마크는 HEALER 서버 데이터가 들어온 뒤 채운다 (서버 재부팅 후 다시 로드될 때도)
+            MySocket.ServerDataLoaded += OnServerDataLoaded;
+            if (MySocket.GetUseridInt() > 0) ucBookmark1.LoadBookmarkData();   // 이미 로그인·로드됨
+        }
+
+        private void OnServerDataLoaded()
+        {
+            if (IsDisposed) return;
+            if (InvokeRequired) BeginInvoke(new Action(ucBookmark1.LoadBookmarkData));
+            else ucBookmark1.LoadBookmarkData();
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            MySocket.ServerDataLoaded -= OnServerDataLoaded;
+            base.OnFormClosed(e);
         }
     }
 }

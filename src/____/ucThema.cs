@@ -166,7 +166,7 @@ namespace HEALER
             _suppressThemaFocusEvent = true;
             try
             {
-                gridViewThema.FocusedRowHandle = rowIndex;
+                gridViewThema.FocusedRowHandle = gridViewThema.GetRowHandle(rowIndex);
             }
             finally
             {
@@ -225,7 +225,7 @@ namespace HEALER
             if (viewTmList.Count > 0)
             {
                 _suppressThemaFocusEvent = true;   // ★ 이벤트 세션 시작
-                gridViewThema.FocusedRowHandle = 0;
+                gridViewThema.FocusedRowHandle = gridViewThema.GetRowHandle(0);
                 _suppressThemaFocusEvent = false;  // ★ 이벤트 세션 종료
                 currentThemaid = viewTmList[0].id;
                 grpConThemaJms.Text = viewTmList[0].themaName;

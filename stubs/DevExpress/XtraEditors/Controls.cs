@@ -6,7 +6,7 @@ using DevExpress.Utils;
 namespace DevExpress.XtraEditors.Controls
 {
     // NoBorder is a WinForms BorderStyle.None (TextBox) or FlatStyle.Flat (ComboBox, which always has a frame).
-    public enum BorderStyles { Default, NoBorder }
+    public enum BorderStyles { Default, NoBorder, Style3D }
 
     // Standard: the text can be typed; HideTextEditor: pick from the list only (ComboBoxStyle.DropDownList).
     public enum TextEditStyles { Standard, DisableTextEditor, HideTextEditor }

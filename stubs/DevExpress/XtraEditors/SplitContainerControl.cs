@@ -25,7 +25,7 @@ namespace DevExpress.XtraEditors
         public int SplitterPosition
         {
             get { return _split.SplitterDistance; }
-            set { _split.SplitterDistance = value; }
+            set { _requestedPosition = value; ApplySplitterPosition(); }
         }
     }
 }

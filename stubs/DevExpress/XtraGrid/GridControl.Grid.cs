@@ -1,0 +1,120 @@
+// Stand-in for DevExpress (DevExpress.XtraGrid.GridControl: data source, row handle constants, repository items, tooltips): the real DevExpress WinForms suite can't be had here.
+// The GridControl hosts a System.Windows.Forms.DataGridView (docked to fill it); its MainView (a GridView) drives that
+// DataGridView in virtual mode: columns, rows, focus, editing and painting all go through the view.
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+using DevExpress.Utils;
+using DevExpress.XtraEditors.Repository;
+using DevExpress.XtraGrid.Views.Base;
+
+namespace DevExpress.XtraGrid
+{
+    public partial class GridControl : ISupportInitialize
+    {
+        public const int InvalidRowHandle = -2147483648;
+        public const int NewItemRowHandle = -2147483647;
+        public const int AutoFilterRowHandle = -2147483646;
+
+        private object _dataSource;
+        private GridSurface _surface;
+        private ToolTipController _toolTipController;
+        private RepositoryItemCollection _repositoryItems;
+
+        public object DataSource
+        {
+            get { return _dataSource; }
+            set
+            {
+                _dataSource = value;
+                if (MainView != null && MainView.GridControl != this) MainView.GridControl = this;
+                MainView?.OnDataSourceChanged();
+            }
+        }
+
+        public RepositoryItemCollection RepositoryItems { get { return _repositoryItems ?? (_repositoryItems = new RepositoryItemCollection()); } }
+
+        public ToolTipController ToolTipController
+        {
+            get { return _toolTipController; }
+            set
+            {
+                _toolTipController = value;
+                value?.Register(this, Surface);
+            }
+        }
+
+        public BaseView FocusedView { get { return MainView; } }
+
+        public void RefreshDataSource() { MainView?.RefreshData(); }
+
+        // The DataGridView that shows the main view; made when first needed.
+        internal DataGridView Surface
+        {
+            get
+            {
+                if (_surface == null)
+                {
+                    _surface = new GridSurface { Dock = DockStyle.Fill };
+                    Controls.Add(_surface);
+                }
+                return _surface;
+            }
+        }
+
+        internal void AttachView(BaseView view)
+        {
+            if (!ViewCollection.Contains(view)) ViewCollection.Add(view);
+            if (MainView == null) MainView = view;
+        }
+
+        void ISupportInitialize.BeginInit() { }
+        void ISupportInitialize.EndInit() { }
+    }
+
+    // DevExpress keeps the row where it is on Enter (the DataGridView would move down) and closes an open editor on Enter.
+    internal sealed class GridSurface : DataGridView
+    {
+        public GridSurface()
+        {
+            DoubleBuffered = true;
+        }
+
+        // Mono's DataGridView re-binds when its handle is made or its binding context changes, and moves the current
+        // cell to the first row: the view ignores that and puts its own focused row back afterwards.
+        internal bool Rebinding { get; private set; }
+        internal event EventHandler Rebound;
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            Rebinding = true;
+            try { base.OnHandleCreated(e); }
+            finally { Rebinding = false; }
+            Rebound?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected override void OnBindingContextChanged(EventArgs e)
+        {
+            Rebinding = true;
+            try { base.OnBindingContextChanged(e); }
+            finally { Rebinding = false; }
+            Rebound?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected override bool ProcessDialogKey(Keys keyData)
+        {
+            if (keyData == Keys.Enter && IsCurrentCellInEditMode)
+            {
+                EndEdit();
+                return true;
+            }
+            return base.ProcessDialogKey(keyData);
+        }
+
+        protected override bool ProcessDataGridViewKey(KeyEventArgs e)
+        {
+            if (e.KeyCode == Keys.Enter && !e.Control && !e.Alt && !e.Shift) return true;
+            return base.ProcessDataGridViewKey(e);
+        }
+    }
+}
