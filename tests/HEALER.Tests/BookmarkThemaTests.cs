@@ -16,16 +16,13 @@ namespace HEALER.Tests
     // 프로그램처럼: LS 로그인·종목 마스터(컬렉션 LS) 뒤에 HEALER 서버 대역에 MySocket 으로 로그인·로드 → FrmMain (왼쪽: ucBookmark·ucThema) 을 UI 스레드에
     public sealed class LeftFx : IDisposable
     {
-        public readonly HealerServer Server = new HealerServer();
+        public HealerServer Server => TestEnv.Server;
         public readonly bool Connected;
         public FrmMain Main;
 
         public LeftFx()
         {
-            Directory.CreateDirectory(TestEnv.Dir);
-            Server.Start(0, Path.Combine(TestEnv.Dir, "healer_server_store.json"));
-            Environment.SetEnvironmentVariable("HEALER_SERVER_HOST", "127.0.0.1");   // MySocket 을 쓰기 전에
-            Environment.SetEnvironmentVariable("HEALER_SERVER_PORT", Server.Port.ToString());
+            TestEnv.Init();
             Connected = MySocket.ConnectHealerServer("bm-tester", 1);
 
             var ready = new ManualResetEventSlim();
@@ -80,7 +77,6 @@ namespace HEALER.Tests
         {
             try { Ui(() => Main.Close()); } catch { }
             MySocket.Server.Disconnect();
-            Server.Stop();
         }
     }
 

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using HealerServerStandIn;
 using StandIn.Market;
 using Xunit;
 
@@ -36,15 +37,21 @@ namespace HEALER.Tests
     [CollectionDefinition("LS")]
     public class LsCollection : ICollectionFixture<LsSessionFixture> { }
 
-    // 테스트 프로세스 하나에 설정 하나: HEALER_DIR(임시 폴더), XINGAPI_DIR(exe 옆에 복사된 대역 Res/)
+    // 테스트 프로세스 하나에 설정 하나: HEALER_DIR(임시 폴더), XINGAPI_DIR(exe 옆에 복사된 대역 Res/),
+    // HEALER 서버 대역 (MySocket 이 처음 쓰이기 전에 주소를 돌린다)
     public static class TestEnv
     {
         public static readonly string Dir = Path.Combine(Path.GetTempPath(), "healer-test-" + Guid.NewGuid().ToString("N"));
+        public static readonly HealerServer Server = new HealerServer();
 
         static TestEnv()
         {
             Environment.SetEnvironmentVariable("HEALER_DIR", Dir);
             Environment.SetEnvironmentVariable("XINGAPI_DIR", AppDomain.CurrentDomain.BaseDirectory);
+            Directory.CreateDirectory(Dir);
+            Server.Start(0, Path.Combine(Dir, "healer_server_store.json"));
+            Environment.SetEnvironmentVariable("HEALER_SERVER_HOST", "127.0.0.1");
+            Environment.SetEnvironmentVariable("HEALER_SERVER_PORT", Server.Port.ToString());
         }
 
         public static void Init() { }

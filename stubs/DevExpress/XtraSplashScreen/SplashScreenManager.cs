@@ -18,7 +18,9 @@ namespace DevExpress.XtraSplashScreen
         // The manager of the form shown by ShowForm; null when none is open.
         public static SplashScreenManager Default { get; private set; }
 
-        public bool IsSplashFormVisible { get { return !_form.IsDisposed && _form.Visible; } }
+        private bool _open = true;                       // ShowForm 부터 Close 까지 (창이 실제로 그려졌는지와 무관)
+
+        public bool IsSplashFormVisible { get { return _open && !_form.IsDisposed; } }
 
         public static void ShowForm(Form parentForm, Type splashFormType, bool useFadeIn, bool useFadeOut, bool throwExceptionIfAlreadyOpened)
         {
@@ -73,6 +75,7 @@ namespace DevExpress.XtraSplashScreen
 
         private void Close()
         {
+            _open = false;
             if (Default == this) Default = null;
             if (!_form.IsDisposed) _form.Close();
         }
