@@ -5,10 +5,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
-using HEALERPACKAGE;
-using HEALER.MainLogic;
-using HEALER.TimerTableLatest;
-using BelbeToReport.Utils;
 
 namespace HEALER
 {
@@ -664,7 +660,7 @@ namespace HEALER
                 if (curJm != null)
                 {
                     Refresh매매설정정보(curJm.종목코드);
-                    MainLogic.TradingOperation.On매매설정변경됨(curJm.종목코드);
+                    TradingOperation.On매매설정변경됨(curJm.종목코드);
                 }
             };
             _tradingEdit.Cancelled += (s, e) =>
@@ -673,10 +669,10 @@ namespace HEALER
             };
             _tradingEdit.삭제Clicked += (code) =>
             {
-                MainLogic.TradingOperation.매매설정제거(code);
+                TradingOperation.매매설정제거(code);
                 _tradingEdit.Visible = false;
                 Refresh매매설정정보(code);
-                MainLogic.TradingOperation.On매매설정변경됨(code);
+                TradingOperation.On매매설정변경됨(code);
             };
             this.Controls.Add(_tradingEdit);
             _tradingEdit.BringToFront();

@@ -562,7 +562,7 @@ namespace HEALER
             int l      = BitConverter.ToInt32(body, off + 22);
             int v      = BitConverter.ToInt32 (body, off + 26);
             long aprice= BitConverter.ToInt64(body, off + 30);
-            return new BongDay(t, c, h, l, v, aprice, 0.0, 0.0, 0, 0.0, 0.0, "");
+            return new BongDay(t, 0.0, h, l, c, v, 0.0, aprice, 0, 0.0, 0.0, "");   // 레코드에 시가 없음
         }
 
         /// <summary>

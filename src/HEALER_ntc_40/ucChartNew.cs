@@ -17,16 +17,13 @@ using System.Windows.Forms;
 using System.Data;
 using System.Security.Policy;
 using System.Data.SqlTypes;
-using static HEALER.FrmKeywords;
 using Font = System.Drawing.Font;
 using Color = ScottPlot.Color;
 using Size = System.Drawing.Size;
 using System.Drawing.Printing;
 using System.Drawing.Text;
 using System.Linq.Expressions;
-using static HEALER.ImageToCanvasPinpoint;
 using System.Diagnostics.Contracts;
-using System.Diagnostics.Eventing.Reader;
 
 #endregion
 

@@ -22,14 +22,8 @@ namespace HEALER.Tests
 
         public LeftFx()
         {
-            TestEnv.Init();
-            Connected = MySocket.ConnectHealerServer("bm-tester", 1);
-
-            var ready = new ManualResetEventSlim();
-            var ui = new Thread(() => { Main = new FrmMain(); Main.Shown += (s, e) => ready.Set(); Application.Run(Main); }) { IsBackground = true };
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
-            ready.Wait(20000);
+            Main = ChartUi.Form;          // 프로그램처럼 메인 창은 하나 (차트 테스트와 같이 쓴다)
+            Connected = ChartUi.Connected;
         }
 
         public T Ui<T>(Func<T> f) => (T)Main.Invoke(f);
@@ -73,11 +67,7 @@ namespace HEALER.Tests
             return c;
         }
 
-        public void Dispose()
-        {
-            try { Ui(() => Main.Close()); } catch { }
-            MySocket.Server.Disconnect();
-        }
+        public void Dispose() { }
     }
 
     [Collection("LS")]

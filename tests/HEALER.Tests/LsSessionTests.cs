@@ -43,6 +43,8 @@ namespace HEALER.Tests
     {
         public static readonly string Dir = Path.Combine(Path.GetTempPath(), "healer-test-" + Guid.NewGuid().ToString("N"));
         public static readonly HealerServer Server = new HealerServer();
+        /// <summary>테스트의 UI 스레드 (프로그램의 메인 스레드 자리): 메인 창이 여기서 돈다</summary>
+        public static System.Windows.Forms.Control Ui;
 
         static TestEnv()
         {
@@ -52,6 +54,22 @@ namespace HEALER.Tests
             Server.Start(0, Path.Combine(Dir, "healer_server_store.json"));
             Environment.SetEnvironmentVariable("HEALER_SERVER_HOST", "127.0.0.1");
             Environment.SetEnvironmentVariable("HEALER_SERVER_PORT", Server.Port.ToString());
+
+            // Program.Main 처럼 동기화 컨텍스트를 xingAPI 창 스레드보다 먼저 이 스레드에서 만든다
+            var ready = new ManualResetEventSlim();
+            System.Windows.Forms.Control ui = null;      // (정적 생성자가 끝나기 전에 다른 스레드가 정적 필드를 건드리면 서로 기다린다)
+            var t = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
+                ui = new System.Windows.Forms.Control();
+                ui.CreateControl();
+                ready.Set();
+                System.Windows.Forms.Application.Run();
+            }) { IsBackground = true };
+            t.SetApartmentState(ApartmentState.STA);
+            t.Start();
+            ready.Wait();
+            Ui = ui;
         }
 
         public static void Init() { }

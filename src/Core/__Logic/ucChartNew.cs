@@ -1,8 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using DevExpress.XtraEditors;
-using DevExpress.XtraRichEdit;
-using DevExpress.XtraRichEdit.API.Native;
 using ScottPlot;
 using ScottPlot.Plottables;
 

@@ -31,7 +31,7 @@ namespace HEALER
 
         private bool IsMouseOverAnyChart()
         {
-            Point screenPos = Cursor.Position;
+            Point screenPos = System.Windows.Forms.Cursor.Position;
 
             if (formsPlotPrice.ClientRectangle.Contains(formsPlotPrice.PointToClient(screenPos)))
                 return true;

@@ -1,4 +1,3 @@
-using ChartDLL;
 using DevExpress.XtraEditors;
 using System;
 using System.Collections.Generic;
@@ -12,7 +11,6 @@ using DevExpress.Utils.Svg;
 
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
-using DevExpress.XtraEditors.Drawing;
 using ScottPlot.Plottables;
 
 namespace HEALER

@@ -3,16 +3,12 @@ using DevExpress.Utils;
 using DevExpress.Utils.Menu;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
-using DevExpress.XtraEditors.Filtering;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 using DevExpress.XtraSplashScreen;
-using HEALER.Alarm;
-using HEALER.Chart;
-using HEALER.Money;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ScottPlot;
@@ -27,7 +23,6 @@ using System.Linq;
 using System.Reflection.Emit;
 using System.Web;
 using System.Windows.Forms;
-using Calendar = ScottPlot.Plottables.Calendar;
 
 namespace HEALER
 {
@@ -44,7 +39,7 @@ namespace HEALER
             {
                 return;
             }
-            DevExpress.XtraGrid.Views.Base.ColumnView _gridView = menuItem.Tag as DevExpress.XtraGrid.Views.Base.ColumnView;
+            DevExpress.XtraGrid.Views.Grid.GridView _gridView = menuItem.Tag as DevExpress.XtraGrid.Views.Grid.GridView;
             _gridView.DeleteRow(_gridView.FocusedRowHandle);
             MySave();
             lineTable.AcceptChanges();

@@ -627,7 +627,7 @@ namespace HEALER
                         using (Bitmap bitmap = new Bitmap(splitChart.Width, splitChart.Height))
                         {
                             splitChart.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, splitChart.Width, splitChart.Height));
-                            bitmap.Save(fName, System.Drawing.Imaging.ImageFormat.Jpeg);
+                            bitmap.Save(fName, Path.GetExtension(fName).ToLowerInvariant() switch { ".bmp" => System.Drawing.Imaging.ImageFormat.Bmp, ".gif" => System.Drawing.Imaging.ImageFormat.Gif, ".png" => System.Drawing.Imaging.ImageFormat.Png, _ => System.Drawing.Imaging.ImageFormat.Jpeg });
                         }
                     }
                 }

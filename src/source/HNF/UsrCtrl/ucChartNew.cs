@@ -4,7 +4,6 @@ using System.Linq;
 using Newtonsoft.Json;
 using ScottPlot;
 using ScottPlot.Plottables;
-using Candlestick = ScottPlot.Plottables.Candlestick;
 namespace HEALER
 {
     public partial class ucChartNew : DevExpress.XtraEditors.XtraUserControl
@@ -577,7 +576,7 @@ namespace HEALER
                 {
                     int i1 = FindDateIndex(FullTime, totalCnt, curJm.xDate1);
                     int i2 = FindDateIndex(FullTime, totalCnt, curJm.xDate2);
-                    if (i1 != -1 && i2 != -1 && i1 != i2)
+                    if (i1 != FIND_DATE_FAIL && i2 != FIND_DATE_FAIL && i1 != i2)
                     {
                         int fullMinIdx = Math.Max(startFull, Math.Min(endFull, i1));
                         int fullMaxIdx = Math.Max(startFull, Math.Min(endFull, i2));

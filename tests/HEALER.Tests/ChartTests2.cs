@@ -1,0 +1,237 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using ScottPlot.Plottables;
+using Xunit;
+
+namespace HEALER.Tests
+{
+    // FrmMain 이 붙인 차트(uct)를 UI 스레드 하나에 띄워 두고 LS 대역 세션으로 확인한다.
+    public static class ChartUi
+    {
+        static FrmMain _form;
+        static readonly object Gate = new object();
+        public static bool Connected;
+
+        public static FrmMain Form
+        {
+            get
+            {
+                lock (Gate)
+                {
+                    if (_form != null) return _form;
+                    TestEnv.Init();
+                    Connected = MySocket.ConnectHealerServer("bm-tester", 1);   // 프로그램처럼 로그인 뒤 HEALER 서버, 그다음 메인 창
+                    var shown = new ManualResetEventSlim();
+                    TestEnv.Ui.Invoke(new Action(() =>
+                    {
+                        var f = new FrmMain { StartPosition = FormStartPosition.Manual, Location = new System.Drawing.Point(0, 0) };
+                        f.thisReady += _ => { _form = f; shown.Set(); };
+                        f.Show();
+                    }));
+                    Assert.True(shown.Wait(20000), "FrmMain 이 뜨지 않음");
+                    return _form;
+                }
+            }
+        }
+
+        public static ucChartNew Chart => Form.uct;
+
+        public static T Ui<T>(Func<T> f) => (T)Form.Invoke(f);
+        public static void Ui(Action a) => Form.Invoke(a);
+
+        // 차트의 private 필드/속성
+        public static T Get<T>(string name)
+        {
+            const BindingFlags bf = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+            Type t = typeof(ucChartNew);
+            object v = t.GetField(name, bf)?.GetValue(Chart) ?? t.GetProperty(name, bf)?.GetValue(Chart);
+            return (T)v;
+        }
+
+        public static void Call(string method, params object[] args) =>
+            typeof(ucChartNew).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Chart, args);
+
+        public static int CandleCount() => Ui(() =>
+            Get<ScottPlot.WinForms.FormsPlot>("formsPlotPrice").Plot.GetPlottables().OfType<CandlestickPlot>().Sum(c => c.Data.GetOHLCs().Count));
+
+        // 일봉으로 종목을 고르고 다 그려질 때까지
+        public static void SelectDay(string code)
+        {
+            Ui(() =>
+            {
+                Get<DevExpress.XtraEditors.CheckButton>("btnDay").Checked = true;
+                GlobalCurrent.종목선정(code);
+            });
+            Assert.True(TestEnv.Until(() => Ui(() => Chart.currentJmCode == code && Get<int>("joogiInt") == 2
+                && Get<int>("totalCnt") > 0 && Get<int>("_chartExpectJoogi") == -1 && Get<DateTime[]>("viewTime")?.Length > 0), 15000),
+                Ui(() => $"code={Chart.currentJmCode} joogi={Get<int>("joogiInt")} total={Get<int>("totalCnt")} expect={Get<int>("_chartExpectJoogi")} day={Get<DevExpress.XtraEditors.CheckButton>("btnDay").Checked} retry={Get<object>("_chartRetryTimer") != null} t={DateTime.Now:ss.fff}"));
+        }
+    }
+
+    [Collection("LS")]
+    public class ChartTests2
+    {
+        public ChartTests2(LsSessionFixture f) { Assert.True(f.LoginOk); }
+
+        [Fact]
+        public void 종목을_고르면_일봉을_받아_가격차트에_캔들과_거래량과_이평을_그린다()
+        {
+            ChartUi.SelectDay("005930");
+            ChartUi.Ui(() =>
+            {
+                DateTime[] full = ChartUi.Get<DateTime[]>("FullTime");
+                int n = ChartUi.Get<int>("totalCnt");
+                Assert.All(full.Take(n), d => Assert.Equal(TimeSpan.Zero, d.TimeOfDay));                 // 일봉
+                Assert.True(full.Take(n).Zip(full.Skip(1).Take(n - 1), (a, b) => a < b).All(x => x));    // 오래된 것부터
+                int visible = ChartUi.Get<DateTime[]>("viewTime").Length;
+                Assert.Equal(ChartUi.Get<DevExpress.XtraEditors.HScrollBar>("hScrollBar1").LargeChange, visible);
+                var price = ChartUi.Get<ScottPlot.WinForms.FormsPlot>("formsPlotPrice").Plot.GetPlottables().ToList();
+                Assert.Equal(visible, price.OfType<CandlestickPlot>().Single().Data.GetOHLCs().Count);
+                Assert.True(price.OfType<SignalXY>().Count() >= 4);                                       // 이평 5·20·60·120
+                var vol = ChartUi.Get<ScottPlot.WinForms.FormsPlot>("formsPlotVolume").Plot.GetPlottables();
+                Assert.Equal(visible, vol.OfType<BarPlot>().Single().Bars.Count);
+                Assert.Equal(full[n - 1], ChartUi.Get<DateTime[]>("viewTime").Last());                    // 최신 봉이 오른쪽 끝
+            });
+        }
+
+        [Fact]
+        public void 분으로_바꾸면_t8412_를_요청하고_분봉을_그린다()
+        {
+            ChartUi.SelectDay("000660");
+            var got = new BlockingCollection<ChartItems>();
+            Action<ChartItems> h = c => got.Add(c);
+            ClassEbest.EbestChartReceive8412 += h;
+            try
+            {
+                ChartUi.Ui(() => ChartUi.Get<DevExpress.XtraEditors.CheckButton>("btnMin").Checked = true);
+                Assert.True(got.TryTake(out ChartItems items, 10000));
+                Assert.Equal("000660", items.shcode.Trim());
+                Assert.True(TestEnv.Until(() => ChartUi.Ui(() => ChartUi.Get<int>("joogiInt") == 1 && ChartUi.Get<int>("_chartExpectJoogi") == -1
+                    && ChartUi.Get<DateTime[]>("viewTime")?.Any(t => t.TimeOfDay != TimeSpan.Zero) == true)));
+                Assert.Equal(items.chartTable.Rows.Count, ChartUi.Ui(() => ChartUi.Get<int>("totalCnt")));
+                Assert.Equal(ChartUi.Ui(() => ChartUi.Get<DateTime[]>("viewTime").Length), ChartUi.CandleCount());
+            }
+            finally { ClassEbest.EbestChartReceive8412 -= h; }
+        }
+
+        [Fact]
+        public void 보이는_캔들_내보내기는_머리줄과_보이는_봉마다_한_줄을_쓴다()
+        {
+            ChartUi.SelectDay("035720");
+            string path = Path.Combine(Path.GetTempPath(), "healer-export-" + Guid.NewGuid().ToString("N") + ".txt");
+            // 저장 대화상자가 뜨면 파일 이름을 넣고 저장을 누른다 (대화상자는 UI 스레드의 중첩 메시지 루프에서 돈다)
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            DateTime[] shown = null;
+            ChartUi.Ui(() =>
+            {
+                timer.Tick += (s, e) =>
+                {
+                    // 다른 테스트가 띄운 알림 창도 모달일 수 있다: 차트가 제안한 파일 이름이 든 창을 찾는다
+                    string suggested = GlobalValue.jmDic["035720"].종목명 + "_";
+                    if (Application.OpenForms.Cast<Form>().Any(f => f.Modal && SaveDialog.TryAccept(f, suggested, path))) timer.Stop();
+                };
+                timer.Start();
+                ChartUi.Call("ExportChartDataVisible");
+                shown = ChartUi.Get<DateTime[]>("viewTime");      // 내보낸 그 순간 보이던 봉
+                timer.Dispose();
+            });
+            string[] lines = File.ReadAllLines(path);
+            int visible = shown.Length;
+            Assert.Equal(GlobalValue.jmDic["035720"].종목명, lines[0]);
+            Assert.Equal("일자 시가 고가 저가 종가 거래량 거래대금", lines[1]);
+            Assert.Equal(visible, lines.Length - 2);
+            Assert.Equal(shown.Last().ToString("yyyyMMdd"), lines.Last().Split(' ')[0]);
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void SaveChartImage_는_두_차트를_이어붙인_PNG_를_쓴다()
+        {
+            ChartUi.SelectDay("005930");
+            string path = Path.Combine(Path.GetTempPath(), "healer-chart-" + Guid.NewGuid().ToString("N") + ".png");
+            var (hp, hv) = ChartUi.Ui(() => (ChartUi.Get<ScottPlot.WinForms.FormsPlot>("formsPlotPrice").Height,
+                                            ChartUi.Get<ScottPlot.WinForms.FormsPlot>("formsPlotVolume").Height));
+            ChartUi.Ui(() => ChartUi.Chart.SaveChartImage(path, 1));
+            byte[] head = File.ReadAllBytes(path).Take(8).ToArray();
+            Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, head);
+            using (var img = System.Drawing.Image.FromFile(path))
+                Assert.Equal(Math.Max(120, hp) + Math.Max(60, hv), img.Height);
+            File.Delete(path);
+        }
+        // 다시 접속한 클라이언트가 서버에서 받는 이 사용자 그룹의 선 (재시작 뒤 차트가 받는 것과 같다)
+        static List<SLineInfo> ServerLines()
+        {
+            var c = new HealerClient();
+            Assert.True(c.Connect("127.0.0.1", TestEnv.Server.Port) && c.Login("bm-tester", 1));
+            try { return BinParser.ParseLine(c.RequestBinary("GET_LINE", new Dictionary<string, object> { { "groupid", c.Groupid } }, 66)); }
+            finally { c.Disconnect(); }
+        }
+
+        static void Mouse(string handler, MouseButtons b, int x, int y) =>
+            ChartUi.Call("FormsPlotPrice_" + handler, ChartUi.Get<ScottPlot.WinForms.FormsPlot>("formsPlotPrice"), new MouseEventArgs(b, 1, x, y, 0));
+
+        [Fact]
+        public void 우클릭한_가격의_가로선은_서버에_저장되어_다시_받아지고_한번_더_우클릭하면_지워진다()
+        {
+            ChartUi.SelectDay("035720");
+            var (w, h) = ChartUi.Ui(() => (ChartUi.Get<ScottPlot.WinForms.FormsPlot>("formsPlotPrice").Width, ChartUi.Get<ScottPlot.WinForms.FormsPlot>("formsPlotPrice").Height));
+            ChartUi.Ui(() => Mouse("MouseDown", MouseButtons.Right, w / 2, h / 2));
+            int value = ChartUi.Ui(() => Convert.ToInt32(ChartUi.Get<double>("currentYvalue")));
+            Assert.Contains(ServerLines(), l => l.shcode == "035720" && l.linetype == 0 && l.value == value && l.joogi == "일");
+
+            ChartUi.Ui(() => Mouse("MouseDown", MouseButtons.Right, w / 2, h / 2));
+            Assert.DoesNotContain(ServerLines(), l => l.shcode == "035720" && l.value == value);
+        }
+
+        [Fact]
+        public void 사선을_그으면_서버에_저장되고_선_위를_우클릭하면_지워진다()
+        {
+            ChartUi.SelectDay("000660");
+            var (w, h) = ChartUi.Ui(() => (ChartUi.Get<ScottPlot.WinForms.FormsPlot>("formsPlotPrice").Width, ChartUi.Get<ScottPlot.WinForms.FormsPlot>("formsPlotPrice").Height));
+            DiagonalItem d = ChartUi.Ui(() =>
+            {
+                ChartUi.Get<DevExpress.XtraEditors.CheckButton>("btnDiagonal").Checked = true;
+                Mouse("MouseDown", MouseButtons.Left, w / 4, h * 2 / 3);
+                Mouse("MouseMove", MouseButtons.Left, w * 3 / 4, h / 3);
+                Mouse("MouseUp", MouseButtons.Left, w * 3 / 4, h / 3);
+                return ChartUi.Get<List<DiagonalItem>>("diagonalList").Last();
+            });
+            Assert.False(ChartUi.Ui(() => ChartUi.Get<DevExpress.XtraEditors.CheckButton>("btnDiagonal").Checked));
+            Assert.True(d.Date1 < d.Date2 && d.Price1 < d.Price2);
+            Assert.Contains(ServerLines(), l => l.id == d.Id && l.linetype == 1 && l.shcode == "000660");
+
+            ChartUi.Ui(() => Mouse("MouseDown", MouseButtons.Right, w / 2, h / 2));
+            Assert.DoesNotContain(ServerLines(), l => l.id == d.Id);
+            Assert.DoesNotContain(d, ChartUi.Ui(() => ChartUi.Get<List<DiagonalItem>>("diagonalList")));
+        }
+    }
+
+    // Mono 의 저장 대화상자: 파일 이름 칸(차트가 제안한 이름이 든 ComboBox)에 경로를 넣고 "저장" 단추를 누른다
+    static class SaveDialog
+    {
+        public static bool TryAccept(Form dlg, string suggested, string path)
+        {
+            var all = Descendants(dlg).ToList();
+            ComboBox name = all.OfType<ComboBox>().FirstOrDefault(c => c.Text.StartsWith(suggested));
+            if (name == null) return false;
+            name.Text = path;
+            all.OfType<Button>().First(b => b == dlg.AcceptButton || b.Text.Replace("&", "") == "Save").PerformClick();
+            return true;
+        }
+
+        static System.Collections.Generic.IEnumerable<Control> Descendants(Control c)
+        {
+            foreach (Control x in c.Controls)
+            {
+                yield return x;
+                foreach (Control y in Descendants(x)) yield return y;
+            }
+        }
+    }
+}
