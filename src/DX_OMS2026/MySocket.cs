@@ -549,6 +549,7 @@ namespace HEALER
             Load("themajongmok", LoadThemaJmFromServer);
             Load("scenario", LoadScenarioAllFromServer);
             Load("finance", LoadFinanceFromServer);   // 재무정보
+            Load("reasonreport", LoadReasonReport);     // 지수차트의 시황 (ReasonReportDic)
         }
 
         // ── 북마크 ──

@@ -246,7 +246,7 @@ namespace HEALER
                 if (_jisuDiagKospi.Count > 0)
                     DrawJisuDiagonals(formsPlotPrice.Plot, sKospiDates, startIdx, duration, _jisuDiagKospi);
                 // 그리는 중인 현재 대각선 미리보기 (KOSPI)
-                if (사선그리는중 && curJm != null && curJm.xDate1 != DateTime.MinValue &&
+                if (사선그리는중 && !_jisuDiagOnKosdaq && curJm != null && curJm.xDate1 != DateTime.MinValue &&
                     curJm.yValue1 > 0 && curJm.yValue2 > 0)
                 {
                     int idx1p = FindJisuDateIndex(sKospiDates, curJm.xDate1);

@@ -54,8 +54,10 @@ namespace HEALER.Tests
             return (T)v;
         }
 
-        public static void Call(string method, params object[] args) =>
-            typeof(ucChartNew).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Chart, args);
+        public static void Call(string method, params object[] args) => CallOn(Chart, method, args);
+
+        public static void CallOn(object target, string method, params object[] args) =>
+            target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
 
         public static int CandleCount() => Ui(() =>
             Get<ScottPlot.WinForms.FormsPlot>("formsPlotPrice").Plot.GetPlottables().OfType<CandlestickPlot>().Sum(c => c.Data.GetOHLCs().Count));

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace HEALER.Tests
 {
-    // 로그인 창을 UI 스레드에 띄워 입력을 채우고, 창의 로그인 버튼 처리기를 그대로 부른다
+    // 로그인 창을 테스트의 UI 스레드에 띄워 입력을 채우고, 창의 로그인 버튼 처리기를 그대로 부른다
     [Collection("LS")]
     public class LoginTests
     {
@@ -22,9 +22,8 @@ namespace HEALER.Tests
 
             public Login()
             {
-                var ui = new Thread(() => { Form = Program.로그인창(); Form.Shown += (s, e) => _shown.Set(); Form.ShowDialog(); }) { IsBackground = true };
-                ui.SetApartmentState(ApartmentState.STA);
-                ui.Start();
+                // 프로그램처럼 메인 창과 같은 UI 스레드에서 (Mono 의 캐럿은 스레드를 가리지 않는 하나뿐이다)
+                TestEnv.Ui.BeginInvoke(new Action(() => { Form = Program.로그인창(); Form.Shown += (s, e) => _shown.Set(); Form.ShowDialog(); }));
                 Assert.True(_shown.Wait(20000));
             }
 

@@ -392,6 +392,7 @@ namespace HEALER
                 if (_chartRetryTimer != null) { _chartRetryTimer.Stop(); _chartRetryTimer.Dispose(); _chartRetryTimer = null; }
                 curJm = _jm;
                 currentJmCode = curJm.종목코드;
+                Broker.Current?.SubscribeReal(currentJmCode);   // 마지막 봉을 움직일 실시간 체결
                 _pendingChartCode = _jm.종목코드;
                 yScaleDownFactor = 1;
 
