@@ -19,6 +19,14 @@ namespace HEALER
             this.splitContainerLeft = new DevExpress.XtraEditors.SplitContainerControl();
             this.ucBookmark1 = new HEALER.ucBookmark();
             this.ucThema1 = new HEALER.ucThema();
+            this.pnl메뉴 = new System.Windows.Forms.FlowLayoutPanel();
+            this.btn호가 = new DevExpress.XtraEditors.SimpleButton();
+            this.btn잔고 = new DevExpress.XtraEditors.SimpleButton();
+            this.btn시세로그 = new DevExpress.XtraEditors.SimpleButton();
+            this.btn알람 = new DevExpress.XtraEditors.SimpleButton();
+            this.btn매매설정 = new DevExpress.XtraEditors.SimpleButton();
+            this.btn룰북 = new DevExpress.XtraEditors.SimpleButton();
+            this.btn설정 = new DevExpress.XtraEditors.SimpleButton();
             ((System.ComponentModel.ISupportInitialize)(this.splitContainerControl1)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.splitContainerLeft)).BeginInit();
             this.SuspendLayout();
@@ -49,10 +57,25 @@ namespace HEALER
             this.ucThema1.Name = "ucThema1";
             this.ucThema1.TabIndex = 1;
             // 
+            // pnl메뉴 (창 열기 버튼)
+            // 
+            this.pnl메뉴.Dock = System.Windows.Forms.DockStyle.Top;
+            this.pnl메뉴.Height = 30;
+            this.pnl메뉴.Name = "pnl메뉴";
+            this.pnl메뉴.Controls.AddRange(new System.Windows.Forms.Control[] { this.btn호가, this.btn잔고, this.btn시세로그, this.btn알람, this.btn매매설정, this.btn룰북, this.btn설정 });
+            this.btn호가.Name = "btn호가"; this.btn호가.Text = "호가"; this.btn호가.Click += new System.EventHandler(this.btn호가_Click);
+            this.btn잔고.Name = "btn잔고"; this.btn잔고.Text = "잔고/미체결"; this.btn잔고.Click += new System.EventHandler(this.btn잔고_Click);
+            this.btn시세로그.Name = "btn시세로그"; this.btn시세로그.Text = "시세로그"; this.btn시세로그.Click += new System.EventHandler(this.btn시세로그_Click);
+            this.btn알람.Name = "btn알람"; this.btn알람.Text = "알람"; this.btn알람.Click += new System.EventHandler(this.btn알람_Click);
+            this.btn매매설정.Name = "btn매매설정"; this.btn매매설정.Text = "매매설정"; this.btn매매설정.Click += new System.EventHandler(this.btn매매설정_Click);
+            this.btn룰북.Name = "btn룰북"; this.btn룰북.Text = "룰북"; this.btn룰북.Click += new System.EventHandler(this.btn룰북_Click);
+            this.btn설정.Name = "btn설정"; this.btn설정.Text = "설정"; this.btn설정.Click += new System.EventHandler(this.btn설정_Click);
+            // 
             // FrmMain
             // 
             this.ClientSize = new System.Drawing.Size(1400, 860);
             this.Controls.Add(this.splitContainerControl1);
+            this.Controls.Add(this.pnl메뉴);
             this.Name = "FrmMain";
             this.Text = "HEALER";
             ((System.ComponentModel.ISupportInitialize)(this.splitContainerLeft)).EndInit();
@@ -66,5 +89,13 @@ namespace HEALER
         private DevExpress.XtraEditors.SplitContainerControl splitContainerLeft;
         private HEALER.ucBookmark ucBookmark1;
         private HEALER.ucThema ucThema1;
+        private System.Windows.Forms.FlowLayoutPanel pnl메뉴;
+        internal DevExpress.XtraEditors.SimpleButton btn호가;
+        internal DevExpress.XtraEditors.SimpleButton btn잔고;
+        internal DevExpress.XtraEditors.SimpleButton btn시세로그;
+        internal DevExpress.XtraEditors.SimpleButton btn알람;
+        internal DevExpress.XtraEditors.SimpleButton btn매매설정;
+        internal DevExpress.XtraEditors.SimpleButton btn룰북;
+        internal DevExpress.XtraEditors.SimpleButton btn설정;
     }
 }
