@@ -10,8 +10,6 @@ using DevExpress.XtraGrid.Views.Grid;
 using System.Linq;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;
-using DevExpress.XtraGrid.Registrator;
-using DevExpress.XtraGrid.Views.Layout.Drawing;
 
 
 namespace HEALER

@@ -57,7 +57,7 @@ namespace HEALER
         private int _BorderWidth = 2;
         private Point pt1 = new Point(0, 0);
         private Point pt2 = new Point(0, 0);
-        private int 이동매도매수구분 { get; set; } = 1;
+        private int 이동매도매수구분 { get; set; } = -1;
         private string 이동값 { get; set; } = " ";
         private Font ft = new Font("굴림", 10f, FontStyle.Regular);
         private Point p1 = Point.Empty;
@@ -362,6 +362,7 @@ namespace HEALER
             if (currentJm != _jm)
             {
                 currentJm = _jm;
+                Broker.Current?.SubscribeReal(currentJm.종목코드);
 
                 lbl1.Text = $"기준가: {currentJm.기준가:#,0}";
                 lbl2.Text = $"상한가: {currentJm.상한가:#,0}";
@@ -440,7 +441,7 @@ namespace HEALER
 
             UpdateSinyoungCheck();
 
-            if (Boyoo.ArrayHave != null && cntHave > 0)
+            if (Boyoo.ArrayHave != null)
             {
                 var 보유집합 = new HashSet<HAVE>();
                 for (int i = 0; i < cntHave; i++)

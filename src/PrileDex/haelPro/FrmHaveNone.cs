@@ -1239,7 +1239,6 @@ namespace HEALER
             this.chkNxt.Name = "chkNxt";
             this.chkNxt.Properties.Caption = "NXT";
             this.chkNxt.Properties.CheckBoxOptions.Style = DevExpress.XtraEditors.Controls.CheckBoxStyle.CheckBox;
-            this.chkNxt.Properties.RadioGroupIndex = 2;
             this.chkNxt.Size = new System.Drawing.Size(47, 18);
             this.chkNxt.TabIndex = 23;
             // 

@@ -14,7 +14,7 @@ namespace DevExpress.XtraEditors.Controls
     // Light: a flat button that takes its parent's background (FlatStyle.Flat).
     public enum PaintStyles { Default, Light }
 
-    public enum ButtonPredefines { Combo }
+    public enum ButtonPredefines { Combo, Glyph }
 
     public partial class EditorButtonImageOptions
     {
