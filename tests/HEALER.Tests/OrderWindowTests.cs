@@ -1,0 +1,234 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DevExpress.XtraEditors;
+using DevExpress.XtraGrid.Columns;
+using DevExpress.XtraGrid.Views.Base;
+using DevExpress.XtraGrid.Views.Grid;
+using DevExpress.XtraGrid.Views.Grid.ViewInfo;
+using StandIn.Market;
+using Xunit;
+
+namespace HEALER.Tests
+{
+    // 로그인 뒤 프로그램처럼: FrmMain(UI 스레드) + 자동매매 시작(Program.로그인후준비 의 TradingOperation.Init)
+    public sealed class OrderFx : IDisposable
+    {
+        public readonly LeftFx F = new LeftFx();
+
+        public OrderFx()
+        {
+            F.Ui(() => TradingOperation.Init());
+            Boyoo.현재계좌번호 = LsSessionFixture.Account;
+            Boyoo.현재계좌비밀번호 = LsSessionFixture.Password;
+            Boyoo.Cash = 0;
+            ClassEbest.RequestToLS_T0424Have();
+            TestEnv.Until(() => Boyoo.Cash > 0 && Boyoo.CntHave > 0);
+        }
+
+        public void Dispose() { F.Dispose(); }
+    }
+
+    // 호가창·잔고창·시세로그를 FrmMain 의 버튼으로 열고, 주문은 xingAPI 대역의 계좌에서 확인한다
+    [Collection("LS")]
+    public class OrderWindowTests : IClassFixture<OrderFx>
+    {
+        private readonly LeftFx _f;
+        public OrderWindowTests(OrderFx fx) { _f = fx.F; }
+
+        private static T Get<T>(object o, string name) =>
+            (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+
+        private T Open<T>(string button) where T : Form => _f.Ui(() =>
+        {
+            LeftFx.All<SimpleButton>(_f.Main).Single(b => b.Name == button).PerformClick();
+            return Application.OpenForms.OfType<T>().Last();
+        });
+
+        // 차트에서 종목을 고른 상태로 호가창을 연다
+        private FrmHoga 호가창(string code)
+        {
+            GlobalCurrent.현재종목코드 = code;
+            Broker.Current.SubscribeReal(code);
+            FrmHoga h = Open<FrmHoga>("btn호가");
+            Assert.True(TestEnv.Until(() => _f.Ui(() => Get<GridView>(h, "dgvHoga").RowCount) > 0));
+            return h;
+        }
+
+        // 호가 그리드의 price 행, field 칸에 마우스 사건 (보이게 스크롤한 뒤 그 칸의 좌표로)
+        private void Mouse(FrmHoga h, string raise, long price, string field, MouseButtons b = MouseButtons.Left) => _f.Ui(() =>
+        {
+            GridView v = Get<GridView>(h, "dgvHoga");
+            int row = v.LocateByValue("HogaPrice", price);
+            Assert.True(row >= 0, "호가 " + price);
+            if (v.IsRowVisible(row) != RowVisibleState.Visible) v.TopRowIndex = Math.Max(0, row - 3);
+            Rectangle r = ((GridViewInfo)v.GetViewInfo()).GetGridCellInfo(row, v.Columns[field]).Bounds;
+            var e = new MouseEventArgs(b, raise == "RaiseDoubleClick" ? 2 : 1, r.X + r.Width / 2, r.Y + r.Height / 2, 0);
+            typeof(BaseView).GetMethod(raise, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(v, new object[] { e });
+        });
+
+        private static NONE[] 미체결(string code) => Boyoo.ArrayNone.Take(Boyoo.CntNone).Where(n => n != null && n.종목코드 == code).ToArray();
+
+        private static long 지정가매수(JM jm, double rate, long qty)
+        {
+            long p = (long)Market.RoundToTick(jm.현재가 * rate);
+            int before = 미체결(jm.종목코드).Length;
+            MaemaeTime.주문전송해야함("", "KRX", jm, 신정취.신규주문, qty, p, "2", "00", "", "000");
+            Assert.True(TestEnv.Until(() => 미체결(jm.종목코드).Length == before + 1));
+            return p;
+        }
+
+        [Fact]
+        public void 호가창_매수칸_더블클릭은_운용자금_한도로_체결되고_보유목록에_보인다()
+        {
+            JM jm = GlobalValue.jmDic["068270"];
+            long before = jm.have.보유수량;
+            Boyoo.운용자금 = 10_000_000;
+            FrmHoga h = 호가창(jm.종목코드);
+            _f.Ui(() => Get<SpinEdit>(h, "spinMsChoice4Cnt").Value = 100);           // 100만원
+            long 상한 = (long)jm.상한가;
+            Mouse(h, "RaiseDoubleClick", 상한, "cntMsOrd");                          // 상한가 지정가: 매도1호가에 체결
+            Assert.True(TestEnv.Until(() => jm.have.보유수량 == before + 1_000_000 / 상한));
+            Assert.True(TestEnv.Until(() => _f.Ui(() => Get<GridView>(h, "dgvHave").LocateByValue("종목명", jm.종목명)) >= 0));
+            _f.Ui(() => h.Close());
+        }
+
+        [Fact]
+        public void 호가창_비율매도는_신용과_현금_조각에_나뉘어_나간다()
+        {
+            JM jm = GlobalValue.jmDic["000660"];                                     // 신용 20주 보유
+            MaemaeTime.주문전송해야함("", "KRX", jm, 신정취.신규주문, 10, 0, "2", "03", "", "000");
+            Assert.True(TestEnv.Until(() => jm.have.보유수량 == 10));
+            HAVE 신용 = jm.HaveSlicesSnapshot().Single(x => x.is신용);
+            Assert.Equal(20, 신용.보유수량);
+
+            FrmHoga h = 호가창(jm.종목코드);
+            _f.Ui(() => Get<CheckEdit>(h, "rdoCntChoice100").Checked = true);
+            Mouse(h, "RaiseDoubleClick", (long)jm.하한가, "cntMdOrd");              // 하한가 지정가: 매수1호가에 체결
+            Assert.True(TestEnv.Until(() => jm.have.보유수량 == 0 && 신용.보유수량 == 0));
+            lock (Market.Sync)
+                Assert.Equal(new[] { false, true }, Market.Account.Orders.Where(o => o.Code == jm.종목코드 && !o.Buy).Select(o => o.IsCreditSell).OrderBy(c => c));
+            _f.Ui(() => h.Close());
+        }
+
+        [Fact]
+        public void 호가창_주문건수를_끌어다_놓으면_정정되고_전체취소는_종목_미체결을_없앤다()
+        {
+            JM jm = GlobalValue.jmDic["105560"];
+            long p1 = 지정가매수(jm, 0.9, 3);
+            지정가매수(jm, 0.88, 2);
+            FrmHoga h = 호가창(jm.종목코드);
+            GridView v = Get<GridView>(h, "dgvHoga");
+            Assert.True(TestEnv.Until(() => _f.Ui(() => v.GetRowCellValue(v.LocateByValue("HogaPrice", p1), "cntMsOrd")) is long n && n == 3));
+
+            long p2 = HOGASYS.GetDown1(p1);
+            Mouse(h, "RaiseMouseDown", p1, "cntMsOrd");
+            Mouse(h, "RaiseMouseUp", p2, "cntMsOrd");
+            Assert.True(TestEnv.Until(() => 미체결(jm.종목코드).Any(n => n.주문가격 == p2 && n.미체결수량 == 3) && !미체결(jm.종목코드).Any(n => n.주문가격 == p1)));
+
+            _f.Ui(() => Get<SimpleButton>(h, "btnCancelAll").PerformClick());
+            Assert.True(TestEnv.Until(() => 미체결(jm.종목코드).Length == 0));
+            lock (Market.Sync) Assert.DoesNotContain(Market.Account.OpenOrders, o => o.Code == jm.종목코드);
+            _f.Ui(() => h.Close());
+        }
+
+        [Fact]
+        public void 호가창_예수금을_넘는_매수는_거부되고_미리_뺀_현금과_운용자금이_돌아온다()
+        {
+            JM jm = GlobalValue.jmDic["051910"];
+            Boyoo.운용자금 = 1_000_000_000;
+            long cash = Boyoo.Cash;
+            FrmHoga h = 호가창(jm.종목코드);
+            _f.Ui(() => Get<SpinEdit>(h, "spinMsChoice4Cnt").Value = 50_000);        // 5억
+            _f.Ui(() => _f.Answer(DialogResult.OK));                                    // 거부 알림
+            Mouse(h, "RaiseDoubleClick", (long)jm.현재가, "cntMsOrd");
+            Assert.True(Boyoo.Cash < cash);
+            Assert.True(TestEnv.Until(() => Boyoo.Cash == cash && Boyoo.운용자금 == 1_000_000_000));
+            Assert.Empty(미체결(jm.종목코드));
+            Assert.True(TestEnv.Until(() => _f.Ui(() => !Application.OpenForms.Cast<Form>().Any(f => f.Modal))));   // 거부 알림을 닫았다
+            _f.Ui(() => h.Close());
+        }
+
+        [Fact]
+        public void 잔고창은_계좌를_고르면_보유를_보이고_고른_보유를_매도한다()
+        {
+            FrmHaveNone w = Open<FrmHaveNone>("btn잔고");
+            var t = _f.Ui(() => new Timer { Interval = 50, Enabled = true });
+            t.Tick += (s, e) =>
+            {
+                if (!(Application.OpenForms.OfType<FrmAccountSelect>().FirstOrDefault() is FrmAccountSelect a)) return;
+                t.Dispose();
+                LeftFx.All<TextEdit>(a).Single().Text = LsSessionFixture.Password;
+                LeftFx.All<SimpleButton>(a).Single(b => b.Text == "확인").PerformClick();
+            };
+            _f.Ui(() => typeof(FrmHaveNone).GetMethod("LblAcc_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(w, new object[] { null, EventArgs.Empty }));
+
+            GridView have = Get<GridView>(w, "dgvHave");
+            Assert.True(TestEnv.Until(() => _f.Ui(() => have.LocateByValue("종목코드", "005930")) >= 0));
+            JM jm = GlobalValue.jmDic["005930"];
+            long before = jm.have.보유수량;
+            _f.Ui(() =>
+            {
+                have.FocusedRowHandle = have.LocateByValue("종목코드", "005930");
+                Get<CheckEdit>(w, "rdoMdSijangga").Checked = true;
+                Get<TextEdit>(w, "txtCntMd").Text = "5";
+                _f.Answer(DialogResult.Yes);
+                Get<SimpleButton>(w, "btnMd").PerformClick();
+            });
+            Assert.True(TestEnv.Until(() => jm.have.보유수량 == before - 5));
+            _f.Ui(() => w.Close());
+        }
+
+        [Fact]
+        public void 예약매수는_가격이_호가를_넘으면_사고_손절은_손절호가_아래에서_판다()
+        {
+            JM jm = GlobalValue.jmDic["293490"];
+            Broker.Current.SubscribeReal(jm.종목코드);
+            Boyoo.운용자금 = 10_000_000;
+            double p = Market.Get(jm.종목코드).Price;
+            var m = new 매매설정(jm) { 예약매수스위치 = true, 예약매수금액 = (long)(p * 12), 예약매수호가 = (long)Market.RoundToTick(p * 1.02) };
+            TradingOperation.매매설정추가(m);
+            TradingOperation.매수가능 = true;
+            TradingOperation.손절가능 = true;
+            try
+            {
+                Market.Trade(jm.종목코드, Market.RoundToTick(p * 1.01), 10);           // 호가 아래: 사지 않는다
+                System.Threading.Thread.Sleep(1500);
+                Assert.Equal(0, jm.have.보유수량);
+                Market.Trade(jm.종목코드, Market.RoundToTick(p * 1.03), 10);
+                Assert.True(TestEnv.Until(() => jm.have.보유수량 > 0));
+                Assert.False(m.예약매수스위치);
+
+                m.손절_호가 = (long)Market.RoundToTick(p);
+                m.손절스위치 = true;
+                Market.Trade(jm.종목코드, Market.RoundToTick(p * 0.98), 10);
+                Assert.True(TestEnv.Until(() => jm.have.보유수량 == 0));
+                Assert.False(m.손절스위치);
+            }
+            finally
+            {
+                TradingOperation.매수가능 = TradingOperation.손절가능 = false;
+                TradingOperation.매매설정제거(jm.종목코드);
+            }
+        }
+
+        [Fact]
+        public void 시세로그는_연_뒤의_체결을_종목별로_센다()
+        {
+            FrmSiseLog w = Open<FrmSiseLog>("btn시세로그");
+            Broker.Current.SubscribeReal("247540");
+            System.Threading.Thread.Sleep(300);
+            double p = Market.Get("247540").Price;
+            for (int i = 1; i <= 3; i++) Market.Trade("247540", Market.RoundToTick(p * (1 + i * 0.002)), 5);
+            GridView v = _f.View(w, "체결카운트");
+            Assert.True(TestEnv.Until(() => _f.Ui(() =>
+            {
+                LeftFx.All<SimpleButton>(w).Single().PerformClick();
+                return v.GetRowCellValue(v.LocateByValue("종목코드", "247540"), "체결카운트");
+            }) is long n && n == 3));
+            _f.Ui(() => w.Close());
+        }
+    }
+}
