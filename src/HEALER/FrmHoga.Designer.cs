@@ -49,6 +49,7 @@ namespace HEALER
             dgvHoga.Columns.AddRange(new[] { gColHogaMd, gridColumn2, gridColumnHoga, gridColumn4, gridColumn11, gridColumn5, gColHogaMs });
             dgvHoga.OptionsBehavior.Editable = false; dgvHoga.OptionsView.ShowGroupPanel = false; dgvHoga.OptionsView.ShowIndicator = false;
             dgvHoga.OptionsSelection.EnableAppearanceFocusedRow = false;
+            dgvHoga.VertScrollVisibility = DevExpress.XtraGrid.Views.Base.ScrollVisibility.Never;   // 세로 이동은 옆 가격대 그림(pictureScr)으로
             gridControlHoga.Dock = DockStyle.Fill;
 
             // 보유 종목 목록

@@ -226,8 +226,9 @@ namespace HEALER.Tests
             Assert.True(TestEnv.Until(() => _f.Ui(() =>
             {
                 LeftFx.All<SimpleButton>(w).Single().PerformClick();
-                return v.GetRowCellValue(v.LocateByValue("종목코드", "247540"), "체결카운트");
-            }) is long n && n == 3));
+                int r = v.LocateByValue("종목코드", "247540");
+                return (long)v.GetRowCellValue(r, "체결카운트") == 3 && (long)v.GetRowCellValue(r, "호가카운트") > 0;
+            })));
             _f.Ui(() => w.Close());
         }
     }

@@ -249,6 +249,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             DataGridView g = _hooked;
             if (g == null || _hogaHooked == g) return;
             _hogaHooked = g;
+            if (VertScrollVisibility == ScrollVisibility.Never) g.ScrollBars = ScrollBars.Horizontal;   // 세로 이동은 코드(TopRowIndex)로만
             g.Scroll += (s, e) => { if (e.ScrollOrientation == ScrollOrientation.VerticalScroll) _topRowChanged?.Invoke(this, EventArgs.Empty); };
             g.CellFormatting += (s, e) =>     // after the view's own formatting: the handlers may change the text
             {
