@@ -28,7 +28,12 @@ namespace HEALER.Tests
             TestEnv.Until(() => Boyoo.Cash > 0 && Boyoo.CntHave > 0);
         }
 
-        public void Dispose() { F.Dispose(); }
+        // 자동매매 타이머는 이 UI 스레드에서 돌았다: 스레드가 끝나기 전에 멈춘다
+        public void Dispose()
+        {
+            F.Ui(() => ((Timer)typeof(TradingOperation).GetField("tiCheck", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Stop());
+            F.Dispose();
+        }
     }
 
     // 호가창·잔고창·시세로그를 FrmMain 의 버튼으로 열고, 주문은 xingAPI 대역의 계좌에서 확인한다
@@ -142,12 +147,17 @@ namespace HEALER.Tests
             long cash = Boyoo.Cash;
             FrmHoga h = 호가창(jm.종목코드);
             _f.Ui(() => Get<SpinEdit>(h, "spinMsChoice4Cnt").Value = 50_000);        // 5억
-            _f.Ui(() => _f.Answer(DialogResult.OK));                                    // 거부 알림
             Mouse(h, "RaiseDoubleClick", (long)jm.현재가, "cntMsOrd");
             Assert.True(Boyoo.Cash < cash);
             Assert.True(TestEnv.Until(() => Boyoo.Cash == cash && Boyoo.운용자금 == 1_000_000_000));
             Assert.Empty(미체결(jm.종목코드));
-            Assert.True(TestEnv.Until(() => _f.Ui(() => !Application.OpenForms.Cast<Form>().Any(f => f.Modal))));   // 거부 알림을 닫았다
+            Assert.True(TestEnv.Until(() => _f.Ui(() =>                                  // 거부 알림이 뜨고, 닫는다
+            {
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                if (box != null) box.DialogResult = DialogResult.OK;
+                return box != null;
+            })));
+            Assert.True(TestEnv.Until(() => _f.Ui(() => !Application.OpenForms.Cast<Form>().Any(f => f.Modal))));
             _f.Ui(() => h.Close());
         }
 
