@@ -67,14 +67,15 @@ namespace HEALER.Tests
             return c;
         }
 
-        public void Dispose() { }
+        // 메인 창은 다음 테스트가 쓴다: 이 테스트들이 연 다른 창만 닫는다
+        public void Dispose() => Ui(() => { foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != Main).ToList()) f.Close(); });
     }
 
     [Collection("LS")]
     public class BookmarkThemaTests : IClassFixture<LeftFx>
     {
         private readonly LeftFx _f;
-        public BookmarkThemaTests(LeftFx f) { _f = f; }
+        public BookmarkThemaTests(LeftFx f) { _f = f; ChartUi.CloseNotices(); }
 
         private ucBookmark Bookmark => LeftFx.All<ucBookmark>(_f.Main).Single();
         private ucThema Thema => LeftFx.All<ucThema>(_f.Main).Single();
@@ -170,12 +171,8 @@ namespace HEALER.Tests
             other.Disconnect();
         }
 
-        // 서버에 남은 북마크 그룹 (같은 id 로 다시 접속)
-        private List<SBookmarkParent> ServerParents()
-        {
-            var c = _f.Client("bm-tester");
-            try { return BinParser.ParseBookmarkParent(c.RequestBinary("GET_BOOKMARK_PARENT", new Dictionary<string, object> { { "useridint", c.Useridint } }, 52)); }
-            finally { c.Disconnect(); }
-        }
+        // 서버에 남은 북마크 그룹 (MySocket 이 지금 로그인한 사용자: 로그인 테스트가 다른 ID 로 다시 접속할 수 있다)
+        private static List<SBookmarkParent> ServerParents() =>
+            BinParser.ParseBookmarkParent(MySocket.Server.RequestBinary("GET_BOOKMARK_PARENT", new Dictionary<string, object> { { "useridint", MySocket.GetUseridInt() } }, 52));
     }
 }

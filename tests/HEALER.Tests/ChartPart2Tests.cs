@@ -18,7 +18,7 @@ namespace HEALER.Tests
     [Collection("LS")]
     public class ChartPart2Tests
     {
-        public ChartPart2Tests(LsSessionFixture f) { Assert.True(f.LoginOk); }
+        public ChartPart2Tests(LsSessionFixture f) { Assert.True(f.LoginOk); ChartUi.CloseNotices(); }
 
         static T Field<T>(object o, string name) =>
             (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);

@@ -42,6 +42,9 @@ namespace HEALER.Tests
 
         public static ucChartNew Chart => Form.uct;
 
+        // 앞 테스트가 남긴 알림(UiNotify 의 메시지 상자)을 닫는다: 모달 상자가 떠 있으면 메인 창이 잠겨 단추가 눌리지 않는다
+        public static void CloseNotices() => Ui(() => { foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList()) f.DialogResult = DialogResult.OK; });
+
         public static T Ui<T>(Func<T> f) => (T)Form.Invoke(f);
         public static void Ui(Action a) => Form.Invoke(a);
 
@@ -79,7 +82,7 @@ namespace HEALER.Tests
     [Collection("LS")]
     public class ChartTests2
     {
-        public ChartTests2(LsSessionFixture f) { Assert.True(f.LoginOk); }
+        public ChartTests2(LsSessionFixture f) { Assert.True(f.LoginOk); ChartUi.CloseNotices(); }
 
         [Fact]
         public void 종목을_고르면_일봉을_받아_가격차트에_캔들과_거래량과_이평을_그린다()
@@ -166,14 +169,9 @@ namespace HEALER.Tests
                 Assert.Equal(Math.Max(120, hp) + Math.Max(60, hv), img.Height);
             File.Delete(path);
         }
-        // 다시 접속한 클라이언트가 서버에서 받는 이 사용자 그룹의 선 (재시작 뒤 차트가 받는 것과 같다)
-        static List<SLineInfo> ServerLines()
-        {
-            var c = new HealerClient();
-            Assert.True(c.Connect("127.0.0.1", TestEnv.Server.Port) && c.Login("bm-tester", 1));
-            try { return BinParser.ParseLine(c.RequestBinary("GET_LINE", new Dictionary<string, object> { { "groupid", c.Groupid } }, 66)); }
-            finally { c.Disconnect(); }
-        }
+        // 서버에 저장된 이 사용자 그룹의 선 (재시작 뒤 MySocket 이 받는 것과 같다)
+        static List<SLineInfo> ServerLines() =>
+            BinParser.ParseLine(MySocket.Server.RequestBinary("GET_LINE", new Dictionary<string, object> { { "groupid", MySocket.GetUserGroupid() } }, 66));
 
         static void Mouse(string handler, MouseButtons b, int x, int y) =>
             ChartUi.Call("FormsPlotPrice_" + handler, ChartUi.Get<ScottPlot.WinForms.FormsPlot>("formsPlotPrice"), new MouseEventArgs(b, 1, x, y, 0));
