@@ -13,12 +13,12 @@ namespace HEALER
     public class FrmRoleBookTest : DevExpress.XtraEditors.XtraForm
     {
         // 룰북 — 역할용 고정 위치 (직접 넣어두는 파일, 곳곳 경로 하드코딩 금지)
-        private const string RoleBookDir = @"C:\Healer\RoleBook";
-        private const string RoleBookFile = @"C:\Healer\RoleBook\룰북.txt";
-        private const string RequestDir = @"C:\Healer\RoleBook\판정요청";   // 모델 판정 결과 저장 (후처리/재판정 대상)
-        private const string CorrectDir = @"C:\Healer\RoleBook\정답지";     // 잘못 판정 → 올바른 패턴/가이드 저장
-        private const string BojungDir = @"C:\Healer\RoleBook\추출보정";   // 캔들 추출이 잘못됐을 때 — 차트 다시 보기 / 수동 캡처
-        private const string ApiKeyPath = @"C:\Healer\RoleBook\deepseek_apikey.txt";
+        private static readonly string RoleBookDir = LocalPath.Map(@"C:\Healer\RoleBook");
+        private static readonly string RoleBookFile = LocalPath.Map(@"C:\Healer\RoleBook\룰북.txt");
+        private static readonly string RequestDir = LocalPath.Map(@"C:\Healer\RoleBook\판정요청");   // 모델 판정 결과 저장 (후처리/재판정 대상)
+        private static readonly string CorrectDir = LocalPath.Map(@"C:\Healer\RoleBook\정답지");     // 잘못 판정 → 올바른 패턴/가이드 저장
+        private static readonly string BojungDir = LocalPath.Map(@"C:\Healer\RoleBook\추출보정");   // 캔들 추출이 잘못됐을 때 — 차트 다시 보기 / 수동 캡처
+        private static readonly string ApiKeyPath = LocalPath.Map(@"C:\Healer\RoleBook\deepseek_apikey.txt");
         private string _roleBookText = "";   // 고정 룰북 본문 (매 요청 캐시 적중용 – 앞부분 동일 유지)
         private int _seq;   // #1·#2 일련번호
 

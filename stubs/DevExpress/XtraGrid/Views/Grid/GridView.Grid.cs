@@ -735,6 +735,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             Copy(a, Appearance.Row);
             if (!a.Options.UseBackColor) a.BackColor = _hooked.DefaultCellStyle.BackColor;
             if (!a.Options.UseForeColor) a.ForeColor = _hooked.DefaultCellStyle.ForeColor;
+            if (a.Font == null) a.Font = e.CellStyle.Font ?? _hooked.Font;   // as in DevExpress, the cell appearance always has a font
             if (h == FilterHandle)
             {
                 a.BackColor = FilterRowBack;

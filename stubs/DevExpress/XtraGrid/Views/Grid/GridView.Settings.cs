@@ -1,0 +1,90 @@
+// Stand-in for DevExpress (DevExpress.XtraGrid.Views.Grid.GridView: PopulateColumns, row heights, customization and filter options): the real DevExpress WinForms suite can't be had here.
+// PopulateColumns adds one visible column per field of the data source. RowHeight and CalcRowHeight give the height of each
+// DataGridView row (asked for in virtual mode), ColumnPanelRowHeight the header height.
+// OptionsCustomization and AllowAutoFilterConditionChange are kept: the stand-in sorts on a header click, never moves columns,
+// has no filter pop-ups and no condition menu.
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+using DevExpress.Utils;
+
+namespace DevExpress.XtraGrid.Views.Grid
+{
+    public partial class RowHeightEventArgs : EventArgs
+    {
+        public RowHeightEventArgs(int rowHandle, int rowHeight) { RowHandle = rowHandle; RowHeight = rowHeight; }
+        public int RowHandle { get; }
+        public int RowHeight { get; set; }
+    }
+
+    public delegate void RowHeightEventHandler(object sender, RowHeightEventArgs e);
+
+    public partial class GridOptionsCustomization : GridOptionsBase
+    {
+        public bool AllowFilter { get; set; } = true;
+        public bool AllowSort { get; set; } = true;
+        public bool AllowColumnMoving { get; set; } = true;
+    }
+
+    public partial class GridOptionsFilter
+    {
+        public DefaultBoolean AllowAutoFilterConditionChange { get; set; }
+    }
+
+    public partial class GridOptionsBehavior
+    {
+        public bool AutoPopulateColumns { get; set; } = true;
+    }
+
+    public partial class GridView
+    {
+        private GridOptionsCustomization _optionsCustomization;
+        private int _rowHeight = -1, _columnPanelRowHeight = -1;
+        private RowHeightEventHandler _calcRowHeight;
+        private DataGridView _rowHeightHooked;
+
+        public GridOptionsCustomization OptionsCustomization { get { return _optionsCustomization ?? (_optionsCustomization = new GridOptionsCustomization()); } }
+
+        public int RowHeight { get { return _rowHeight; } set { _rowHeight = value; HookRowHeights(); } }
+
+        public int ColumnPanelRowHeight
+        {
+            get { return _columnPanelRowHeight; }
+            set { _columnPanelRowHeight = value; if (_hooked != null && value > 0) _hooked.ColumnHeadersHeight = value; }
+        }
+
+        public event RowHeightEventHandler CalcRowHeight
+        {
+            add { _calcRowHeight += value; HookRowHeights(); }
+            remove { _calcRowHeight -= value; }
+        }
+
+        public void PopulateColumns() { PopulateColumns(GridControl?.DataSource); }
+
+        public void PopulateColumns(object dataSource)
+        {
+            Columns.Clear();
+            if (dataSource == null) return;
+            foreach (PropertyDescriptor pd in ListBindingHelper.GetListItemProperties(dataSource))
+            {
+                var c = Columns.AddField(pd.Name);
+                c.Caption = pd.DisplayName;
+                c.Visible = true;
+            }
+        }
+
+        private void HookRowHeights()
+        {
+            DataGridView g = _hooked;
+            if (g == null || g == _rowHeightHooked) return;
+            _rowHeightHooked = g;
+            g.RowHeightInfoNeeded += (s, e) =>
+            {
+                int h = _rowHeight > 0 ? _rowHeight : e.Height;
+                var args = new RowHeightEventArgs(HandleOf(e.RowIndex), h);
+                _calcRowHeight?.Invoke(this, args);
+                if (args.RowHeight > 0) e.Height = args.RowHeight;
+            };
+        }
+    }
+}
