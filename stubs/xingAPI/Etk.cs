@@ -168,7 +168,8 @@ namespace XingApiStandIn
 
         private static void FreeRequest(int id)
         {
-            if (_trMem.TryRemove(id, out var mem)) foreach (var p in mem) Marshal.FreeHGlobal(p);
+            // 바로 풀지 않고 제한된 풀에 넘긴다: 창 메시지가 아직 큐에 있으면(타임아웃 해제 뒤 도착) 앱이 그 메모리를 읽는다
+            if (_trMem.TryRemove(id, out var mem)) foreach (var p in mem) Pooled(p);
         }
 
         // RECV_PACKET (Mono x64, Pack=1, 107 바이트) + 데이터를 한 덩어리로

@@ -199,7 +199,8 @@ namespace HEALER.Tests
             Assert.True(TestEnv.Until(() => Directory.Exists(dir) && Directory.GetFiles(dir, "*.txt").Any()));
             string saved = File.ReadAllText(Directory.GetFiles(dir, "*.txt").Single());
             Assert.Contains("[응답]", saved);
-            Assert.Contains(_f.Ui(() => _f.Main.uct.GetVisibleCandleText()), saved);
+            // 종목명·머리줄·가장 오래된 보이는 봉 (마지막 봉은 체결로 바뀔 수 있다)
+            Assert.Contains(string.Join("\n", _f.Ui(() => _f.Main.uct.GetVisibleCandleText()).Split('\n').Take(3)), saved);
             Assert.Contains("판정:", _f.Ui(() => Named<DevExpress.XtraRichEdit.RichEditControl>(frm, "rEditConversationDisplay").Text));
         }
 
