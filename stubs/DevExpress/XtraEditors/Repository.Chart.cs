@@ -27,7 +27,6 @@ namespace DevExpress.XtraEditors.Repository
         public decimal Increment { get { return _increment; } set { _increment = value; OnPropertiesChanged(); } }
         public bool IsFloatValue { get { return _isFloatValue; } set { _isFloatValue = value; OnPropertiesChanged(); } }
         public FormatInfo EditFormat { get; } = new FormatInfo();
-        public DevExpress.XtraEditors.Mask.MaskProperties Mask { get; } = new DevExpress.XtraEditors.Mask.MaskProperties();
     }
 
     public partial class RepositoryItemDateEdit : RepositoryItemTextEdit
