@@ -324,28 +324,28 @@ namespace HEALER
             formsPlotVolume.Refresh();
         }
 
-        /// <summary>지수 차트 지표선 (이동평균선, 볼린저밴드) 그리기</summary>
-        private void DrawJisuIndicators(ScottPlot.Plot plot, double[] fullClose, int startIdx, int duration)
+        /// <summary>지수 차트 지표선 (이동평균선, 볼린저밴드) 그리기 — 종목 차트(DrawChart)도 앞 n 개 봉과 로그 눈금으로 쓴다</summary>
+        private void DrawJisuIndicators(ScottPlot.Plot plot, double[] fullClose, int startIdx, int duration, int n = -1, bool log = false)
         {
             if (fullClose == null || fullClose.Length < 2) return;
-            int n = fullClose.Length;
+            if (n < 0) n = fullClose.Length;
 
-            if (btnMa5.Checked) DrawMA(plot, fullClose, n, startIdx, duration, 5, GlobalSetting.ColorMA5, false);
-            if (btnMa20.Checked) DrawMA(plot, fullClose, n, startIdx, duration, 20, GlobalSetting.ColorMA20, false);
-            if (btnMa60.Checked) DrawMA(plot, fullClose, n, startIdx, duration, 60, GlobalSetting.ColorMA60, false);
-            if (btnMa120.Checked) DrawMA(plot, fullClose, n, startIdx, duration, 120, GlobalSetting.ColorMA120, false);
-            if (btnMa240.Checked) DrawMA(plot, fullClose, n, startIdx, duration, 240, GlobalSetting.ColorMA240, false);
-            if (btnMa330.Checked) DrawMA(plot, fullClose, n, startIdx, duration, 330, GlobalSetting.ColorMA330, false);
+            if (btnMa5.Checked) DrawMA(plot, fullClose, n, startIdx, duration, 5, GlobalSetting.ColorMA5, log);
+            if (btnMa20.Checked) DrawMA(plot, fullClose, n, startIdx, duration, 20, GlobalSetting.ColorMA20, log);
+            if (btnMa60.Checked) DrawMA(plot, fullClose, n, startIdx, duration, 60, GlobalSetting.ColorMA60, log);
+            if (btnMa120.Checked) DrawMA(plot, fullClose, n, startIdx, duration, 120, GlobalSetting.ColorMA120, log);
+            if (btnMa240.Checked) DrawMA(plot, fullClose, n, startIdx, duration, 240, GlobalSetting.ColorMA240, log);
+            if (btnMa330.Checked) DrawMA(plot, fullClose, n, startIdx, duration, 330, GlobalSetting.ColorMA330, log);
             if (btnMaQuestion.Checked)
             {
                 System.Drawing.Color[] customColors = { GlobalSetting.ColorMACustom, GlobalSetting.ColorMACustom2, GlobalSetting.ColorMACustom3 };
                 List<int> customPeriods = ParseCustomMaPeriods();
                 for (int mi = 0; mi < customPeriods.Count; mi++)
-                    DrawMA(plot, fullClose, n, startIdx, duration, customPeriods[mi], customColors[mi], false);
+                    DrawMA(plot, fullClose, n, startIdx, duration, customPeriods[mi], customColors[mi], log);
             }
             if (btnBollinger.Checked)
                 DrawBollinger(plot, fullClose, n, startIdx, duration, 20, 2.0,
-                              GlobalSetting.ColorBollingerBorder, GlobalSetting.ColorBollingerFill, false);
+                              GlobalSetting.ColorBollingerBorder, GlobalSetting.ColorBollingerFill, log);
         }
 
         /// <summary>지수 차트 하나의 캔들스틱 그리기</summary>

@@ -28,7 +28,7 @@ namespace HEALER.Tests
             TestEnv.Until(() => Boyoo.Cash > 0 && Boyoo.CntHave > 0);
         }
 
-        // 자동매매 타이머는 이 UI 스레드에서 돌았다: 스레드가 끝나기 전에 멈춘다
+        // 이 테스트들이 켠 자동매매 타이머를 멈춘다 (UI 스레드는 다음 테스트들이 계속 쓴다)
         public void Dispose()
         {
             F.Ui(() => ((Timer)typeof(TradingOperation).GetField("tiCheck", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Stop());

@@ -105,22 +105,7 @@ namespace HEALER
             vp.Add.Bars(bars);
 
             // ── 이평 · 볼린저 (전체 배열로 계산, 보이는 구간만) ──
-            bool log = logScaleCheck;
-            if (btnMa5.Checked) DrawMA(pp, FullClose, totalCnt, start, count, 5, GlobalSetting.ColorMA5, log);
-            if (btnMa20.Checked) DrawMA(pp, FullClose, totalCnt, start, count, 20, GlobalSetting.ColorMA20, log);
-            if (btnMa60.Checked) DrawMA(pp, FullClose, totalCnt, start, count, 60, GlobalSetting.ColorMA60, log);
-            if (btnMa120.Checked) DrawMA(pp, FullClose, totalCnt, start, count, 120, GlobalSetting.ColorMA120, log);
-            if (btnMa240.Checked) DrawMA(pp, FullClose, totalCnt, start, count, 240, GlobalSetting.ColorMA240, log);
-            if (btnMa330.Checked) DrawMA(pp, FullClose, totalCnt, start, count, 330, GlobalSetting.ColorMA330, log);
-            if (btnMaQuestion.Checked)
-            {
-                System.Drawing.Color[] customColors = { GlobalSetting.ColorMACustom, GlobalSetting.ColorMACustom2, GlobalSetting.ColorMACustom3 };
-                List<int> periods = ParseCustomMaPeriods();
-                for (int mi = 0; mi < periods.Count; mi++)
-                    DrawMA(pp, FullClose, totalCnt, start, count, periods[mi], customColors[mi], log);
-            }
-            if (btnBollinger.Checked)
-                DrawBollinger(pp, FullClose, totalCnt, start, count, 20, 2.0, GlobalSetting.ColorBollingerBorder, GlobalSetting.ColorBollingerFill, log);
+            DrawJisuIndicators(pp, FullClose, start, count, totalCnt, logScaleCheck);
 
             // ── 가로선 (라벨은 오른쪽 끝), 상한가선, 사선 ──
             if (isDispLine && lineTable != null)
