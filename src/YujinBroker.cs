@@ -102,7 +102,7 @@ namespace HEALER
         //  UI 스레드
         // ============================================================
 
-        /// <summary>YujinHostForm + 에이전트를 UI 스레드에 만든다. 메시지 루프가 없는 스레드(테스트 등)에서는 전용 UI 스레드를 띄운다.</summary>
+        /// <summary>YujinHostForm + 에이전트를 UI 스레드에 만든다. 메시지 루프가 없는 스레드(테스트 등)에서는 전용 UI 스레드를 띄운다 (Windows).</summary>
         private string EnsureHost()
         {
             if (_host != null && !_host.IsDisposed) return "";
@@ -118,6 +118,8 @@ namespace HEALER
                 create();
             else if (owner != null && owner.IsHandleCreated && !owner.IsDisposed)
                 owner.Invoke(create);
+            else if (Type.GetType("Mono.Runtime") != null)
+                create();       // Mono: 메시지 루프는 UI 스레드 하나만 (둘째 루프는 X 이벤트를 가로챈다) — 부르는 스레드에 만든다
             else
             {
                 var ready = new ManualResetEventSlim();

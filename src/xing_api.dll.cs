@@ -249,6 +249,7 @@ namespace XingApiLib
         private MsgWindow _window;
         // 창이 돌아가는 전용 STA 스레드 
         private Thread _uiThread;
+        private bool _ownLoop;          // 창 전용 스레드의 메시지 루프 (Windows)
         private bool _disposed;
 
         // SafeInvoke 타임아웃 시 반환되는 취소값
@@ -277,6 +278,15 @@ namespace XingApiLib
         // ======================================================================
         public XingApiClient()
         {
+            // Mono: 모든 스레드가 X 연결 하나를 함께 쓰므로 메시지 루프를 하나 더 돌리면 UI 스레드가 기다리는 X 이벤트를 가져간다.
+            // 숨김 창은 클라이언트를 만드는 스레드(프로그램의 UI 스레드)에 만들고, 그 스레드의 호출은 SafeInvoke 가 바로 실행한다
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                _uiThread = Thread.CurrentThread;
+                _window = new MsgWindow(this);
+                return;
+            }
+
             // UI 스레드 띄우고 창 생성될 때까지 대기
             var ready = new ManualResetEventSlim(false);
 
@@ -287,6 +297,7 @@ namespace XingApiLib
                 Application.Run(); // Application.ExitThread()로 종료
             });
 
+            _ownLoop = true;
             _uiThread.SetApartmentState(ApartmentState.STA);
             _uiThread.IsBackground = true;
             _uiThread.Start();
@@ -548,12 +559,12 @@ namespace XingApiLib
                     NativeMethods.ETK_UnadviseWindow(_window.Handle);
                     NativeMethods.ETK_Disconnect();
                     _window.DestroyHandle();
-                    Application.ExitThread();
+                    if (_ownLoop) Application.ExitThread();
                 });
             }
             catch { /* 이미 핸들이 없거나 종료 중이면 무시 */ }
 
-            if (_uiThread != null && _uiThread.IsAlive)
+            if (_ownLoop && _uiThread.IsAlive)
                 _uiThread.Join(3000);
 
             // Dispose 후 DebugLog 참조 해제

@@ -90,7 +90,7 @@ namespace HEALER.Tests
             YujinBroker b = YujinBroker.Instance;
             bool? ok = null;
             b.Logined += x => ok = x;
-            Assert.Equal("", b.Login(false, "healer", "pw", "cert"));
+            Assert.Equal("", (string)TestEnv.Ui.Invoke(new Func<string>(() => b.Login(false, "healer", "pw", "cert"))));
             Assert.True(TestEnv.Until(() => ok.HasValue) && ok.Value);
             Assert.Contains(Market.AccountNo, b.GetAccountList());
 

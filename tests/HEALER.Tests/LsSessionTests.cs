@@ -24,7 +24,8 @@ namespace HEALER.Tests
             var done = new ManualResetEventSlim();
             ClassEbest.EbestLogined += ok => { LoginOk = ok; done.Set(); };
             Broker.SetCurrent(LsBroker.Instance);
-            Broker.Current.Login(false, "tester", "pw", "");
+            // 프로그램처럼 UI 스레드에서 로그인한다 (xingAPI 숨김 창이 그 스레드에 생긴다)
+            TestEnv.Ui.Invoke(new Action(() => Broker.Current.Login(false, "tester", "pw", "")));
             done.Wait(30000);
             if (LoginOk)
             {

@@ -171,6 +171,20 @@ namespace HEALER.Tests
             _f.Ui(() => frm.Close());
         }
 
+        [Fact]
+        public void 설정창에_칸보다_긴_토큰을_쳐도_UI_스레드가_답한다()
+        {
+            var frm = Open<FrmKeySetting>(_f.Main.btn설정);
+            TextEdit box = Named<TextEdit>(frm, "txtToken");
+            _f.Ui(() => { box.Text = ""; box.Focus(); });
+            foreach (char ch in WebApiFixture.BotToken)                    // 한 글자씩 (칸을 넘으면 글이 옆으로 밀린다)
+                _f.Main.BeginInvoke(new Action(() => box.SelectedText = ch.ToString()));
+            IAsyncResult read = _f.Main.BeginInvoke(new Func<string>(() => box.Text));
+            Assert.True(read.AsyncWaitHandle.WaitOne(5000));
+            Assert.Equal(WebApiFixture.BotToken, (string)_f.Main.EndInvoke(read));
+            _f.Ui(() => frm.Close());
+        }
+
         // ── 룰북: 차트(FrmMain.uct)에 보이는 캔들이 있어야 한다 ──
 
         private FrmRoleBookTest 룰북창()
