@@ -636,7 +636,7 @@ namespace HEALER
 
         private string R(short pbid, string item) { return (Ax.GetRealOutputData(pbid, item) ?? "").Trim(); }
 
-        /// <summary>S00 체결 — JM 현재가(KRX·통합) 갱신, ChegyulReceived. 등락률·거래대금 단위는 LsBroker(S3_)와 같게(비율, 백만원)</summary>
+        /// <summary>S00 체결 — JM 현재가(KRX·통합) 갱신, ChegyulReceived. 등락률·거래대금 단위는 LsBroker(S3_)와 같게(%, 백만원)</summary>
         private void OnTick(short pbid)
         {
             string shcode = Shcode(R(pbid, "SCODE"));
@@ -646,7 +646,7 @@ namespace HEALER
             double price = Math.Abs(Num(R(pbid, "LCPRICE")));
             if (price <= 0) return;
             string sign = R(pbid, "CPCHECK");                       // 1 상한 2 상승 3 보합 4 하한 5 하락
-            double drate = Math.Abs(Num(R(pbid, "LDIFFRATE"))) / 100.0 / 100.0;   // ×100 정수(%) → 비율
+            double drate = Math.Abs(Num(R(pbid, "LDIFFRATE"))) / 100.0;   // ×100 정수(%) → %
             if (sign == "4" || sign == "5") drate = -drate;
             double open = Math.Abs(Num(R(pbid, "LOPRICE")));
             double high = Math.Abs(Num(R(pbid, "LHPRICE")));

@@ -253,13 +253,13 @@ namespace HEALER
             if (data == null) return;
 
             string upcode = key.Length > 0 ? key : RealGetField(_layoutIJ, data, "upcode");
-            double jisu = RealGetDouble(_layoutIJ, data, "jisu");
-            double rate = RealGetDouble(_layoutIJ, data, "drate");
+            double jisu = RealGetDouble(_layoutIJ, data, "jisu", true);
+            double rate = RealGetDouble(_layoutIJ, data, "drate", true);
             string sign = RealGetField(_layoutIJ, data, "sign");
             if (sign == "4" || sign == "5") rate = -Math.Abs(rate);
-            double open = RealGetDouble(_layoutIJ, data, "openjisu");
-            double high = RealGetDouble(_layoutIJ, data, "highjisu");
-            double low = RealGetDouble(_layoutIJ, data, "lowjisu");
+            double open = RealGetDouble(_layoutIJ, data, "openjisu", true);
+            double high = RealGetDouble(_layoutIJ, data, "highjisu", true);
+            double low = RealGetDouble(_layoutIJ, data, "lowjisu", true);
             if (jisu <= 0) return;
 
             if (upcode == KOSPI) { _kospi = jisu; _kospiRate = rate; GlobalChart.UpdateTodayKospi(open, high, low, jisu); }
@@ -353,11 +353,13 @@ namespace HEALER
             return (long)RealGetDouble(layout, data, field);
         }
 
-        /// <summary>소수 자리가 있는 필드에 점이 없으면 자리수만큼 나눈다</summary>
-        public static double RealGetDouble(ResLayout layout, byte[] data, string field)
+        /// <summary>패킷의 숫자 그대로 (소수 자리 미적용: LsBroker 체결은 drate 를 직접 /100 한다).
+        /// 소수적용이면 소수 자리가 있는 필드에 점이 없을 때 자리수만큼 나눈다 (지수 IJ_)</summary>
+        public static double RealGetDouble(ResLayout layout, byte[] data, string field, bool 소수적용 = false)
         {
             string s = RealGetField(layout, data, field);
             if (!double.TryParse(s, out double v)) return 0;
+            if (!소수적용) return v;
             ResFieldDef f = layout.OutputBlocks.Concat(layout.InputBlocks)
                 .Select(b => b.FieldMap.TryGetValue(field, out ResFieldDef x) ? x : null).FirstOrDefault(x => x != null);
             if (f != null && f.DecDigits > 0 && !s.Contains(".")) v /= Math.Pow(10, f.DecDigits);

@@ -1,5 +1,6 @@
 // 대역(stand-in): LS 거래 서버가 xingAPI.dll 을 거쳐 보내는 실시간 — 여기서는 LS 서버에 닿을 수 없다.
 // StandIn.Market 의 사건을 실시간 TR 로 옮긴다: 체결 S3_/K3_/NS3/US3, 호가 H1_/HA_/NH1/UH1, VI_, 지수 IJ_, 주문 SC0~SC4.
+// 실시간 패킷의 실수 필드(drate, 지수)는 점 없이 자릿수만 보낸다: 등락율 6.2 의 -1.43% 는 "-143" (HEALER LsBroker 가 /100 한다).
 using System;
 using System.Linq;
 using StandIn.Market;
@@ -39,9 +40,9 @@ namespace XingApiStandIn
                     ["volume"] = d.Volume, ["value"] = d.Amount / 1e6, ["offerho"] = i.Ask(0), ["bidho"] = i.Bid(0), ["status"] = "00",
                     ["jnilvolume"] = i.Days[i.Days.Count - 2].Volume, ["shcode"] = i.Code, ["exchname"] = exch };
             }
-            Etk.PostReal(i.Gb == "1" ? "S3_" : "K3_", i.Code, l => l.Encode(l.Outputs.First(), Make("KRX")));
-            Etk.PostReal("NS3", "N" + i.Code, l => l.Encode(l.Outputs.First(), Make("NXT")));
-            Etk.PostReal("US3", "U" + i.Code, l => l.Encode(l.Outputs.First(), Make("KRX")));
+            Etk.PostReal(i.Gb == "1" ? "S3_" : "K3_", i.Code, l => l.Encode(l.Outputs.First(), Make("KRX"), true));
+            Etk.PostReal("NS3", "N" + i.Code, l => l.Encode(l.Outputs.First(), Make("NXT"), true));
+            Etk.PostReal("US3", "U" + i.Code, l => l.Encode(l.Outputs.First(), Make("KRX"), true));
         }
 
         private static void OnBook(Instrument i)
@@ -77,7 +78,7 @@ namespace XingApiStandIn
         {
             var d = i.Today;
             Etk.PostReal("IJ_", i.Code, l => l.Encode(l.Outputs.First(), new Row { ["time"] = Now, ["jisu"] = i.Price, ["sign"] = Sign(i), ["change"] = Math.Abs(i.Price - i.BasePrice),
-                ["drate"] = Rate(i), ["volume"] = d.Volume, ["value"] = d.Amount / 1e6, ["openjisu"] = d.Open, ["highjisu"] = d.High, ["lowjisu"] = d.Low, ["upcode"] = i.Code }));
+                ["drate"] = Rate(i), ["volume"] = d.Volume, ["value"] = d.Amount / 1e6, ["openjisu"] = d.Open, ["highjisu"] = d.High, ["lowjisu"] = d.Low, ["upcode"] = i.Code }, true));
         }
 
         // 주문 사건 → SC0 접수 / SC1 체결 / SC2 정정확인 / SC3 취소확인 / SC4 거부

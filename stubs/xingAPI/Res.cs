@@ -102,8 +102,9 @@ namespace XingApiStandIn
             return d;
         }
 
-        /// <summary>레코드 하나: 문자는 왼쪽 정렬 공백 채움(UTF-8 바이트 폭), 숫자는 오른쪽 정렬, 없는 숫자는 0</summary>
-        public byte[] Encode(Block b, IDictionary<string, object> v)
+        /// <summary>레코드 하나: 문자는 왼쪽 정렬 공백 채움(UTF-8 바이트 폭), 숫자는 오른쪽 정렬, 없는 숫자는 0.
+        /// real(실시간 패킷): 소수 자리가 있는 숫자도 점 없이 자릿수만 (6.2 의 -1.43 → -143; HEALER 가 자리수만큼 나눈다)</summary>
+        public byte[] Encode(Block b, IDictionary<string, object> v, bool real = false)
         {
             var ms = new MemoryStream();
             foreach (var f in b.Fields)
@@ -123,7 +124,8 @@ namespace XingApiStandIn
                     double x = 0;
                     if (o is string str) double.TryParse(str.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out x);
                     else if (o != null) x = Convert.ToDouble(o, CultureInfo.InvariantCulture);
-                    string s = f.Dec > 0 ? x.ToString("F" + f.Dec, CultureInfo.InvariantCulture) : Math.Round(x).ToString("F0", CultureInfo.InvariantCulture);
+                    if (real) x *= Math.Pow(10, f.Dec);
+                    string s = f.Dec > 0 && !real ? x.ToString("F" + f.Dec, CultureInfo.InvariantCulture) : Math.Round(x).ToString("F0", CultureInfo.InvariantCulture);
                     if (s.Length > f.Size) s = s.Substring(s.Length - f.Size);
                     Encoding.ASCII.GetBytes(s, 0, s.Length, cell, f.Size - s.Length);
                 }

@@ -225,6 +225,35 @@ namespace HEALER.Tests
         }
 
         [Fact]
+        public void 손절_일간하락율은_그날_하락이_넘으면_판다()
+        {
+            JM jm = GlobalValue.jmDic["005380"];
+            Broker.Current.SubscribeReal(jm.종목코드);
+            Boyoo.운용자금 = 10_000_000;
+            MaemaeTime.주문전송해야함("", "KRX", jm, 신정취.신규주문, 10, 0, "2", "03", "", "000");   // 시장가 10주
+            Assert.True(TestEnv.Until(() => jm.have.매도가능수량 >= 10));
+            double b = Market.Get(jm.종목코드).BasePrice;
+            Market.Trade(jm.종목코드, Market.RoundToTick(b * 0.995), 10);                // 약 -0.5 %
+            Assert.True(TestEnv.Until(() => jm.등락률 < -0.3 && jm.등락률 > -0.7), "등락률 " + jm.등락률);
+            var m = new 매매설정(jm) { 손절스위치 = true, 손절_일간하락율 = 1 };
+            TradingOperation.매매설정추가(m);
+            TradingOperation.손절가능 = true;
+            try
+            {
+                System.Threading.Thread.Sleep(1500);
+                Assert.True(m.손절스위치);                                               // 1 % 안쪽: 팔지 않는다
+                Market.Trade(jm.종목코드, Market.RoundToTick(b * 0.98), 10);             // 약 -2 %
+                Assert.True(TestEnv.Until(() => jm.have.보유수량 == 0));
+                Assert.False(m.손절스위치);
+            }
+            finally
+            {
+                TradingOperation.손절가능 = false;
+                TradingOperation.매매설정제거(jm.종목코드);
+            }
+        }
+
+        [Fact]
         public void 시세로그는_연_뒤의_체결을_종목별로_센다()
         {
             FrmSiseLog w = Open<FrmSiseLog>("btn시세로그");
