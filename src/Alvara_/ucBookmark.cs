@@ -197,6 +197,7 @@ namespace HEALER
                 if (!string.IsNullOrEmpty(prevShcode) && c.shcode == prevShcode)
                     attachIdx = i;
             }
+            ClassEbest.Get8407(cList.Select(c => c.shcode));   // 보이는 종목의 현재가·등락률 (LS), Ti_Tick 이 옮긴다
 
             // 새로고침 후 포커스 복원
             if (attachIdx >= 0 && gridViewChild != null)

@@ -300,6 +300,7 @@ namespace HEALER
                 viewJmList.RaiseListChangedEvents = true;
                 viewJmList.ResetBindings();
                 RebuildViewJmShcodes();
+                ClassEbest.Get8407(_viewJmShcodes, () => _themaRateDirty = true);   // 보이는 종목의 현재가·등락률 (LS)
             }
             finally
             {

@@ -160,6 +160,60 @@ namespace HEALER
             client.AdviseReal("IJ_", KOSDAQ);
         }
 
+        // ───────────────── 다종목 현재가 (t8407) ─────────────────
+        // 북마크·테마 목록에 보이는 종목: 실시간을 받지 않는(차트에 띄운 적 없는) 종목도 현재가·등락률을 채운다
+        private static RawQuery _q8407;
+        private static readonly List<string> _8407대기 = new List<string>();
+        private static readonly List<Action> _8407받음 = new List<Action>();
+        private static System.Windows.Forms.Timer _8407재시도;
+
+        /// <summary>LS 만: 종목들을 t8407 로 조회해 JM 에 채우고 onFilled. 50종목씩, CheckRequestTime 에 걸리면 1초 뒤 (UI 스레드에서)</summary>
+        public static void Get8407(IEnumerable<string> codes, Action onFilled = null)
+        {
+            if (client == null || !(Broker.Current is LsBroker)) return;
+            foreach (string c in codes)
+                if (!string.IsNullOrEmpty(c) && !_8407대기.Contains(c)) _8407대기.Add(c);
+            if (onFilled != null) _8407받음.Add(onFilled);
+            Request8407();
+        }
+
+        private static void Request8407()
+        {
+            if (_8407대기.Count == 0) return;
+            if (!CheckRequestTime(8407))
+            {
+                if (_8407재시도 == null)
+                {
+                    _8407재시도 = new System.Windows.Forms.Timer { Interval = 1000 };
+                    _8407재시도.Tick += (s, e) => { _8407재시도.Stop(); Request8407(); };
+                }
+                _8407재시도.Start();
+                return;
+            }
+            if (_q8407 == null) _q8407 = NewQuery("t8407", On8407);
+            List<string> codes = _8407대기.Take(50).ToList();
+            _8407대기.RemoveRange(0, codes.Count);
+            _q8407.SetFieldData("t8407InBlock", "nrec", 0, codes.Count.ToString());
+            _q8407.SetFieldData("t8407InBlock", "shcode", 0, string.Concat(codes));
+            _q8407.Request(false);
+        }
+
+        private static void On8407(string trCode)
+        {
+            const string B = "t8407OutBlock1";
+            int cnt = _q8407.GetBlockCount(B);
+            for (int i = 0; i < cnt; i++)
+            {
+                if (!GlobalValue.jmDic.TryGetValue(_q8407.GetFieldData(B, "shcode", i).Trim(), out JM jm)) continue;
+                jm.SetCheValueT8407(_q8407.GetFieldDataDouble(B, "price", i), _q8407.GetFieldDataDouble(B, "diff", i),       // diff: 등락율(%)
+                    _q8407.GetFieldDataDouble(B, "open", i), _q8407.GetFieldDataDouble(B, "high", i), _q8407.GetFieldDataDouble(B, "low", i),
+                    _q8407.GetFieldDataDouble(B, "volume", i), _q8407.GetFieldDataDouble(B, "value", i));
+            }
+            foreach (Action a in _8407받음.ToList()) a();
+            if (_8407대기.Count > 0) Request8407();
+            else _8407받음.Clear();
+        }
+
         // ───────────────── 지수 일봉 (t8419 업종챠트 일주월) ─────────────────
         private static void GetJisuDay(string upcode)
         {

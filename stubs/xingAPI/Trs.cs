@@ -1,5 +1,5 @@
 // 대역(stand-in): LS 거래 서버가 xingAPI.dll 을 거쳐 주는 TR 답 — 여기서는 LS 서버에 닿을 수 없다.
-// 다루는 TR: t8410 t8412 t8419 t8418 t8436 CSPAQ22200 t0424 t0425 CSPAT00600 CSPAT00700 CSPAT00800.
+// 다루는 TR: t8410 t8412 t8419 t8418 t8436 t8407 CSPAQ22200 t0424 t0425 CSPAT00600 CSPAT00700 CSPAT00800.
 // 값은 모두 StandIn.Market 의 시장·계좌 상태에서 계산한다.
 using System;
 using System.Collections.Generic;
@@ -33,6 +33,7 @@ namespace XingApiStandIn
                     case "t8412": return Minutes(layout.Tr, q, false);
                     case "t8418": return Minutes(layout.Tr, q, true);
                     case "t8436": return Master(q);
+                    case "t8407": return MultiPrice(q);
                     case "CSPAQ22200": return Cash(q);
                     case "t0424": return Holdings(q);
                     case "t0425": return Orders(q);
@@ -127,6 +128,23 @@ namespace XingApiStandIn
                 ["expcode"] = "KR7" + s.Code + "000", ["etfgubun"] = "0", ["uplmtprice"] = s.Upper, ["dnlmtprice"] = s.Lower, ["jnilclose"] = s.BasePrice,
                 ["memedan"] = "00001", ["recprice"] = s.BasePrice, ["gubun"] = s.Gb }).ToList();
             return new Reply().Add("t8436OutBlock", rows);
+        }
+
+        // t8407 다종목 현재가: shcode 에 6자리 코드 nrec 개를 이어 붙인다. diff 는 등락율(%)
+        private static Reply MultiPrice(Dictionary<string, string> q)
+        {
+            string s = G(q, "shcode");
+            var rows = new List<Row>();
+            for (int k = 0; k < Math.Min(I(q, "nrec"), s.Length / 6); k++)
+            {
+                var i = Market.Get(s.Substring(k * 6, 6));
+                if (i == null || i.IsIndex) continue;
+                var t = i.Today;
+                rows.Add(new Row { ["shcode"] = i.Code, ["hname"] = i.Name, ["price"] = i.Price, ["sign"] = Sign(i.Price, i.BasePrice, i), ["change"] = Math.Abs(i.Price - i.BasePrice),
+                    ["diff"] = Math.Round((i.Price - i.BasePrice) / i.BasePrice * 100, 2), ["volume"] = t.Volume, ["open"] = t.Open, ["high"] = t.High, ["low"] = t.Low,
+                    ["value"] = t.Amount / 1e6, ["jnilclose"] = i.BasePrice, ["uplmtprice"] = i.Upper, ["dnlmtprice"] = i.Lower });
+            }
+            return new Reply().Add("t8407OutBlock1", rows);
         }
 
         // ---------------- 계좌 ----------------

@@ -9,6 +9,7 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Views.Grid;
 using HealerServerStandIn;
+using StandIn.Market;
 using Xunit;
 
 namespace HEALER.Tests
@@ -133,6 +134,25 @@ namespace HEALER.Tests
             _f.Ui(() => GlobalCurrent.북마크삭제(pid, "068270"));
             Assert.DoesNotContain("068270", Rows(children, "shcode"));
             Assert.DoesNotContain(MySocket.ServerBookmarkChildren, c => c.shcode == "068270");
+        }
+
+        [Fact]
+        public void 북마크는_차트의_종목과_차트에_띄운_적_없는_종목의_등락률을_퍼센트로_보인다()
+        {
+            GridView parents = _f.View(Bookmark, "groupName"), children = _f.View(Bookmark, "shname");
+            ChartUi.SelectDay("005930");                                                   // 차트의 종목: 실시간 체결
+            Instrument sam = Market.Get("005930"), naver = Market.Get("035420");           // NAVER: 실시간 구독 없음
+            Market.Trade(sam.Code, Market.RoundToTick(sam.BasePrice * 0.985), 10);
+            Market.Trade(naver.Code, Market.RoundToTick(naver.BasePrice * 1.02), 10);
+            int pid = MySocket.ServerBookmarkParents.First(p => p.groupName == "관심종목").ID;
+            int other = MySocket.ServerBookmarkParents.First(p => p.groupName == "2차전지").ID;
+            _f.Ui(() => parents.FocusedRowHandle = parents.LocateByValue("ID", other));
+            _f.Ui(() => parents.FocusedRowHandle = parents.LocateByValue("ID", pid));       // 그룹이 보일 때 조회
+
+            string Shown(string code) => _f.Ui(() => children.GetRowCellDisplayText(children.LocateByValue("shcode", code), "rate"));
+            string Rate(Instrument i) { lock (Market.Sync) return Math.Round((i.Price - i.BasePrice) / i.BasePrice * 100, 2).ToString("#0.00"); }
+            Assert.True(TestEnv.Until(() => Shown("005930") == Rate(sam) && Shown("035420") == Rate(naver)),
+                $"{Shown("005930")}/{Rate(sam)} {Shown("035420")}/{Rate(naver)}");
         }
 
         [Fact]
