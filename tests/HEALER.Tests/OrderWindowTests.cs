@@ -133,9 +133,36 @@ namespace HEALER.Tests
             Mouse(h, "RaiseMouseUp", p2, "cntMsOrd");
             Assert.True(TestEnv.Until(() => 미체결(jm.종목코드).Any(n => n.주문가격 == p2 && n.미체결수량 == 3) && !미체결(jm.종목코드).Any(n => n.주문가격 == p1)));
 
+            Assert.True(TestEnv.Until(() => _f.Ui(() => v.GetRowCellValue(v.LocateByValue("HogaPrice", p2), "cntMsOrd")) is long n && n == 3));
+            Mouse(h, "RaiseMouseDown", p2, "cntMsOrd");                              // 그리드 아래에 놓으면 취소
+            _f.Ui(() => typeof(BaseView).GetMethod("RaiseMouseUp", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(v, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 40, v.GridControl.Height + 30, 0) }));
+            Assert.True(TestEnv.Until(() => !미체결(jm.종목코드).Any(n => n.주문가격 == p2)));
+
             _f.Ui(() => Get<SimpleButton>(h, "btnCancelAll").PerformClick());
             Assert.True(TestEnv.Until(() => 미체결(jm.종목코드).Length == 0));
             lock (Market.Sync) Assert.DoesNotContain(Market.Account.OpenOrders, o => o.Code == jm.종목코드);
+            _f.Ui(() => h.Close());
+        }
+
+        [Fact]
+        public void 호가창은_현재가_행을_보이며_열리고_T_뒤_C로_돌아온다()
+        {
+            JM jm = GlobalValue.jmDic["035420"];
+            Broker.Current.SubscribeReal(jm.종목코드);
+            Market.Trade(jm.종목코드, Market.Get(jm.종목코드).Price, 10);            // 10단계 호가가 들어온 종목
+            Assert.True(TestEnv.Until(() => jm.hogaKrx.매도잔량[0] > 0));
+            FrmHoga h = 호가창(jm.종목코드);
+            GridView v = Get<GridView>(h, "dgvHoga");
+            bool 현재가보임() => _f.Ui(() => ((GridViewInfo)v.GetViewInfo()).RowsInfo.Any(r => r.RowHandle == v.LocateByValue("HogaPrice", (long)jm.현재가)));
+            void 누름(int slot) => _f.Ui(() => typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(Get<PictureEdit>(h, "pictureScr"), new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, slot * 24 + 12, 0) }));
+            Assert.True(TestEnv.Until(현재가보임));
+            누름(0);                                                                  // T: 상한가가 맨 위
+            Assert.Equal(0, _f.Ui(() => v.TopRowIndex));
+            Assert.False(현재가보임());
+            누름(1);                                                                  // C
+            Assert.True(현재가보임());
             _f.Ui(() => h.Close());
         }
 

@@ -3,6 +3,7 @@
 // DataGridView in virtual mode: columns, rows, focus, editing and painting all go through the view.
 using System;
 using System.ComponentModel;
+using System.Reflection;
 using System.Windows.Forms;
 using DevExpress.Utils;
 using DevExpress.XtraEditors.Repository;
@@ -99,6 +100,25 @@ namespace DevExpress.XtraGrid
             try { base.OnBindingContextChanged(e); }
             finally { Rebinding = false; }
             Rebound?.Invoke(this, EventArgs.Empty);
+        }
+
+        // Mono's DataGridView draws from its own first_row_index, which only its vertical scroll bar's handler moves (there
+        // FirstDisplayedScrollingRowIndex is a field nothing reads; the bar is kept up even while hidden): TopRow reads and
+        // moves that row, and puts the bar's value with it, where the mouse wheel goes on from.
+        private static readonly FieldInfo MonoFirstRow = typeof(DataGridView).GetField("first_row_index", BindingFlags.NonPublic | BindingFlags.Instance);
+        private static readonly MethodInfo MonoVScroll = typeof(DataGridView).GetMethod("OnVScrollBarScroll", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        internal int TopRow
+        {
+            get { return MonoFirstRow == null ? FirstDisplayedScrollingRowIndex : (int)MonoFirstRow.GetValue(this); }
+            set
+            {
+                if (MonoFirstRow == null || MonoVScroll == null) { FirstDisplayedScrollingRowIndex = value; return; }
+                int y = 0;
+                for (int r = 0; r < value; r++) y += Rows.SharedRow(r).Height;
+                VerticalScrollBar.Value = Math.Max(VerticalScrollBar.Minimum, Math.Min(y, VerticalScrollBar.Maximum));
+                MonoVScroll.Invoke(this, new object[] { VerticalScrollBar, new ScrollEventArgs(ScrollEventType.ThumbPosition, y) });
+            }
         }
 
         protected override bool ProcessDialogKey(Keys keyData)

@@ -162,6 +162,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         private CustomColumnDisplayTextEventHandler _customColumnDisplayText;
         private RowCellCustomDrawEventHandler _customDrawCell;
         private RowClickEventHandler _rowClick;
+        private int _lastTopRow = -1;
 
         public event EventHandler TopRowChanged { add { HookExtra(); _topRowChanged += value; } remove { _topRowChanged -= value; } }
         public event CustomColumnDisplayTextEventHandler CustomColumnDisplayText { add { HookExtra(); _customColumnDisplayText += value; } remove { _customColumnDisplayText -= value; } }
@@ -171,15 +172,23 @@ namespace DevExpress.XtraGrid.Views.Grid
         // The first data row shown at the top of the data area.
         public int TopRowIndex
         {
-            get { return _hooked == null ? 0 : Math.Max(0, HandleOf(_hooked.FirstDisplayedScrollingRowIndex)); }
+            get { return _hooked == null ? 0 : Math.Max(0, HandleOf(((GridSurface)_hooked).TopRow)); }
             set
             {
                 if (_hooked == null || _rows.Count == 0) return;
                 int r = DgvRowOf(Math.Max(0, Math.Min(value, _rows.Count - 1)));
-                try { if (r >= 0 && _hooked.FirstDisplayedScrollingRowIndex != r) _hooked.FirstDisplayedScrollingRowIndex = r; }
+                try { if (r >= 0 && ((GridSurface)_hooked).TopRow != r) ((GridSurface)_hooked).TopRow = r; }
                 catch (InvalidOperationException) { }
-                _topRowChanged?.Invoke(this, EventArgs.Empty);
+                TopRowMoved();
             }
+        }
+
+        private void TopRowMoved()
+        {
+            int top = TopRowIndex;
+            if (top == _lastTopRow) return;
+            _lastTopRow = top;
+            _topRowChanged?.Invoke(this, EventArgs.Empty);
         }
 
         public IEnumerable<GridColumn> VisibleColumns { get { return Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex).ToList(); } }
@@ -192,8 +201,9 @@ namespace DevExpress.XtraGrid.Views.Grid
         {
             int r = DgvRowOf(rowHandle);
             if (_hooked == null || r < 0 || r >= _hooked.RowCount) return RowVisibleState.Hidden;
-            Rectangle all = _hooked.GetRowDisplayRectangle(r, false), cut = _hooked.GetRowDisplayRectangle(r, true);
-            return all.Height == 0 ? RowVisibleState.Hidden : cut.Height < all.Height ? RowVisibleState.Partially : RowVisibleState.Visible;
+            int first = ((GridSurface)_hooked).TopRow;     // rows from the top row down to the client height (Mono doesn't cut them)
+            return r < first || r >= first + _hooked.DisplayedRowCount(true) ? RowVisibleState.Hidden
+                : r < first + _hooked.DisplayedRowCount(false) ? RowVisibleState.Visible : RowVisibleState.Partially;
         }
 
         public override BaseViewInfo GetViewInfo()
@@ -202,7 +212,8 @@ namespace DevExpress.XtraGrid.Views.Grid
             DataGridView g = _hooked;
             if (g == null) return info;
             info.Bounds = new Rectangle(g.Left, g.Top, g.Width, g.Height);
-            for (int r = Math.Max(0, g.FirstDisplayedScrollingRowIndex); r >= 0 && r < g.RowCount; r++)
+            int first = Math.Max(0, ((GridSurface)g).TopRow), shown = g.DisplayedRowCount(true);   // only the rows inside the client height
+            for (int r = first; r < g.RowCount && r < first + shown; r++)
             {
                 Rectangle rr = g.GetRowDisplayRectangle(r, true);
                 if (rr.Height == 0) break;
@@ -236,8 +247,8 @@ namespace DevExpress.XtraGrid.Views.Grid
             DataGridView g = _hooked;
             if (g == null || _hogaHooked == g) return;
             _hogaHooked = g;
-            if (VertScrollVisibility == ScrollVisibility.Never) g.ScrollBars = ScrollBars.Horizontal;   // 세로 이동은 코드(TopRowIndex)로만
-            g.Scroll += (s, e) => { if (e.ScrollOrientation == ScrollOrientation.VerticalScroll) _topRowChanged?.Invoke(this, EventArgs.Empty); };
+            if (VertScrollVisibility == ScrollVisibility.Never) g.ScrollBars = ScrollBars.Horizontal;   // 세로 이동은 코드(TopRowIndex)와 휠로만
+            g.Scroll += (s, e) => TopRowMoved();     // Mono's mouse wheel reports its scroll as horizontal
             g.CellFormatting += (s, e) =>     // after the view's own formatting: the handlers may change the text
             {
                 if (_customColumnDisplayText == null || e.RowIndex < 0 || !(g.Columns[e.ColumnIndex].Tag is GridColumn c)) return;

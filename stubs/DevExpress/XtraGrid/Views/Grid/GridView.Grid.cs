@@ -222,7 +222,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public GridHitInfo CalcHitInfo(Point pt)
         {
             DataGridView g = _hooked;
-            if (g == null) return new GridHitInfo(pt, GridHitTest.None, Invalid, null);
+            if (g == null || !g.Bounds.Contains(pt)) return new GridHitInfo(pt, GridHitTest.None, Invalid, null);   // Mono finds rows below the grid
             DataGridView.HitTestInfo ht = g.HitTest(pt.X - g.Left, pt.Y - g.Top);
             GridColumn col = ht.ColumnIndex >= 0 && ht.ColumnIndex < g.ColumnCount ? g.Columns[ht.ColumnIndex].Tag as GridColumn : null;
             switch (ht.Type)
