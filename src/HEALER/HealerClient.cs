@@ -149,7 +149,8 @@ namespace HEALER
             {
                 while (running && tcp != null && tcp.Connected)
                 {
-                    if (tcp.Available == 0)
+                    // 읽을 바이트가 없어도 읽기 가능(Poll)이면 서버가 연결을 닫은 것: 아래 Read 가 0 을 받아 끊김을 알린다
+                    if (tcp.Available == 0 && !tcp.Client.Poll(0, SelectMode.SelectRead))
                     {
                         Thread.Sleep(50);
                         continue;
@@ -161,7 +162,7 @@ namespace HEALER
                     lock (sendLock)
                     {
                         // sendLock 획득 직후 Available 재확인
-                        if (tcp == null || !tcp.Connected || tcp.Available == 0)
+                        if (tcp == null || !tcp.Connected || (tcp.Available == 0 && !tcp.Client.Poll(0, SelectMode.SelectRead)))
                             continue;
                         binaryMode = waitingBinary;
                     }

@@ -171,6 +171,24 @@ namespace HEALER.Tests
             other.Disconnect();
         }
 
+        [Fact]
+        public void HEALER_서버가_멈추면_알리고_제목에_끊김을_보인다()
+        {
+            var down = new HealerServer();                  // 이 테스트만의 서버 대역 (공용 대역은 다음 테스트가 쓴다)
+            down.Start(0, Path.Combine(TestEnv.Dir, "healer_down_store.json"));
+            MySocket.Server.Disconnect();
+            Assert.True(MySocket.Server.Connect("127.0.0.1", down.Port) && MySocket.Server.Login("bm-tester", 1));
+            MySocket.Server.StartReceiveThread();
+            try
+            {
+                down.Stop();
+                Assert.True(TestEnv.Until(() => _f.Ui(() => Application.OpenForms.Cast<Form>().Any(f => f.Modal && f.Text == "HEALER 서버"))));
+                Assert.EndsWith("HEALER 서버 연결 끊김", _f.Ui(() => _f.Main.Text));
+            }
+            finally { ChartUi.CloseNotices(); Assert.True(MySocket.ConnectHealerServer("bm-tester", 1)); }   // 공용 대역에 다시: 제목도 돌아온다
+            Assert.DoesNotContain("HEALER 서버", _f.Ui(() => _f.Main.Text));
+        }
+
         // 서버에 남은 북마크 그룹 (MySocket 이 지금 로그인한 사용자: 로그인 테스트가 다른 ID 로 다시 접속할 수 있다)
         private static List<SBookmarkParent> ServerParents() =>
             BinParser.ParseBookmarkParent(MySocket.Server.RequestBinary("GET_BOOKMARK_PARENT", new Dictionary<string, object> { { "useridint", MySocket.GetUseridInt() } }, 52));
