@@ -98,6 +98,21 @@ namespace HEALER.Tests
         }
 
         [Fact]
+        public void 가격칸을_비우고_저장하면_알람이_지워진다()
+        {
+            var frm = Open<FrmAlarm>(_f.Main.btn알람);
+            알람저장(frm, "247540", 260000, true);
+            _f.Ui(() =>
+            {
+                var spin = Named<SpinEdit>(frm, "spin가격1");
+                spin.Text = "2";                                          // 지워 가다 남은 마지막 한 자리
+                spin.Text = "";
+                Named<SimpleButton>(frm, "btn저장").PerformClick();
+            });
+            Assert.Null(AlarmOperation.알람찾기("247540"));
+        }
+
+        [Fact]
         public void 체결이_알람가를_건너면_텔레그램이_한번만_간다()
         {
             GlobalSetting.TelegramBotToken = WebApiFixture.BotToken;
