@@ -366,6 +366,8 @@ namespace DevExpress.XtraGrid.Views.Grid
                 }
                 rows = ordered.ToList();
             }
+            // the row under the open cell editor has gone: the editor goes with it (not onto the row that takes its place)
+            if (IsEditing && _editHandle >= 0 && _editHandle == prev && !(prevRow != null && _list != null && _list.IndexOf(prevRow) is int e && e >= 0 && rows.Contains(e))) HideEditor();
             _rows = rows;
 
             int f = prev;
@@ -807,7 +809,8 @@ namespace DevExpress.XtraGrid.Views.Grid
             var c = _hooked.Columns[e.ColumnIndex].Tag as GridColumn;
             bool allowed = c != null && (h == FilterHandle
                 ? c.OptionsFilter.AllowAutoFilter && c.OptionsFilter.AllowFilter
-                : OptionsBehavior.Editable && !OptionsBehavior.ReadOnly && c.OptionsColumn.AllowEdit && !c.OptionsColumn.ReadOnly);
+                : OptionsBehavior.Editable && !OptionsBehavior.ReadOnly && c.OptionsColumn.AllowEdit && !c.OptionsColumn.ReadOnly
+                  && EditingMode != GridEditingMode.EditForm && EditingMode != GridEditingMode.EditFormInplace);   // edit-form views edit in their form only
             if (allowed)
             {
                 var showing = new CancelEventArgs();
