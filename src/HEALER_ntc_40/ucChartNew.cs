@@ -198,6 +198,7 @@ namespace HEALER
 
             extraPoints = 0;
             viewTime = new DateTime[duration];
+            _lastSliceStart = -1;   // 종목 슬라이스 캐시 무효화 (viewTime 이 지수 것으로 바뀜)
             Array.Copy(sKospiDates, startIdx, viewTime, 0, duration);
 
             // 뷰 인덱스 저장 (분봉 자동 새로고침 시 라인/시세 정렬 보정용)

@@ -28,10 +28,20 @@ namespace HEALER.Tests
 
         static ucJmInfor JmInfor => LeftFx.All<ucJmInfor>(ChartUi.Chart).Single();
 
+        // 오른쪽 아래 매매설정·알람 칸: (Panel2 높이, 매매 요약 높이, 알람 칸 위치) — 보이지 않으면 null
+        static (int, int, int)? RightColumn() => ChartUi.Ui(() =>
+        {
+            Control trade = ChartUi.Get<Control>("lblTrade"), alarm = ChartUi.Get<Control>("panel알람Section");
+            bool shown = ChartUi.Get<Control>("panel매매Header").Visible && trade.Visible && alarm.Visible;
+            return shown ? (ChartUi.Get<SplitContainerControl>("splitContainerControlLineSognal").Panel2.Height, trade.Height, alarm.Top) : ((int, int, int)?)null;
+        });
+
         [Fact]
-        public void 지수차트는_코스피와_코스닥을_그리고_종목을_고르면_종목차트로_돌아온다()
+        public void 지수차트는_코스피와_코스닥을_그리고_종목을_고르면_종목차트와_오른쪽_패널로_돌아온다()
         {
             ChartUi.SelectDay("005930");
+            var right = RightColumn();
+            Assert.True(right?.Item2 > 0 && right?.Item3 > 0);
             ChartUi.Ui(() => ChartUi.Call("BtnJisuChart_Click", null, EventArgs.Empty));
             Assert.True(TestEnv.Until(() => ChartUi.Ui(() => Candles("formsPlotPrice") > 0 && Candles("formsPlotVolume") > 0)));
             ChartUi.Ui(() =>
@@ -48,6 +58,7 @@ namespace HEALER.Tests
                 Assert.False(ChartUi.Get<bool>("_jisuChartMode"));
                 Assert.Equal(ChartUi.Get<DateTime[]>("viewTime").Length, Candles("formsPlotPrice"));
             });
+            Assert.Equal(right, RightColumn());
         }
 
         [Fact]

@@ -19,13 +19,17 @@ namespace DevExpress.XtraEditors
             set { _split.Orientation = value ? Orientation.Vertical : Orientation.Horizontal; ApplySplitterPosition(); }
         }
 
+        private int SplitSize => _split.Orientation == Orientation.Vertical ? _split.Width : _split.Height;
+
         private void ApplySplitterPosition()
         {
             if (_requestedPosition < 0) return;
-            int size = _split.Orientation == Orientation.Vertical ? _split.Width : _split.Height;
+            int size = SplitSize;
             if (size <= 0) return;
-            int room = size - _split.SplitterWidth - _split.Panel2MinSize;
-            _split.SplitterDistance = Math.Max(_split.Panel1MinSize, Math.Min(_requestedPosition, room));
+            bool far = _fixedPanel == SplitFixedPanel.Panel2;    // 위치를 Panel2 쪽에서 잰다
+            int room = size - _split.SplitterWidth - (far ? _split.Panel1MinSize : _split.Panel2MinSize);
+            int pos = Math.Max(far ? _split.Panel2MinSize : _split.Panel1MinSize, Math.Min(_requestedPosition, room));
+            _split.SplitterDistance = far ? size - _split.SplitterWidth - pos : pos;
             if (room >= _requestedPosition) _requestedPosition = -1;
         }
 

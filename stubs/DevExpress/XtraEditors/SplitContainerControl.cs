@@ -22,9 +22,10 @@ namespace DevExpress.XtraEditors
             Controls.Add(_split);
         }
 
+        /// <summary>분할선 위치: 고정 패널 쪽 가장자리부터 (FixedPanel 이 Panel2 면 Panel2 의 크기), 아니면 왼쪽/위부터</summary>
         public int SplitterPosition
         {
-            get { return _split.SplitterDistance; }
+            get { return _fixedPanel == SplitFixedPanel.Panel2 ? SplitSize - _split.SplitterWidth - _split.SplitterDistance : _split.SplitterDistance; }
             set { _requestedPosition = value; ApplySplitterPosition(); }
         }
     }
