@@ -65,6 +65,22 @@ namespace HEALER
         // 보여도 활성화하지 않는다
         protected override bool ShowWithoutActivation => true;
 
+        // Mono 는 위 설정을 따르지 않고 보이는 창에 포커스를 준다 (그러면 휠이 이 창으로 간다): 포커스를 가졌던 컨트롤에 돌려준다
+        protected override void SetVisibleCore(bool value)
+        {
+            Control had = value ? FocusedIn(Owner) : null;
+            base.SetVisibleCore(value);
+            if (had != null && !had.Focused) had.Focus();
+        }
+
+        static Control FocusedIn(Control c)
+        {
+            if (c == null || c.Focused) return c;
+            foreach (Control k in c.Controls)
+                if (k.ContainsFocus) return FocusedIn(k);
+            return null;
+        }
+
         protected override CreateParams CreateParams
         {
             get
