@@ -229,7 +229,7 @@ namespace AxChampionCommAgentLib
                 {
                     if (todayOnly && day != Market.SessionDay) continue;
                     var mins = Market.MinuteBars(ins.Code, day);
-                    List<Bar> dayBars = sec ? HalfMinutes(ins, mins) : Chunk(mins, n);
+                    List<Bar> dayBars = sec ? Market.HalfMinutes(mins) : Chunk(mins, n);
                     dayBars.Reverse();
                     bars.AddRange(dayBars.Where(b => !next || key.Length == 0 || string.CompareOrdinal(b.Time.ToString("yyyyMMddHHmmss"), key) < 0));
                     if (todayOnly || bars.Count > cnt) break;       // 한 개 더 있으면 다음 조회 있음
@@ -280,20 +280,6 @@ namespace AxChampionCommAgentLib
             {
                 var g = src.Skip(i).Take(n).ToList();
                 res.Add(Merge(g, g[g.Count - 1].Time));
-            }
-            return res;
-        }
-
-        /// <summary>30초봉: 1분봉 하나를 시가→중간값, 중간값→종가 두 봉으로 나눈다 (시장 대역에 1분보다 짧은 봉이 없어서)</summary>
-        private static List<Bar> HalfMinutes(Instrument ins, List<Bar> mins)
-        {
-            var res = new List<Bar>();
-            foreach (var m in mins)
-            {
-                double mid = Market.RoundToTick((m.Open + m.Close) / 2);
-                long v1 = m.Volume / 2;
-                res.Add(new Bar { Time = m.Time.AddSeconds(-30), Open = m.Open, Close = mid, High = Math.Max(m.Open, mid), Low = Math.Min(m.Open, mid), Volume = v1, Amount = v1 * mid });
-                res.Add(new Bar { Time = m.Time, Open = mid, Close = m.Close, High = Math.Max(m.High, mid), Low = Math.Min(m.Low, mid), Volume = m.Volume - v1, Amount = m.Amount - v1 * mid });
             }
             return res;
         }

@@ -1,6 +1,7 @@
 // 대역(stand-in): LS증권 거래 서버(xingAPI.dll 너머)와 유진 챔피언 서버가 보여 주는 시장.
 // 종목 12개와 지수 2개, 종목코드로 씨앗을 정한 결정적 일봉(약 3년)·분봉(09:00-15:30), 기준가/상·하한가,
 // 현재가와 10단계 호가, 구독된 종목의 1초 체결 발생기, 그리고 테스트가 부르는 Trade(code, price, volume).
+// 시계는 하나(Now = 이 PC 의 시각): 당일 분봉은 그 시각의 분까지 있고(대역 시장은 15:30 뒤에도 돈다) 체결은 그 시각을 싣는다.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -49,6 +50,8 @@ namespace StandIn.Market
     {
         public static readonly object Sync = new object();
         public static DateTime SessionDay { get; private set; }
+        /// <summary>시장의 시계: 당일 분봉이 이어지는 시각, 체결이 싣는 시각</summary>
+        public static DateTime Now => DateTime.Now;
         /// <summary>구독된 종목/지수에 1초마다 체결을 만든다 (테스트는 끄고 Trade 로만 움직일 수 있다)</summary>
         public static bool AutoTicks { get; set; } = true;
         public static IReadOnlyList<Instrument> Stocks { get; private set; }
@@ -182,9 +185,9 @@ namespace StandIn.Market
             if (idx) { ins.Upper = double.MaxValue; ins.Lower = 0.01; }
             ins.ViRef = ins.BasePrice;
 
-            // 당일: 하루 분봉 경로 중 지금 시각까지만 보인다
-            var full = GenMinutes(ins, ins.Today);
-            int m = MinuteIndex(DateTime.Now);
+            // 당일: 하루 분봉 경로(15:30 뒤면 지금 분까지 늘인 경로) 중 지금 시각까지만 보인다
+            int m = MinuteIndex(Now);
+            var full = GenMinutes(ins, ins.Today, Math.Max(390, m));
             ins.TodayMinutes = full.Take(m).ToList();
             var t = ins.Today;
             t.High = ins.TodayMinutes.Max(b => b.High);
@@ -199,18 +202,17 @@ namespace StandIn.Market
 
         private static double Clamp(double v, double lo, double hi) => v < lo ? lo : v > hi ? hi : v;
 
-        /// <summary>당일 몇 번째 1분봉인가 (1..390, 09:01 끝나는 봉이 1). 주말에는 390</summary>
+        /// <summary>당일 몇 번째 1분봉인가 (09:01 끝나는 봉이 1, 15:30 뒤에도 지금 분까지 센다). 주말에는 390</summary>
         private static int MinuteIndex(DateTime now)
         {
             if (now.Date != SessionDay) return 390;
             int m = (int)Math.Floor((now - now.Date.AddHours(9)).TotalMinutes) + 1;
-            return m < 1 ? 1 : m > 390 ? 390 : m;
+            return m < 1 ? 1 : m;
         }
 
-        /// <summary>하루치 1분봉 390개: 일봉의 시가에서 종가로 가는 브라운 다리, 고가·저가를 정확히 지난다</summary>
-        private static List<Bar> GenMinutes(Instrument ins, Bar day)
+        /// <summary>하루치 1분봉 n개(보통 390): 일봉의 시가에서 종가로 가는 브라운 다리, 고가·저가를 정확히 지난다</summary>
+        private static List<Bar> GenMinutes(Instrument ins, Bar day, int n = 390)
         {
-            const int n = 390;
             var r = new Random(Seed(ins.Code) ^ (int)(day.Time.Ticks / TimeSpan.TicksPerDay));
             var w = new double[n + 1];
             for (int i = 1; i <= n; i++) w[i] = w[i - 1] + Gauss(r);
@@ -248,7 +250,7 @@ namespace StandIn.Market
             lock (Sync) { var i = Get(code); return i == null ? new List<Bar>() : i.Days.Select(b => b.Copy()).ToList(); }
         }
 
-        /// <summary>어느 날의 1분봉 (09:01..15:30). 당일은 지금까지, 거래일이 아니면 빈 목록</summary>
+        /// <summary>어느 날의 1분봉 (09:01..15:30). 당일은 지금 분까지, 거래일이 아니면 빈 목록</summary>
         public static List<Bar> MinuteBars(string code, DateTime day)
         {
             lock (Sync)
@@ -263,10 +265,24 @@ namespace StandIn.Market
 
         private static Bar CurrentMinute(Instrument i)
         {
-            int m = MinuteIndex(DateTime.Now);
+            int m = MinuteIndex(Now);
             while (i.TodayMinutes.Count < m)
                 i.TodayMinutes.Add(new Bar { Time = SessionDay.AddHours(9).AddMinutes(i.TodayMinutes.Count + 1), Open = i.Price, High = i.Price, Low = i.Price, Close = i.Price });
             return i.TodayMinutes[i.TodayMinutes.Count - 1];
+        }
+
+        /// <summary>30초봉: 1분봉 하나를 시가→중간값, 중간값→종가 두 봉으로 나눈다 (1분보다 짧은 봉이 없어서)</summary>
+        public static List<Bar> HalfMinutes(List<Bar> mins)
+        {
+            var res = new List<Bar>();
+            foreach (var m in mins)
+            {
+                double mid = RoundToTick((m.Open + m.Close) / 2);
+                long v1 = m.Volume / 2;
+                res.Add(new Bar { Time = m.Time.AddSeconds(-30), Open = m.Open, Close = mid, High = Math.Max(m.Open, mid), Low = Math.Min(m.Open, mid), Volume = v1, Amount = v1 * mid });
+                res.Add(new Bar { Time = m.Time, Open = mid, Close = m.Close, High = Math.Max(m.High, mid), Low = Math.Min(m.Low, mid), Volume = m.Volume - v1, Amount = m.Amount - v1 * mid });
+            }
+            return res;
         }
 
         private static void RefillBook(Instrument i)
@@ -303,7 +319,7 @@ namespace StandIn.Market
             m.Close = price; m.High = Math.Max(m.High, price); m.Low = Math.Min(m.Low, price);
             m.Volume += volume; m.Amount += volume * price;
             RefillBook(i);
-            Traded?.Invoke(i, new TradePrint { Time = DateTime.Now, Price = price, Volume = volume, BuySide = buySide });
+            Traded?.Invoke(i, new TradePrint { Time = Now, Price = price, Volume = volume, BuySide = buySide });
             BookChanged?.Invoke(i);
             // 정적 VI: 직전 단일가(처음엔 기준가)에서 10% 벗어나면 발동, 2분 뒤 해제
             if (!i.ViActive && Math.Abs(price - i.ViRef) >= i.ViRef * 0.10)

@@ -34,7 +34,7 @@ namespace XingApiStandIn
             Row Make(string exch)
             {
                 var d = i.Today;
-                return new Row { ["chetime"] = Now, ["sign"] = Sign(i), ["change"] = Math.Abs(i.Price - i.BasePrice), ["drate"] = Rate(i), ["price"] = i.Price,
+                return new Row { ["chetime"] = t.Time.ToString("HHmmss"), ["sign"] = Sign(i), ["change"] = Math.Abs(i.Price - i.BasePrice), ["drate"] = Rate(i), ["price"] = i.Price,
                     ["opentime"] = "090000", ["open"] = d.Open, ["high"] = d.High, ["low"] = d.Low, ["cgubun"] = t.BuySide ? "+" : "-", ["cvolume"] = t.Volume,
                     ["volume"] = d.Volume, ["value"] = d.Amount / 1e6, ["offerho"] = i.Ask(0), ["bidho"] = i.Bid(0), ["status"] = "00",
                     ["jnilvolume"] = i.Days[i.Days.Count - 2].Volume, ["shcode"] = i.Code, ["exchname"] = exch };

@@ -83,12 +83,12 @@ namespace XingApiStandIn
             days.GroupBy(b => key(b.Time)).Select(g => new Bar { Time = g.Last().Time, Open = g.First().Open, High = g.Max(b => b.High), Low = g.Min(b => b.Low),
                 Close = g.Last().Close, Volume = g.Sum(b => b.Volume), Amount = g.Sum(b => b.Amount) }).ToList();
 
-        // t8412 (종목) / t8418 (지수) N분봉: edate(또는 연속 cts_date+cts_time)부터 거슬러 영업일마다, sdate 까지, 최근 qrycnt 개
+        // t8412 (종목) / t8418 (지수) N분봉 (ncnt 0 = 30초봉): edate(또는 연속 cts_date+cts_time)부터 거슬러 영업일마다, sdate 까지, 최근 qrycnt 개
         private static Reply Minutes(string tr, Dictionary<string, string> q, bool index)
         {
             var i = Market.Get(G(q, "shcode"));
             if (i == null || i.IsIndex != index) return Reply.Error("01009", "종목(업종)코드가 올바르지 않습니다.", true);
-            int ncnt = Math.Max(1, I(q, "ncnt")), n = Count(I(q, "qrycnt")), nday = I(q, "nday");
+            int ncnt = I(q, "ncnt"), n = Count(I(q, "qrycnt")), nday = I(q, "nday");
             DateTime? cd = D(G(q, "cts_date"));
             DateTime bound = DateTime.MaxValue;
             if (cd != null && DateTime.TryParseExact(G(q, "cts_time").PadRight(6, '0').Substring(0, 6), "HHmmss", CultureInfo.InvariantCulture, DateTimeStyles.None, out var ct))
@@ -101,9 +101,10 @@ namespace XingApiStandIn
                 if (got.Count > n || (nday > 0 && daysUsed >= nday)) break;
                 daysUsed++;
                 var one = Market.MinuteBars(i.Code, day);
-                var agg = one.GroupBy(b => (int)((b.Time - day.AddHours(9)).TotalMinutes - 1) / ncnt)
-                    .Select(g => new Bar { Time = day.AddHours(9).AddMinutes(Math.Min(390, (g.Key + 1) * ncnt)), Open = g.First().Open, High = g.Max(b => b.High),
-                        Low = g.Min(b => b.Low), Close = g.Last().Close, Volume = g.Sum(b => b.Volume), Amount = g.Sum(b => b.Amount) })
+                int close = one.Count > 390 ? int.MaxValue : 390;   // 15:30 에 닫힌 날은 마지막 묶음이 15:30 에 끝난다
+                var agg = (ncnt <= 0 ? Market.HalfMinutes(one) : one.GroupBy(b => (int)((b.Time - day.AddHours(9)).TotalMinutes - 1) / ncnt)
+                    .Select(g => new Bar { Time = day.AddHours(9).AddMinutes(Math.Min(close, (g.Key + 1) * ncnt)), Open = g.First().Open, High = g.Max(b => b.High),
+                        Low = g.Min(b => b.Low), Close = g.Last().Close, Volume = g.Sum(b => b.Volume), Amount = g.Sum(b => b.Amount) }).ToList())
                     .Where(b => b.Time <= bound).ToList();
                 got.InsertRange(0, agg);
             }
