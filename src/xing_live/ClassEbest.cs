@@ -48,6 +48,7 @@ namespace HEALER
                 client.OnMessage += (s, e) => RawQuery.DispatchMessage(e.RequestID, e.MsgCode, e.Message, e.IsError);
                 client.OnReleaseData += (s, reqId) => RawQuery.DispatchRelease(reqId);
                 client.OnLogin += Client_OnLogin;
+                client.OnReceiveLinkData += (s, e) => { if (GlobalSetting.isFromHts) GlobalCurrent.종목선정((e.sLinkData ?? "").Trim()); };   // HTS에서 고른 종목
             }
 
             string host = isReal ? "hts.ebestsec.co.kr" : "demo.ebestsec.co.kr";

@@ -1,6 +1,6 @@
 // 대역(stand-in): LS증권 xingAPI.dll 의 ETK_* 함수 (와 LS 거래 서버) — 여기서는 구할 수 없다.
 // native/xingapi.c 가 ETK_* 호출을 Etk.Call(번호, 인자…) 로 넘긴다. 소켓은 열지 않는다: 시장과 계좌는 StandIn.Market.
-// 답은 실제처럼 창 메시지로 온다 (XplatUI.PostMessage): 0x405 로그인, 0x403 TR(1 블록, 2 메시지, 4 해제), 0x404 실시간.
+// 답은 실제처럼 창 메시지로 온다 (XplatUI.PostMessage): 0x405 로그인, 0x403 TR(1 블록, 2 메시지, 4 해제), 0x404 실시간, 0x408 HTS 연동(LinkFromHts).
 // TR 답은 ETK_Request 가 돌아간 뒤(약 50ms 뒤) 전용 스레드가 순서대로 올린다.
 using System;
 using System.Collections.Concurrent;
@@ -50,7 +50,8 @@ namespace XingApiStandIn
                     case 19: _lastError = -3; return -3;          // ETK_RequestService: 대역이 다루는 서비스 없음
                     case 20: return 1;                             // ETK_RequestLinkToHTS: 연동할 HTS 없음, 받기만 한다
                     case 21: return Decompress(P(a1), P(a2), (int)a3);
-                    case 22: case 23: return 0;                    // ADLINK 등록/해제: 오는 링크 없음
+                    case 22: _linkWnds[P(a1)] = true; return 0;   // ADLINK 등록: HTS 연동은 LinkFromHts 로 (HTS 는 없다)
+                    case 23: _linkWnds.TryRemove(P(a1), out _); return 0;
                 }
             }
             catch (Exception ex) { Console.Error.WriteLine("[xingAPI 대역] " + fn + ": " + ex); }
@@ -222,6 +223,23 @@ namespace XingApiStandIn
             Marshal.Copy(src, b, 0, len);
             Marshal.Copy(b, 0, dst, len);
             return len;
+        }
+
+        // ---------------- HTS 연동 (ADLINK) ----------------
+        private static readonly ConcurrentDictionary<IntPtr, bool> _linkWnds = new ConcurrentDictionary<IntPtr, bool>();
+
+        /// <summary>HTS 가 연동을 보낸 것처럼: 등록한 창마다 0x408, lParam = LINKDATA_RECV_MSG (sLinkName[32], sLinkData[32], sFiller[64]). 받은 창 수</summary>
+        public static int LinkFromHts(string linkName, string data)
+        {
+            foreach (var wnd in _linkWnds.Keys)
+            {
+                IntPtr p = Pooled(Marshal.AllocHGlobal(128));
+                for (int i = 0; i < 128; i++) Marshal.WriteByte(p, i, 0);
+                Fixed(p, 0, 32, linkName);
+                Fixed(p, 32, 32, data);
+                Enqueue(new Item { Wnd = wnd, Msg = _base + 8, W = IntPtr.Zero, L = p, Due = DateTime.UtcNow });
+            }
+            return _linkWnds.Count;
         }
 
         // ---------------- 실시간 등록 ----------------

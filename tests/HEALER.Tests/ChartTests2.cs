@@ -126,6 +126,34 @@ namespace HEALER.Tests
         }
 
         [Fact]
+        public void 초30_으로_바꾸면_30초_간격의_봉을_그린다()
+        {
+            ChartUi.SelectDay("035420");
+            ChartUi.Ui(() => ChartUi.Get<DevExpress.XtraEditors.CheckButton>("btn30s").Checked = true);
+            Assert.True(TestEnv.Until(() => ChartUi.Ui(() => ChartUi.Get<int>("joogiInt") == 0 && ChartUi.Get<int>("_chartExpectJoogi") == -1
+                && ChartUi.Get<DateTime[]>("viewTime")?.Any(t => t.TimeOfDay != TimeSpan.Zero) == true)));
+            DateTime[] shown = ChartUi.Ui(() => ChartUi.Get<DateTime[]>("viewTime"));
+            var sameDay = shown.Zip(shown.Skip(1), (a, b) => (a, b)).Where(p => p.a.Date == p.b.Date).ToList();
+            Assert.True(sameDay.Count > 10);
+            Assert.All(sameDay, p => Assert.Equal(TimeSpan.FromSeconds(30), p.b - p.a));
+            Assert.Equal(shown.Length, ChartUi.CandleCount());
+        }
+
+        [Fact]
+        public void HTS에서_를_켜면_HTS_가_보낸_종목을_고르고_끄면_고르지_않는다()
+        {
+            ChartUi.SelectDay("005930");
+            ChartUi.Ui(() => ChartUi.Get<DevExpress.XtraEditors.CheckEdit>("chkHtsFrom").Checked = true);
+            XingApiStandIn.Etk.LinkFromHts("&STOCK_CODE", "000660");
+            Assert.True(TestEnv.Until(() => ChartUi.Ui(() => ChartUi.Chart.currentJmCode) == "000660"));
+
+            ChartUi.Ui(() => ChartUi.Get<DevExpress.XtraEditors.CheckEdit>("chkHtsFrom").Checked = false);
+            XingApiStandIn.Etk.LinkFromHts("&STOCK_CODE", "035720");
+            Thread.Sleep(500);
+            Assert.Equal("000660", ChartUi.Ui(() => ChartUi.Chart.currentJmCode));
+        }
+
+        [Fact]
         public void 보이는_캔들_내보내기는_머리줄과_보이는_봉마다_한_줄을_쓴다()
         {
             ChartUi.SelectDay("035720");
