@@ -55,7 +55,7 @@ namespace HEALER.Tests
         // 차트에서 종목을 고른 상태로 호가창을 연다
         private FrmHoga 호가창(string code)
         {
-            GlobalCurrent.현재종목코드 = code;
+            _f.Ui(() => GlobalCurrent.종목선정(code));                 // 프로그램에서 종목을 고르듯 (차트도 따라간다)
             Broker.Current.SubscribeReal(code);
             FrmHoga h = Open<FrmHoga>("btn호가");
             Assert.True(TestEnv.Until(() => _f.Ui(() => Get<GridView>(h, "dgvHoga").RowCount) > 0));
