@@ -27,6 +27,9 @@ namespace HEALER
             this.btn매매설정 = new DevExpress.XtraEditors.SimpleButton();
             this.btn룰북 = new DevExpress.XtraEditors.SimpleButton();
             this.btn설정 = new DevExpress.XtraEditors.SimpleButton();
+            this.chk예약매수 = new DevExpress.XtraEditors.CheckEdit();
+            this.chk익절 = new DevExpress.XtraEditors.CheckEdit();
+            this.chk손절 = new DevExpress.XtraEditors.CheckEdit();
             ((System.ComponentModel.ISupportInitialize)(this.splitContainerControl1)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.splitContainerLeft)).BeginInit();
             this.SuspendLayout();
@@ -70,6 +73,11 @@ namespace HEALER
             this.btn매매설정.Name = "btn매매설정"; this.btn매매설정.Text = "매매설정"; this.btn매매설정.Click += new System.EventHandler(this.btn매매설정_Click);
             this.btn룰북.Name = "btn룰북"; this.btn룰북.Text = "룰북"; this.btn룰북.Click += new System.EventHandler(this.btn룰북_Click);
             this.btn설정.Name = "btn설정"; this.btn설정.Text = "설정"; this.btn설정.Click += new System.EventHandler(this.btn설정_Click);
+            // 자동매매 켜기/끄기 (TradingOperation.매수가능/익절가능/손절가능)
+            this.pnl메뉴.Controls.AddRange(new System.Windows.Forms.Control[] { this.chk예약매수, this.chk익절, this.chk손절 });
+            this.chk예약매수.Name = "chk예약매수"; this.chk예약매수.Properties.Caption = "예약매수"; this.chk예약매수.AutoSize = true; this.chk예약매수.CheckedChanged += new System.EventHandler(this.chk자동매매_CheckedChanged);
+            this.chk익절.Name = "chk익절"; this.chk익절.Properties.Caption = "익절"; this.chk익절.AutoSize = true; this.chk익절.CheckedChanged += new System.EventHandler(this.chk자동매매_CheckedChanged);
+            this.chk손절.Name = "chk손절"; this.chk손절.Properties.Caption = "손절"; this.chk손절.AutoSize = true; this.chk손절.CheckedChanged += new System.EventHandler(this.chk자동매매_CheckedChanged);
             // 
             // FrmMain
             // 
@@ -97,5 +105,8 @@ namespace HEALER
         internal DevExpress.XtraEditors.SimpleButton btn매매설정;
         internal DevExpress.XtraEditors.SimpleButton btn룰북;
         internal DevExpress.XtraEditors.SimpleButton btn설정;
+        internal DevExpress.XtraEditors.CheckEdit chk예약매수;
+        internal DevExpress.XtraEditors.CheckEdit chk익절;
+        internal DevExpress.XtraEditors.CheckEdit chk손절;
     }
 }

@@ -16,7 +16,7 @@ namespace HEALER
 
         private void btn잔고_Click(object sender, EventArgs e)
         {
-            if (_frmHaveNone == null || _frmHaveNone.IsDisposed) _frmHaveNone = new FrmHaveNone();
+            if (_frmHaveNone == null || _frmHaveNone.IsDisposed) { _frmHaveNone = new FrmHaveNone(); _frmHaveNone.계좌설정불러옴 += 자동매매표시; }
             _frmHaveNone.Show();
             _frmHaveNone.Activate();
         }

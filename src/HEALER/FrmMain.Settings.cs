@@ -32,5 +32,27 @@ namespace HEALER
         {
             using (var f = new FrmKeySetting()) f.ShowDialog(this);
         }
+
+        private bool _자동매매표시중;
+
+        /// <summary>불러온 자동매매 스위치를 체크박스에 (시작 때, 계좌를 골라 그 계좌 설정을 불러온 뒤)</summary>
+        private void 자동매매표시()
+        {
+            _자동매매표시중 = true;
+            chk예약매수.Checked = TradingOperation.매수가능;
+            chk익절.Checked = TradingOperation.익절가능;
+            chk손절.Checked = TradingOperation.손절가능;
+            _자동매매표시중 = false;
+        }
+
+        private void chk자동매매_CheckedChanged(object sender, EventArgs e)
+        {
+            if (_자동매매표시중) return;
+            TradingOperation.매수가능 = chk예약매수.Checked;
+            TradingOperation.익절가능 = chk익절.Checked;
+            TradingOperation.손절가능 = chk손절.Checked;
+            try { GlobalSetting.SaveTradeSetting(); }
+            catch { /* 저장 실패해도 스위치는 이미 바뀜 (ucTradingEdit 와 같이) */ }
+        }
     }
 }

@@ -10,6 +10,7 @@ namespace HEALER
         public FrmMain()
         {
             InitializeComponent();
+            자동매매표시();
             차트붙이기();
             if (Broker.Current != null)
                 Text = "HEALER - " + Broker.Current.BrokerName + " " + Broker.Current.ServerModeText + " · " + GlobalValue.LoginId + (Broker.Current.IsConnected ? " 로그인" : " 접속 끊김");

@@ -49,6 +49,19 @@ namespace HEALER.Tests
             };
         }
 
+        // 다음 메시지 상자의 본문을 읽고 닫는다 (Mono 의 MessageBoxForm)
+        public string ReadBox()
+        {
+            Form box = null;
+            Assert.True(TestEnv.Until(() => (box = Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.GetType().Name == "MessageBoxForm"))) != null));
+            return Ui(() =>
+            {
+                string text = (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box);
+                box.DialogResult = DialogResult.OK;
+                return text;
+            });
+        }
+
         // 셀 편집기를 열고 text 를 쳐서 닫는다
         public void Type(GridView v, int rowHandle, string field, string text) => Ui(() =>
         {

@@ -161,19 +161,25 @@ namespace HEALER.Tests
             _f.Ui(() => h.Close());
         }
 
-        [Fact]
-        public void 잔고창은_계좌를_고르면_보유를_보이고_고른_보유를_매도한다()
+        // 잔고창의 계좌 라벨을 눌러 계좌 선택 창에 비밀번호를 넣고 확인한다 (UI 스레드 타이머는 모달 루프 안에서 돈다)
+        private void 계좌선택(FrmHaveNone w, string pw)
         {
-            FrmHaveNone w = Open<FrmHaveNone>("btn잔고");
             var t = _f.Ui(() => new Timer { Interval = 50, Enabled = true });
             t.Tick += (s, e) =>
             {
                 if (!(Application.OpenForms.OfType<FrmAccountSelect>().FirstOrDefault() is FrmAccountSelect a)) return;
                 t.Dispose();
-                LeftFx.All<TextEdit>(a).Single().Text = LsSessionFixture.Password;
+                LeftFx.All<TextEdit>(a).Single().Text = pw;
                 LeftFx.All<SimpleButton>(a).Single(b => b.Text == "확인").PerformClick();
             };
             _f.Ui(() => typeof(FrmHaveNone).GetMethod("LblAcc_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(w, new object[] { null, EventArgs.Empty }));
+        }
+
+        [Fact]
+        public void 잔고창은_계좌를_고르면_보유를_보이고_고른_보유를_매도한다()
+        {
+            FrmHaveNone w = Open<FrmHaveNone>("btn잔고");
+            계좌선택(w, LsSessionFixture.Password);
 
             GridView have = Get<GridView>(w, "dgvHave");
             Assert.True(TestEnv.Until(() => _f.Ui(() => have.LocateByValue("종목코드", "005930")) >= 0));
@@ -192,6 +198,53 @@ namespace HEALER.Tests
         }
 
         [Fact]
+        public void 잔고창에서_계좌_비밀번호가_틀리면_증권사의_거부를_보인다()
+        {
+            FrmHaveNone w = Open<FrmHaveNone>("btn잔고");
+            try
+            {
+                계좌선택(w, "1111");
+                Assert.Contains("계좌 비밀번호가 일치하지 않습니다", _f.ReadBox());
+            }
+            finally
+            {
+                계좌선택(w, LsSessionFixture.Password);
+                _f.Ui(() => w.Close());
+            }
+        }
+
+        [Fact]
+        public void 계좌를_고른_뒤_저장한_매매설정은_새로_시작해_그_계좌를_고르면_다시_불러온다()
+        {
+            GlobalValue.LoginId = "tester";                                         // 로그인 창이 정하는 값 (ProfileDir = 로그인 ID·계좌)
+            FrmHaveNone w = Open<FrmHaveNone>("btn잔고");
+            계좌선택(w, LsSessionFixture.Password);
+            TradingOperation.매매설정추가(new 매매설정(GlobalValue.jmDic["035420"]) { 예약매수금액 = 3_000_000 });
+            _f.Ui(() => _f.Main.chk익절.Checked = true);                             // 스위치와 매매설정을 저장한다
+            try
+            {
+                // 새로 시작: 로그인은 계좌를 비우고, Program.로그인후준비 가 (계좌 전의) 설정을 불러온다
+                Boyoo.현재계좌번호 = Boyoo.현재계좌비밀번호 = null;
+                TradingOperation.Cnt매매설정 = 0;
+                TradingOperation.익절가능 = false;
+                GlobalSetting.LoadAlarmSetting();
+                GlobalSetting.LoadTradeSetting();
+                Assert.Null(TradingOperation.매매설정찾기("035420"));
+
+                계좌선택(w, LsSessionFixture.Password);
+                Assert.Equal(3_000_000, TradingOperation.매매설정찾기("035420").예약매수금액);
+                Assert.True(TradingOperation.익절가능);
+                Assert.True(_f.Ui(() => _f.Main.chk익절.Checked));
+            }
+            finally
+            {
+                _f.Ui(() => _f.Main.chk익절.Checked = false);
+                TradingOperation.매매설정제거("035420");
+                _f.Ui(() => w.Close());
+            }
+        }
+
+        [Fact]
         public void 예약매수는_가격이_호가를_넘으면_사고_손절은_손절호가_아래에서_판다()
         {
             JM jm = GlobalValue.jmDic["293490"];
@@ -200,8 +253,7 @@ namespace HEALER.Tests
             double p = Market.Get(jm.종목코드).Price;
             var m = new 매매설정(jm) { 예약매수스위치 = true, 예약매수금액 = (long)(p * 12), 예약매수호가 = (long)Market.RoundToTick(p * 1.02) };
             TradingOperation.매매설정추가(m);
-            TradingOperation.매수가능 = true;
-            TradingOperation.손절가능 = true;
+            _f.Ui(() => _f.Main.chk예약매수.Checked = _f.Main.chk손절.Checked = true);   // 메인 창의 자동매매 스위치
             try
             {
                 Market.Trade(jm.종목코드, Market.RoundToTick(p * 1.01), 10);           // 호가 아래: 사지 않는다
@@ -219,7 +271,7 @@ namespace HEALER.Tests
             }
             finally
             {
-                TradingOperation.매수가능 = TradingOperation.손절가능 = false;
+                _f.Ui(() => _f.Main.chk예약매수.Checked = _f.Main.chk손절.Checked = false);
                 TradingOperation.매매설정제거(jm.종목코드);
             }
         }

@@ -44,18 +44,7 @@ namespace HEALER.Tests
         private static C Named<C>(Control root, string name) where C : Control => LeftFx.All<C>(root).Single(c => c.Name == name);
         private static GridView Grid(Control root, string name) => LeftFx.All<DevExpress.XtraGrid.GridControl>(root).Select(g => (GridView)g.MainView).Single(v => v.Name == name);
 
-        // 다음 메시지 상자의 본문을 읽고 닫는다 (Mono 의 MessageBoxForm)
-        private string ReadBox()
-        {
-            Form box = null;
-            Assert.True(TestEnv.Until(() => (box = _f.Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.GetType().Name == "MessageBoxForm"))) != null));
-            return _f.Ui(() =>
-            {
-                string text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
-                box.DialogResult = DialogResult.OK;
-                return text;
-            });
-        }
+        private string ReadBox() => _f.ReadBox();
 
         // 종목 그리드에서 종목을 더블클릭
         private void 종목더블클릭(Form frm, string code)

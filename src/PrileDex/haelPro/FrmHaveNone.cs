@@ -89,6 +89,7 @@ namespace HEALER
             InitializeComponent();
             if (Broker.Current != null)
                 this.Text = this.Text + "  " + Broker.Current.BrokerName;
+            if (Broker.Current != null) { Broker.Current.CashReceived += Broker_조회결과; Broker.Current.HaveReceived += Broker_조회결과; Broker.Current.NoneReceived += Broker_조회결과; }
             GlobalSetting.ApplyGridColumnMenuAll(this);
             InitDataTables();
             BindGrids();
@@ -189,6 +190,18 @@ namespace HEALER
             bool jFix = !rdoJJSijangga.Checked; txtPriceJJFix.Enabled = jFix; txtPriceJJFix.BackColor = jFix ? SystemColors.Window : SystemColors.Control;
         }
 
+        /// <summary>계좌를 고르고 그 계좌의 매매·알람 설정을 불러온 뒤 (메인 창의 자동매매 체크박스)</summary>
+        public event Action 계좌설정불러옴;
+        private string _조회거부;   // 이미 알린 거부 사유 (예수금·잔고 조회가 같은 사유로 함께 거부된다)
+
+        // 증권사가 예수금·잔고·미체결 조회를 거부하면 (계좌 비밀번호 오류 등) 그 메시지를 알린다
+        private void Broker_조회결과(bool ok, string msg)
+        {
+            if (ok || msg == _조회거부) return;
+            _조회거부 = msg;
+            UiNotify.ShowAsync(msg, "잔고/미체결 조회");
+        }
+
         // ─── 계좌선택 ────────────────────────────────────────────
         private void LblAcc_Click(object sender, EventArgs e)
         {
@@ -206,6 +219,13 @@ namespace HEALER
                 Boyoo.마지막계좌번호 = Boyoo.현재계좌번호;
                 Boyoo.마지막계좌비밀번호 = Boyoo.현재계좌비밀번호;
                 try { GlobalSetting.SaveAccountSetting(); } catch { }
+                // 설정 폴더(ProfileDir)가 이 계좌의 것이 됐다: 시작 때처럼 그 계좌의 매매·알람 설정을 불러온다
+                TradingOperation.Cnt매매설정 = 0;
+                TradingOperation.매수가능 = TradingOperation.익절가능 = TradingOperation.손절가능 = false;
+                GlobalSetting.LoadTradeSetting();
+                GlobalSetting.LoadAlarmSetting();
+                계좌설정불러옴?.Invoke();
+                _조회거부 = null;
                 ClassEbest.RequestToLS_T0424Have();
             }
         }
@@ -504,6 +524,7 @@ namespace HEALER
         protected override void OnFormClosing(System.Windows.Forms.FormClosingEventArgs e)
         {
             tiRefresh?.Stop(); tiRefresh?.Dispose();
+            if (Broker.Current != null) { Broker.Current.CashReceived -= Broker_조회결과; Broker.Current.HaveReceived -= Broker_조회결과; Broker.Current.NoneReceived -= Broker_조회결과; }
             base.OnFormClosing(e);
         }
 
