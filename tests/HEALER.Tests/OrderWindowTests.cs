@@ -41,7 +41,7 @@ namespace HEALER.Tests
     public class OrderWindowTests : IClassFixture<OrderFx>
     {
         private readonly LeftFx _f;
-        public OrderWindowTests(OrderFx fx) { _f = fx.F; }
+        public OrderWindowTests(OrderFx fx) { _f = fx.F; ChartUi.CloseNotices(); }   // 앞 테스트가 남긴 알림 상자는 메인 창을 막는다
 
         private static T Get<T>(object o, string name) =>
             (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
@@ -235,6 +235,8 @@ namespace HEALER.Tests
             }
             finally
             {
+                System.Threading.Thread.Sleep(500);
+                ChartUi.CloseNotices();                                          // 예수금·잔고·미체결 거부가 따로 온 알림
                 계좌선택(w, LsSessionFixture.Password);
                 _f.Ui(() => w.Close());
             }
