@@ -221,6 +221,7 @@ namespace HEALER.Tests
             계좌선택(w, LsSessionFixture.Password);
             TradingOperation.매매설정추가(new 매매설정(GlobalValue.jmDic["035420"]) { 예약매수금액 = 3_000_000 });
             _f.Ui(() => _f.Main.chk익절.Checked = true);                             // 스위치와 매매설정을 저장한다
+            _f.Ui(() => w.Close());
             try
             {
                 // 새로 시작: 로그인은 계좌를 비우고, Program.로그인후준비 가 (계좌 전의) 설정을 불러온다
@@ -230,7 +231,9 @@ namespace HEALER.Tests
                 GlobalSetting.LoadAlarmSetting();
                 GlobalSetting.LoadTradeSetting();
                 Assert.Null(TradingOperation.매매설정찾기("035420"));
+                System.Threading.Thread.Sleep(1000);                                 // 앞 체결 뒤의 재조회(빈 계좌라 거부된다)가 지나간 뒤
 
+                w = Open<FrmHaveNone>("btn잔고");
                 계좌선택(w, LsSessionFixture.Password);
                 Assert.Equal(3_000_000, TradingOperation.매매설정찾기("035420").예약매수금액);
                 Assert.True(TradingOperation.익절가능);
