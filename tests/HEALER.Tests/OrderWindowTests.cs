@@ -202,6 +202,14 @@ namespace HEALER.Tests
             _f.Ui(() => typeof(FrmHaveNone).GetMethod("LblAcc_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(w, new object[] { null, EventArgs.Empty }));
         }
 
+        // 메인 창의 매매설정 버튼으로 연 창: 종목 목록을 처음 불러온 뒤 (그때 매매설정 목록도 한 번 그린다)
+        private GridView 매매설정창목록()
+        {
+            FrmTradeSetting w = Open<FrmTradeSetting>("btn매매설정");
+            Assert.True(TestEnv.Until(() => _f.Ui(() => Get<bool>(w, "종목로드완료"))));
+            return Get<GridView>(w, "gv매매설정");
+        }
+
         [Fact]
         public void 잔고창은_계좌를_고르면_보유를_보이고_고른_보유를_매도한다()
         {
@@ -261,10 +269,13 @@ namespace HEALER.Tests
                 GlobalSetting.LoadTradeSetting();
                 Assert.Null(TradingOperation.매매설정찾기("035420"));
                 System.Threading.Thread.Sleep(1000);                                 // 앞 체결 뒤의 재조회(빈 계좌라 거부된다)가 지나간 뒤
+                GridView 목록 = 매매설정창목록();                                     // 계좌를 고르기 전에 연 매매설정 창
+                Assert.True(_f.Ui(() => 목록.LocateByValue("종목코드", "035420")) < 0);
 
                 w = Open<FrmHaveNone>("btn잔고");
                 계좌선택(w, LsSessionFixture.Password);
                 Assert.Equal(3_000_000, TradingOperation.매매설정찾기("035420").예약매수금액);
+                Assert.True(TestEnv.Until(() => _f.Ui(() => 목록.LocateByValue("종목코드", "035420")) >= 0));
                 Assert.True(TradingOperation.익절가능);
                 Assert.True(_f.Ui(() => _f.Main.chk익절.Checked));
             }
@@ -322,13 +333,18 @@ namespace HEALER.Tests
             var m = new 매매설정(jm) { 손절스위치 = true, 손절_일간하락율 = 1 };
             TradingOperation.매매설정추가(m);
             TradingOperation.손절가능 = true;
+            GridView 목록 = 매매설정창목록();
+            TradingOperation.On매매설정변경됨(jm.종목코드);                              // 차트의 매매 편집을 마칠 때처럼
+            string 손절칸() => _f.Ui(() => 목록.GetRowCellDisplayText(목록.LocateByValue("종목코드", jm.종목코드), "손절"));
             try
             {
+                Assert.True(TestEnv.Until(() => 손절칸() == "ON"));
                 System.Threading.Thread.Sleep(1500);
                 Assert.True(m.손절스위치);                                               // 1 % 안쪽: 팔지 않는다
                 Market.Trade(jm.종목코드, Market.RoundToTick(b * 0.98), 10);             // 약 -2 %
                 Assert.True(TestEnv.Until(() => jm.have.보유수량 == 0));
                 Assert.False(m.손절스위치);
+                Assert.True(TestEnv.Until(() => 손절칸() == "OFF"));                     // 열린 매매설정 창도 꺼진 스위치를 보인다
             }
             finally
             {

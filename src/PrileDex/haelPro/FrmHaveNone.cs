@@ -225,6 +225,7 @@ namespace HEALER
                 GlobalSetting.LoadTradeSetting();
                 GlobalSetting.LoadAlarmSetting();
                 계좌설정불러옴?.Invoke();
+                TradingOperation.On매매설정변경됨("");   // 열린 매매설정 창이 이 계좌의 목록을 다시 그린다
                 _조회거부 = null;
                 ClassEbest.RequestToLS_T0424Have();
             }

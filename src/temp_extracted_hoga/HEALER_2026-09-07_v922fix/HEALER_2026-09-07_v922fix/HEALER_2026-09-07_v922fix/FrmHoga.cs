@@ -135,7 +135,7 @@ namespace HEALER
 
             // 발동 시 스위치 OFF 즉시 저장 → 재시작 후 재매수 방지
             m.예약매수스위치 = false;
-            매매설정즉시저장();
+            매매설정즉시저장(m.jm.종목코드);
 
             string 신용구분 = "000";
             if (m.신용매수스위치)
@@ -175,7 +175,7 @@ namespace HEALER
                     m.익절실행여부1 = true;
                     m.익절완료일1 = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                     남은가능 -= qty;
-                    매매설정즉시저장();
+                    매매설정즉시저장(m.jm.종목코드);
                 }
             }
             if (남은가능 <= 0) return;
@@ -189,7 +189,7 @@ namespace HEALER
                     m.익절실행여부2 = true;
                     m.익절완료일2 = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                     남은가능 -= qty;
-                    매매설정즉시저장();
+                    매매설정즉시저장(m.jm.종목코드);
                 }
             }
             if (남은가능 <= 0) return;
@@ -203,7 +203,7 @@ namespace HEALER
                     m.익절실행여부3 = true;
                     m.익절완료일3 = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                     남은가능 -= qty;
-                    매매설정즉시저장();
+                    매매설정즉시저장(m.jm.종목코드);
                 }
             }
             if (남은가능 <= 0) return;
@@ -217,7 +217,7 @@ namespace HEALER
                     m.익절실행여부4 = true;
                     m.익절완료일4 = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                     남은가능 -= qty;
-                    매매설정즉시저장();
+                    매매설정즉시저장(m.jm.종목코드);
                 }
             }
             if (남은가능 <= 0) return;
@@ -229,12 +229,13 @@ namespace HEALER
                 {
                     m.익절실행여부5 = true;
                     m.익절완료일5 = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                    매매설정즉시저장();
+                    매매설정즉시저장(m.jm.종목코드);
                 }
             }
         }
 
-        private static void 매매설정즉시저장()
+        // 종목코드: 발동·복원으로 바뀐 종목 — 열린 매매설정 창이 다시 그린다
+        private static void 매매설정즉시저장(string 종목코드 = null)
         {
             try { GlobalSetting.SaveTradeSetting(); }
             catch (Exception e)
@@ -249,6 +250,7 @@ namespace HEALER
                         "매매설정 저장 실패");
                 }
             }
+            if (종목코드 != null) On매매설정변경됨(종목코드);
         }
 
         // ───────────────── 손절 ─────────────────
@@ -285,7 +287,7 @@ namespace HEALER
             if (송신 > 0)
             {
                 m.손절스위치 = false;
-                매매설정즉시저장();
+                매매설정즉시저장(m.jm.종목코드);
             }
         }
 
@@ -381,7 +383,7 @@ namespace HEALER
                 if (복원항목 == null) return;
 
                 m.거부복원시각 = DateTime.Now;
-                매매설정즉시저장();
+                매매설정즉시저장(ord.종목코드);
                 MyLog.AddLogMM($"[자동매매] {ord.종목코드} {ord.로직} 주문 몰수({사유}) → {복원항목} 복원 — {거부재발동쿨다운분}분 유예 후 조건 충족 시 재발동");
                 string 종목명 = GlobalValue.jmDic.TryGetValue(ord.종목코드 ?? "", out JM jm) && jm != null ? jm.종목명 : "";
                 UiNotify.ShowAsync($"자동매매 주문이 거부/실패하여 트리거를 복원했습니다.\n\n종목: {종목명}({ord.종목코드})\n로직: {ord.로직}  {ord.주문수량int}주\n사유: {사유}\n\n{거부재발동쿨다운분}분 후 조건 충족 시 재발동합니다. 원치 않으면 매매설정을 확인하세요.",
