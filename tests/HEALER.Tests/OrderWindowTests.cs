@@ -145,8 +145,40 @@ namespace HEALER.Tests
             _f.Ui(() => h.Close());
         }
 
+        // 컨트롤이 받는 마우스 (그리드 표면 DataGridView 는 자신의 처리(현재 칸 이동 등)와 호가창의 처리기를 함께 거친다)
+        private static void 마우스(Control c, string on, EventArgs e) =>
+            typeof(Control).GetMethod(on, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { e });
+
         [Fact]
-        public void 호가창은_현재가_행을_보이며_열리고_T_뒤_C로_돌아온다()
+        public void 호가창_매수주문을_끌어다_놓아도_호가판은_옆으로_밀리지_않는다()
+        {
+            JM jm = GlobalValue.jmDic["035720"];
+            long p1 = 지정가매수(jm, 0.9, 2);
+            FrmHoga h = 호가창(jm.종목코드);
+            GridView v = Get<GridView>(h, "dgvHoga");
+            DataGridView g = LeftFx.Surface(v);
+            Assert.True(TestEnv.Until(() => _f.Ui(() => v.GetRowCellValue(v.LocateByValue("HogaPrice", p1), "cntMsOrd")) is long n && n == 2));
+            Rectangle 첫칸() => _f.Ui(() => ((GridViewInfo)v.GetViewInfo()).ColumnsInfo[0].Bounds);
+            Rectangle before = 첫칸();
+            _f.Ui(() =>
+            {
+                int row = v.LocateByValue("HogaPrice", p1);
+                if (v.IsRowVisible(row) != RowVisibleState.Visible) v.TopRowIndex = Math.Max(0, row - 3);
+                Rectangle r = ((GridViewInfo)v.GetViewInfo()).GetGridCellInfo(row, v.Columns["cntMsOrd"]).Bounds;
+                Point a = new Point(r.X + r.Width / 2, r.Y + r.Height / 2), b = new Point(a.X, a.Y + r.Height);   // 한 행 아래로
+                마우스(g, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, a.X, a.Y, 0));
+                마우스(g, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, b.X, b.Y, 0));
+                마우스(g, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, b.X, b.Y, 0));
+            });
+            Assert.True(TestEnv.Until(() => 미체결(jm.종목코드).Any(n => n.주문가격 == HOGASYS.GetDown1(p1))));
+            Assert.Equal(before, 첫칸());
+            _f.Ui(() => Get<SimpleButton>(h, "btnCancelAll").PerformClick());
+            Assert.True(TestEnv.Until(() => 미체결(jm.종목코드).Length == 0));
+            _f.Ui(() => h.Close());
+        }
+
+        [Fact]
+        public void 호가창은_현재가_행을_보이며_열리고_휠로_내려가고_T_뒤_C로_돌아온다()
         {
             JM jm = GlobalValue.jmDic["035420"];
             Broker.Current.SubscribeReal(jm.종목코드);
@@ -158,6 +190,14 @@ namespace HEALER.Tests
             void 누름(int slot) => _f.Ui(() => typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(Get<PictureEdit>(h, "pictureScr"), new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, slot * 24 + 12, 0) }));
             Assert.True(TestEnv.Until(현재가보임));
+            int top = _f.Ui(() => v.TopRowIndex);
+            _f.Ui(() =>                                                               // 누르지 않고 마우스를 올려 휠을 굴린다
+            {
+                마우스(LeftFx.Surface(v), "OnMouseEnter", EventArgs.Empty);
+                Control focused = LeftFx.All<Control>(h).FirstOrDefault(c => c.Focused);          // Mono 는 휠을 포커스 가진 컨트롤로 보낸다
+                if (focused != null) 마우스(focused, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 5, 5, -120));
+            });
+            Assert.True(_f.Ui(() => v.TopRowIndex) > top);
             누름(0);                                                                  // T: 상한가가 맨 위
             Assert.Equal(0, _f.Ui(() => v.TopRowIndex));
             Assert.False(현재가보임());

@@ -60,7 +60,7 @@ namespace DevExpress.XtraEditors
                 else colors.Push(ParseColor(m.Groups[3].Value, fore));
             }
             Run(text.Substring(pos));
-            _htmlDrawn = Enabled;   // LabelControl 가 이어서 원문을 그릴 때 투명색
+            _htmlDrawn = true;   // LabelControl 가 이어서 원문을 그릴 때 투명색
         }
 
         private static Color ParseColor(string s, Color fallback)

@@ -48,7 +48,8 @@ namespace DevExpress.XtraEditors
                 | (h == HorzAlignment.Center ? TextFormatFlags.HorizontalCenter : h == HorzAlignment.Far ? TextFormatFlags.Right : TextFormatFlags.Left)
                 | (UseMnemonic ? TextFormatFlags.Default : TextFormatFlags.NoPrefix);
             Rectangle r = new Rectangle(Padding.Left, Padding.Top, ClientSize.Width - Padding.Horizontal, ClientSize.Height - Padding.Vertical);
-            TextRenderer.DrawText(e.Graphics, Text, Font, r, Enabled ? ForeColor : SystemColors.GrayText, flags);
+            Color fore = ForeColor;   // read once: an HTML label has drawn its runs and gives Transparent, also while disabled
+            TextRenderer.DrawText(e.Graphics, Text, Font, r, Enabled || _allowHtml ? fore : SystemColors.GrayText, flags);
         }
     }
 

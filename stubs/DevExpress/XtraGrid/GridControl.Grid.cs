@@ -107,6 +107,7 @@ namespace DevExpress.XtraGrid
         // moves that row, and puts the bar's value with it, where the mouse wheel goes on from.
         private static readonly FieldInfo MonoFirstRow = typeof(DataGridView).GetField("first_row_index", BindingFlags.NonPublic | BindingFlags.Instance);
         private static readonly MethodInfo MonoVScroll = typeof(DataGridView).GetMethod("OnVScrollBarScroll", BindingFlags.NonPublic | BindingFlags.Instance);
+        private static readonly MethodInfo MonoRefreshBars = typeof(DataGridView).GetMethod("RefreshScrollBars", BindingFlags.NonPublic | BindingFlags.Instance);
 
         internal int TopRow
         {
@@ -114,11 +115,33 @@ namespace DevExpress.XtraGrid
             set
             {
                 if (MonoFirstRow == null || MonoVScroll == null) { FirstDisplayedScrollingRowIndex = value; return; }
+                MonoRefreshBars?.Invoke(this, null);   // the bar's range as painting sets it: before the first paint it still holds the default
                 int y = 0;
                 for (int r = 0; r < value; r++) y += Rows.SharedRow(r).Height;
                 VerticalScrollBar.Value = Math.Max(VerticalScrollBar.Minimum, Math.Min(y, VerticalScrollBar.Maximum));
                 MonoVScroll.Invoke(this, new object[] { VerticalScrollBar, new ScrollEventArgs(ScrollEventType.ThumbPosition, y) });
             }
+        }
+
+        // DevExpress's auto-width view (ColumnAutoWidth) fits its columns to the grid and never scrolls sideways. Mono's fill
+        // rounds each column's width and may overflow the grid by a pixel or two; a cell of the last column then scrolls the
+        // grid a column over: the view puts the first column back.
+        private static readonly FieldInfo MonoFirstColumn = typeof(DataGridView).GetField("first_col_index", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        internal void FirstColumnBack()
+        {
+            if (MonoFirstColumn == null || (int)MonoFirstColumn.GetValue(this) == 0) return;
+            MonoFirstColumn.SetValue(this, 0);
+            HorizontalScrollingOffset = 0;
+            Invalidate();
+        }
+
+        // Windows sends the mouse wheel to the grid under the pointer, Mono to the focused control: the grid takes the focus
+        // when the mouse enters it.
+        protected override void OnMouseEnter(EventArgs e)
+        {
+            Focus();
+            base.OnMouseEnter(e);
         }
 
         protected override bool ProcessDialogKey(Keys keyData)

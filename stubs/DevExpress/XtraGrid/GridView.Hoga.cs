@@ -247,8 +247,12 @@ namespace DevExpress.XtraGrid.Views.Grid
             DataGridView g = _hooked;
             if (g == null || _hogaHooked == g) return;
             _hogaHooked = g;
-            if (VertScrollVisibility == ScrollVisibility.Never) g.ScrollBars = ScrollBars.Horizontal;   // 세로 이동은 코드(TopRowIndex)와 휠로만
-            g.Scroll += (s, e) => TopRowMoved();     // Mono's mouse wheel reports its scroll as horizontal
+            if (VertScrollVisibility == ScrollVisibility.Never) g.ScrollBars = ScrollBars.None;   // 세로 이동은 코드(TopRowIndex)와 휠로만
+            g.Scroll += (s, e) =>     // Mono's mouse wheel reports its scroll as horizontal
+            {
+                TopRowMoved();
+                if (OptionsView.ColumnAutoWidth) (g as GridSurface)?.FirstColumnBack();
+            };
             g.CellFormatting += (s, e) =>     // after the view's own formatting: the handlers may change the text
             {
                 if (_customColumnDisplayText == null || e.RowIndex < 0 || !(g.Columns[e.ColumnIndex].Tag is GridColumn c)) return;
