@@ -137,10 +137,10 @@ namespace DevExpress.XtraGrid
         }
 
         // Windows sends the mouse wheel to the grid under the pointer, Mono to the focused control: the grid takes the focus
-        // when the mouse enters it.
+        // when the mouse enters it (an open cell editor keeps it).
         protected override void OnMouseEnter(EventArgs e)
         {
-            Focus();
+            if (!ContainsFocus) Focus();
             base.OnMouseEnter(e);
         }
 
