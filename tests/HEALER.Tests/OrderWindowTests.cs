@@ -62,14 +62,20 @@ namespace HEALER.Tests
             return h;
         }
 
-        // 호가 그리드의 price 행, field 칸에 마우스 사건 (보이게 스크롤한 뒤 그 칸의 좌표로)
-        private void Mouse(FrmHoga h, string raise, long price, string field, MouseButtons b = MouseButtons.Left) => _f.Ui(() =>
+        // 호가 그리드의 price 행, field 칸 (보이게 스크롤한 뒤의 좌표, UI 스레드에서)
+        private static Rectangle 칸(GridView v, long price, string field)
         {
-            GridView v = Get<GridView>(h, "dgvHoga");
             int row = v.LocateByValue("HogaPrice", price);
             Assert.True(row >= 0, "호가 " + price);
             if (v.IsRowVisible(row) != RowVisibleState.Visible) v.TopRowIndex = Math.Max(0, row - 3);
-            Rectangle r = ((GridViewInfo)v.GetViewInfo()).GetGridCellInfo(row, v.Columns[field]).Bounds;
+            return ((GridViewInfo)v.GetViewInfo()).GetGridCellInfo(row, v.Columns[field]).Bounds;
+        }
+
+        // 호가 그리드의 price 행, field 칸에 마우스 사건
+        private void Mouse(FrmHoga h, string raise, long price, string field, MouseButtons b = MouseButtons.Left) => _f.Ui(() =>
+        {
+            GridView v = Get<GridView>(h, "dgvHoga");
+            Rectangle r = 칸(v, price, field);
             var e = new MouseEventArgs(b, raise == "RaiseDoubleClick" ? 2 : 1, r.X + r.Width / 2, r.Y + r.Height / 2, 0);
             typeof(BaseView).GetMethod(raise, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(v, new object[] { e });
         });
@@ -162,9 +168,7 @@ namespace HEALER.Tests
             Rectangle before = 첫칸();
             _f.Ui(() =>
             {
-                int row = v.LocateByValue("HogaPrice", p1);
-                if (v.IsRowVisible(row) != RowVisibleState.Visible) v.TopRowIndex = Math.Max(0, row - 3);
-                Rectangle r = ((GridViewInfo)v.GetViewInfo()).GetGridCellInfo(row, v.Columns["cntMsOrd"]).Bounds;
+                Rectangle r = 칸(v, p1, "cntMsOrd");
                 Point a = new Point(r.X + r.Width / 2, r.Y + r.Height / 2), b = new Point(a.X, a.Y + r.Height);   // 한 행 아래로
                 마우스(g, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, a.X, a.Y, 0));
                 마우스(g, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, b.X, b.Y, 0));
@@ -187,8 +191,7 @@ namespace HEALER.Tests
             FrmHoga h = 호가창(jm.종목코드);
             GridView v = Get<GridView>(h, "dgvHoga");
             bool 현재가보임() => _f.Ui(() => ((GridViewInfo)v.GetViewInfo()).RowsInfo.Any(r => r.RowHandle == v.LocateByValue("HogaPrice", (long)jm.현재가)));
-            void 누름(int slot) => _f.Ui(() => typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(Get<PictureEdit>(h, "pictureScr"), new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, slot * 24 + 12, 0) }));
+            void 누름(int slot) => _f.Ui(() => 마우스(Get<PictureEdit>(h, "pictureScr"), "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 5, slot * 24 + 12, 0)));
             Assert.True(TestEnv.Until(현재가보임));
             int top = _f.Ui(() => v.TopRowIndex);
             _f.Ui(() =>                                                               // 누르지 않고 마우스를 올려 휠을 굴린다
