@@ -1,10 +1,11 @@
 // Stand-in for ScottPlot.WinForms (FormsPlot): the ScottPlot.WinForms package is not served here.
 // A WinForms control that holds a real ScottPlot 5 Plot and paints its rendered image; mouse handling is left to the
-// control's ordinary mouse events (the program turns ScottPlot's own input processing off). It takes the focus when the
-// mouse enters it: Mono sends the wheel to the focused control, Windows to the control under the mouse.
+// control's ordinary mouse events (the program turns ScottPlot's own input processing off). The wheel goes to the chart
+// under the mouse, as on Windows (../DevExpress/Utils/WheelUnderPointer.cs).
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using DevExpress.Utils;
 
 namespace ScottPlot.WinForms
 {
@@ -31,13 +32,17 @@ namespace ScottPlot.WinForms
             }
         }
 
-        // 마우스가 들어오면 포커스를 받는다 (Mono 는 휠을 포커스 가진 컨트롤로 보낸다). 컨테이너의 ActiveControl 도 이 차트로 맞춘다:
-        // 프로그램의 MouseEnter 처리기는 그 사슬에서 포커스 가진 입력칸을 찾아 두었다가 마우스가 움직이면 포커스를 돌려준다
+        // Mono 는 휠을 포커스 가진 컨트롤로 보낸다: 마우스가 들어와 있는 동안 휠은 이 차트로 넘기고, 포커스는 그대로 둔다
         protected override void OnMouseEnter(System.EventArgs e)
         {
-            if (Parent?.GetContainerControl() is ContainerControl c) c.ActiveControl = this;
-            Focus();
+            WheelUnderPointer.Enter(this, OnMouseWheel);
             base.OnMouseEnter(e);
+        }
+
+        protected override void OnMouseLeave(System.EventArgs e)
+        {
+            WheelUnderPointer.Leave(this);
+            base.OnMouseLeave(e);
         }
 
         public override void Refresh()

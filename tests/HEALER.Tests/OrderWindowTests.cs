@@ -182,7 +182,7 @@ namespace HEALER.Tests
         }
 
         [Fact]
-        public void 호가창은_현재가_행을_보이며_열리고_휠로_내려가고_T_뒤_C로_돌아온다()
+        public void 호가창은_현재가_행을_보이며_열리고_입력칸_포커스를_둔_채_휠로_움직이고_T_B_뒤_C로_돌아온다()
         {
             JM jm = GlobalValue.jmDic["035420"];
             Broker.Current.SubscribeReal(jm.종목코드);
@@ -193,17 +193,30 @@ namespace HEALER.Tests
             bool 현재가보임() => _f.Ui(() => ((GridViewInfo)v.GetViewInfo()).RowsInfo.Any(r => r.RowHandle == v.LocateByValue("HogaPrice", (long)jm.현재가)));
             void 누름(int slot) => _f.Ui(() => 마우스(Get<PictureEdit>(h, "pictureScr"), "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 5, slot * 24 + 12, 0)));
             Assert.True(TestEnv.Until(현재가보임));
-            int top = _f.Ui(() => v.TopRowIndex);
-            _f.Ui(() =>                                                               // 누르지 않고 마우스를 올려 휠을 굴린다
+            SpinEdit 매도수량 = Get<SpinEdit>(h, "spinCntForMd");
+            void 휠(int delta) => _f.Ui(() =>           // Mono 의 메시지 루프처럼: 휠은 포커스 가진 컨트롤로 가고, 보내기 전에 메시지 필터를 거친다
             {
-                마우스(LeftFx.Surface(v), "OnMouseEnter", EventArgs.Empty);
-                Control focused = LeftFx.All<Control>(h).FirstOrDefault(c => c.Focused);          // Mono 는 휠을 포커스 가진 컨트롤로 보낸다
-                if (focused != null) 마우스(focused, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 5, 5, -120));
+                Control focused = LeftFx.All<Control>(h).First(c => c.Focused);
+                Message m = Message.Create(focused.Handle, 0x020A, (IntPtr)(delta << 16), IntPtr.Zero);
+                if (!Application.FilterMessage(ref m))
+                    typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(focused, new object[] { m });
             });
+            int top = _f.Ui(() => v.TopRowIndex);
+            _f.Ui(() =>                                                               // 매도수량 칸에 포커스를 두고, 누르지 않고 마우스를 호가판에 올린다
+            {
+                매도수량.Focus();
+                마우스(LeftFx.Surface(v), "OnMouseEnter", EventArgs.Empty);
+            });
+            휠(-120);
             Assert.True(_f.Ui(() => v.TopRowIndex) > top);
+            Assert.True(_f.Ui(() => 매도수량.ContainsFocus));                          // 포커스는 입력칸에 남는다
             누름(0);                                                                  // T: 상한가가 맨 위
             Assert.Equal(0, _f.Ui(() => v.TopRowIndex));
             Assert.False(현재가보임());
+            누름(2);                                                                  // B: 맨 아래, 휠 한 번 위로 올라간다
+            int bottom = _f.Ui(() => v.TopRowIndex);
+            휠(120);
+            Assert.True(_f.Ui(() => v.TopRowIndex) < bottom);
             누름(1);                                                                  // C
             Assert.True(현재가보임());
             _f.Ui(() => h.Close());

@@ -118,7 +118,8 @@ namespace DevExpress.XtraGrid
                 MonoRefreshBars?.Invoke(this, null);   // the bar's range as painting sets it: before the first paint it still holds the default
                 int y = 0;
                 for (int r = 0; r < value; r++) y += Rows.SharedRow(r).Height;
-                VerticalScrollBar.Value = Math.Max(VerticalScrollBar.Minimum, Math.Min(y, VerticalScrollBar.Maximum));
+                y = Math.Max(VerticalScrollBar.Minimum, Math.Min(y, VerticalScrollBar.Maximum - VerticalScrollBar.LargeChange + 1));   // not past the last full page
+                VerticalScrollBar.Value = y;
                 MonoVScroll.Invoke(this, new object[] { VerticalScrollBar, new ScrollEventArgs(ScrollEventType.ThumbPosition, y) });
             }
         }
@@ -136,12 +137,18 @@ namespace DevExpress.XtraGrid
             Invalidate();
         }
 
-        // Windows sends the mouse wheel to the grid under the pointer, Mono to the focused control: the grid takes the focus
-        // when the mouse enters it (an open cell editor keeps it).
+        // Windows sends the mouse wheel to the grid under the pointer, Mono to the focused control: the wheel is handed to
+        // the grid the mouse is in, and the focus stays where it is.
         protected override void OnMouseEnter(EventArgs e)
         {
-            if (!ContainsFocus) Focus();
+            WheelUnderPointer.Enter(this, OnMouseWheel);
             base.OnMouseEnter(e);
+        }
+
+        protected override void OnMouseLeave(EventArgs e)
+        {
+            WheelUnderPointer.Leave(this);
+            base.OnMouseLeave(e);
         }
 
         protected override bool ProcessDialogKey(Keys keyData)

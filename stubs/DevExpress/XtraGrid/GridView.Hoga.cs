@@ -229,6 +229,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         {
             int r = DgvRowOf(rowHandle), c = ColumnIndexOf(column);
             if (_hooked == null || r < 0 || c < 0 || r >= _hooked.RowCount) return Rectangle.Empty;
+            if (IsRowVisible(rowHandle) == RowVisibleState.Hidden) return Rectangle.Empty;   // a row not shown has no cell on screen (Mono would give one)
             Rectangle b = _hooked.GetCellDisplayRectangle(c, r, false);
             return b.IsEmpty ? b : Offset(b);
         }
