@@ -57,7 +57,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         private object _focusedRow;     // the row object last focused: the list may already have changed when it is compared
 
         private DataGridView _hooked;
-        private bool _syncing, _pushed, _mouseDownOnFocused;
+        private bool _syncing, _pushed, _pushing, _mouseDownOnFocused;   // _pushing: the editor's value is being written (the row may move)
         private int _editHandle = Invalid;
         private GridColumn _editColumn;
         private Control _editControl;
@@ -376,11 +376,12 @@ namespace DevExpress.XtraGrid.Views.Grid
             else if (f >= 0) f = Math.Min(f, _rows.Count - 1) < 0 ? Invalid : Math.Min(f, _rows.Count - 1);
             else if (f == FilterHandle) f = OptionsView.ShowAutoFilterRow ? f : Invalid;
             else if (prevCount == 0 && _rows.Count > 0) f = 0;
+            if (_editHandle >= 0 && _editHandle == prev) _editHandle = f;   // the edited row keeps its editor's handle
             _focused = f;
             _focusedRow = GetRow(f);
 
             SyncRowCount();
-            ApplyCurrentCell();
+            if (!_pushing) ApplyCurrentCell();   // not while the editor commits: Mono would push the value again into the row now there
             _hooked?.Invalidate();
             if (f != prev) FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(prev, f));
             object row = GetRow(f);
@@ -844,7 +845,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             if (!(_hooked.Columns[e.ColumnIndex].Tag is GridColumn c)) return;
             int h = HandleOf(e.RowIndex);
             if (h == FilterHandle) SetAutoFilterText(c, Convert.ToString(e.Value, CultureInfo.CurrentCulture));
-            else _pushed = WriteValue(h, c, e.Value) || _pushed;
+            else try { _pushing = true; _pushed = WriteValue(h, c, e.Value) || _pushed; } finally { _pushing = false; }
         }
 
         // CellValueChanged comes once the editor has closed and the row holds the new value.
@@ -858,6 +859,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             _editHandle = Invalid;
             _editColumn = null;
             _pushed = false;
+            ApplyCurrentCell();   // the edited row may have moved to its sorted place
             HiddenEditor?.Invoke(this, EventArgs.Empty);
             if (pushed && c != null && IsValidRowHandle(h))
                 CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(h, c, GetRowCellValue(h, c)));
