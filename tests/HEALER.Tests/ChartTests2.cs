@@ -238,6 +238,31 @@ namespace HEALER.Tests
             Assert.DoesNotContain(ServerLines(), l => l.id == d.Id);
             Assert.DoesNotContain(d, ChartUi.Ui(() => ChartUi.Get<List<DiagonalItem>>("diagonalList")));
         }
+
+        [Fact]
+        public void 선_목록에서_고친_값이_다른_선을_지나가도_그_선만_바뀌고_UPDATE_는_한_번_간다()
+        {
+            var fx = new LeftFx();
+            ChartUi.SelectDay("035420");
+            var txt = ChartUi.Ui(() => ChartUi.Get<DevExpress.XtraEditors.TextEdit>("txtAddLine"));
+            foreach (int v in new[] { 73000, 75000 })      // 선 추가 칸에 값을 치고 Enter
+                ChartUi.Ui(() => { txt.Text = v.ToString(); ChartUi.Call("txtAddLine_KeyDown", txt, new KeyEventArgs(Keys.Return)); });
+            var other = fx.Client("line-other");         // 같은 그룹의 다른 접속자가 받는 NOTIFY_LINE UPDATE = 서버에 간 UPDATE
+            var updates = new BlockingCollection<HealerResponse>();
+            other.OnNotify += r => { if (r.cmd == "NOTIFY_LINE" && (string)((Dictionary<string, object>)r.data)["action"] == "UPDATE") updates.Add(r); };
+            other.StartReceiveThread();
+            try
+            {
+                var view = ChartUi.Get<DevExpress.XtraGrid.Views.Grid.GridView>("gridView2");   // 값 내림차순: 75,000 / 73,000
+                fx.Type(view, ChartUi.Ui(() => view.LocateByValue("value", 73000)), "value", "80000");
+                Assert.True(updates.TryTake(out HealerResponse u, 5000));
+                Assert.Equal(80000, Convert.ToInt32(((Dictionary<string, object>)((Dictionary<string, object>)u.data)["line"])["value"]));
+                Assert.False(updates.TryTake(out _, 1000));
+                Assert.Equal(new[] { 75000, 80000 }, ServerLines().Where(l => l.shcode == "035420" && l.linetype == 0).Select(l => l.value).OrderBy(x => x));
+                Assert.Equal(new[] { 80000, 75000 }, ChartUi.Ui(() => Enumerable.Range(0, view.RowCount).Select(h => Convert.ToInt32(view.GetRowCellValue(h, "value"))).ToArray()));
+            }
+            finally { other.Disconnect(); }
+        }
     }
 
     // Mono 의 저장 대화상자: 파일 이름 칸(차트가 제안한 이름이 든 ComboBox)에 경로를 넣고 "저장" 단추를 누른다
