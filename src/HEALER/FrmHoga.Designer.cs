@@ -98,10 +98,11 @@ namespace HEALER
             sidePanelHoobo.Dock = DockStyle.Left; sidePanelHoobo.Width = 40;
             pictureScr.Dock = DockStyle.Fill; pictureScr.BackColor = Color.FromArgb(37, 37, 38);
             sidePanelHoobo.Controls.Add(pictureScr);
-            pnlHoga.Dock = DockStyle.Fill; pnlHoga.Controls.Add(gridControlHoga);
+            pnlHoga.Dock = DockStyle.Fill; pnlHoga.BorderStyle = DevExpress.XtraEditors.Controls.BorderStyles.NoBorder; pnlHoga.Controls.Add(gridControlHoga);
 
-            Controls.Add(pnlHoga); Controls.Add(sidePanelHoobo); Controls.Add(sidePanel3); Controls.Add(panelControl2);
-            Controls.Add(pnlBottom); Controls.Add(panelControl11);
+            pnlHoga.Controls.Add(sidePanelHoobo); pnlHoga.Controls.Add(sidePanel3); pnlHoga.Controls.Add(panelControl2);
+            pnlHoga.Controls.Add(pnlBottom); pnlHoga.Controls.Add(panelControl11);
+            Controls.Add(pnlHoga);
             ClientSize = new Size(620, 820);
             Name = "FrmHoga";
             Text = "호가";
