@@ -210,6 +210,29 @@ namespace HEALER.Tests
         }
 
         [Fact]
+        public void 호가창_종목코드칸에_치면_검색목록이_코드칸_아래_호가판_위에_통째로_보인다()
+        {
+            FrmHoga h = 호가창("035420");
+            TextEdit box = Get<TextEdit>(h, "txtShcode");
+            _f.Ui(() =>                           // 코드칸에서 한 글자씩 친다 (한 번에: 포인터 아래의 그리드가 MouseEnter 로 포커스를 가져가기 전에)
+            {
+                box.Focus(); box.SelectAll();
+                foreach (char ch in "0006") box.SelectedText = ch.ToString();
+            });
+            _f.Ui(() =>
+            {
+                ListBoxControl lbx = Get<ListBoxControl>(h, "lbxJm");
+                PanelControl pnl = Get<PanelControl>(h, "pnlHoga");
+                Assert.True(lbx.Visible);
+                Assert.Contains("000660 SK하이닉스", Enumerable.Range(0, lbx.Items.Count).Select(i => lbx.Items[i].ToString()));
+                Assert.True(pnl.ClientRectangle.Contains(lbx.Bounds), lbx.Bounds + " / " + pnl.ClientRectangle);
+                Assert.Equal(box.Parent.RectangleToScreen(box.Bounds).Bottom, pnl.RectangleToScreen(lbx.Bounds).Top);   // 코드칸 바로 아래, 호가판보다 앞에
+                Assert.Same(lbx, pnl.GetChildAtPoint(new Point(lbx.Left + lbx.Width / 2, lbx.Bottom - 5)));
+                h.Close();
+            });
+        }
+
+        [Fact]
         public void 호가창_예수금을_넘는_매수는_거부되고_미리_뺀_현금과_운용자금이_돌아온다()
         {
             JM jm = GlobalValue.jmDic["051910"];
