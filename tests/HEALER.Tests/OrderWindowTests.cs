@@ -227,7 +227,7 @@ namespace HEALER.Tests
         {
             FrmHoga h = 호가창("035420");
             TextEdit box = Get<TextEdit>(h, "txtShcode");
-            _f.Ui(() =>                           // 코드칸에서 한 글자씩 친다 (한 번에: 포인터 아래의 그리드가 MouseEnter 로 포커스를 가져가기 전에)
+            _f.Ui(() =>                           // 코드칸에서 한 글자씩 친다
             {
                 box.Focus(); box.SelectAll();
                 foreach (char ch in "0006") box.SelectedText = ch.ToString();
