@@ -263,6 +263,37 @@ namespace HEALER.Tests
             }
             finally { other.Disconnect(); }
         }
+
+        [Fact]
+        public void 선_목록에서_값을_치는_중에_봉_정보창이_떠도_친_값은_이어진다()
+        {
+            ChartUi.SelectDay("005930");
+            var txt = ChartUi.Ui(() => ChartUi.Get<DevExpress.XtraEditors.TextEdit>("txtAddLine"));
+            ChartUi.Ui(() => { txt.Text = "61000"; ChartUi.Call("txtAddLine_KeyDown", txt, new KeyEventArgs(Keys.Return)); });
+            var view = ChartUi.Get<DevExpress.XtraGrid.Views.Grid.GridView>("gridView2");
+            var plot = ChartUi.Get<ScottPlot.WinForms.FormsPlot>("formsPlotPrice");
+            System.Drawing.Point was = Cursor.Position;
+            ChartUi.Ui(() =>
+            {
+                view.FocusedRowHandle = view.LocateByValue("value", 61000);        // 그 행의 값 칸 편집기를 열고 ctrl+a, "6"
+                DataGridView g = LeftFx.Surface(view);
+                g.Focus();
+                g.CurrentCell = g.Rows[g.CurrentCell.RowIndex].Cells[view.Columns["value"].VisibleIndex];
+                Assert.True(g.BeginEdit(true));
+                var ed = (TextBoxBase)g.EditingControl;
+                ed.SelectAll();
+                ed.SelectedText = "6";
+                var p = new System.Drawing.Point(plot.Width / 2, plot.Height / 2);   // 마우스가 봉 위로 들어와 움직인다: 정보창이 뜬다
+                Cursor.Position = plot.PointToScreen(p);
+                typeof(Control).GetMethod("OnMouseEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plot, new object[] { EventArgs.Empty });
+                Mouse("MouseMove", MouseButtons.None, p.X, p.Y);
+                Assert.True(ChartUi.Get<InfoOverlay>("_infoOverlay").Visible);
+                ed.SelectedText = "9000";                                           // 이어서 치고 Enter
+                g.EndEdit();
+            });
+            Cursor.Position = was;
+            Assert.Contains(ServerLines(), l => l.shcode == "005930" && l.linetype == 0 && l.value == 69000);
+        }
     }
 
     // Mono 의 저장 대화상자: 파일 이름 칸(차트가 제안한 이름이 든 ComboBox)에 경로를 넣고 "저장" 단추를 누른다

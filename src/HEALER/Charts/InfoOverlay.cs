@@ -69,8 +69,10 @@ namespace HEALER
         protected override void SetVisibleCore(bool value)
         {
             Control had = value ? FocusedIn(Owner) : null;
+            var box = had as TextBoxBase;   // 돌려받은 입력칸은 Mono 에서 글을 전부 선택한다: 캐럿과 선택을 그대로 둔다
+            int start = box?.SelectionStart ?? 0, length = box?.SelectionLength ?? 0;
             base.SetVisibleCore(value);
-            if (had != null && !had.Focused) had.Focus();
+            if (had != null && !had.Focused) { had.Focus(); box?.Select(start, length); }
         }
 
         static Control FocusedIn(Control c)
