@@ -182,7 +182,7 @@ namespace HEALER.Tests
         }
 
         [Fact]
-        public void 호가창은_현재가_행을_보이며_열리고_입력칸_포커스를_둔_채_휠로_움직이고_T_B_뒤_C로_돌아온다()
+        public void 호가창은_현재가_행을_보이며_열리고_입력칸_포커스를_둔_채_휠로_움직이고_T_B_뒤_C로_돌아오며_휠은_스크롤바_위에서도_그리드로_간다()
         {
             JM jm = GlobalValue.jmDic["035420"];
             Broker.Current.SubscribeReal(jm.종목코드);
@@ -196,7 +196,7 @@ namespace HEALER.Tests
             SpinEdit 매도수량 = Get<SpinEdit>(h, "spinCntForMd");
             void 휠(int delta) => _f.Ui(() =>           // Mono 의 메시지 루프처럼: 휠은 포커스 가진 컨트롤로 가고, 보내기 전에 메시지 필터를 거친다
             {
-                Control focused = LeftFx.All<Control>(h).First(c => c.Focused);
+                Control focused = Application.OpenForms.Cast<Form>().SelectMany(LeftFx.All<Control>).First(c => c.Focused);
                 Message m = Message.Create(focused.Handle, 0x020A, (IntPtr)(delta << 16), IntPtr.Zero);
                 if (!Application.FilterMessage(ref m))
                     typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(focused, new object[] { m });
@@ -213,13 +213,36 @@ namespace HEALER.Tests
             누름(0);                                                                  // T: 상한가가 맨 위
             Assert.Equal(0, _f.Ui(() => v.TopRowIndex));
             Assert.False(현재가보임());
-            누름(2);                                                                  // B: 맨 아래, 휠 한 번 위로 올라간다
+            누름(2);                                                                  // B: 맨 아래, 더 내린 휠은 쌓이지 않고 휠 한 번 위로 곧 올라간다
             int bottom = _f.Ui(() => v.TopRowIndex);
+            for (int i = 0; i < 5; i++) 휠(-120);
+            Assert.Equal(bottom, _f.Ui(() => v.TopRowIndex));
             휠(120);
             Assert.True(_f.Ui(() => v.TopRowIndex) < bottom);
             누름(1);                                                                  // C
             Assert.True(현재가보임());
-            _f.Ui(() => h.Close());
+
+            FrmSiseLog w = Open<FrmSiseLog>("btn시세로그");                          // 창을 줄여 행이 넘치는 그리드: 스크롤바 위에서도 휠은 그리드로, 벗어나면 안 간다
+            _f.Ui(() => w.Height = 250);
+            GridView sv = _f.View(w, "체결카운트");
+            DataGridView sg = LeftFx.Surface(sv);
+            ScrollBar bar = _f.Ui(() => (ScrollBar)typeof(DataGridView).GetProperty("VerticalScrollBar", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sg));
+            int first = _f.Ui(() => sv.TopRowIndex);
+            _f.Ui(() =>
+            {
+                LeftFx.All<SimpleButton>(w).Single().Focus();                         // 포커스는 새로고침 단추에
+                마우스(sg, "OnMouseEnter", EventArgs.Empty);
+                마우스(sg, "OnMouseLeave", EventArgs.Empty);                           // 스크롤바(그리드의 자식 창)로 옮기면 그리드는 떠나고 스크롤바에 든다
+                마우스(bar, "OnMouseEnter", EventArgs.Empty);
+            });
+            Assert.True(TestEnv.Until(() => _f.Ui(() => bar.Visible)));
+            휠(-120);
+            int moved = _f.Ui(() => sv.TopRowIndex);
+            Assert.NotEqual(first, moved);
+            _f.Ui(() => 마우스(bar, "OnMouseLeave", EventArgs.Empty));                 // 스크롤바에서 그리드 밖으로
+            휠(-120);
+            Assert.Equal(moved, _f.Ui(() => sv.TopRowIndex));
+            _f.Ui(() => { w.Close(); h.Close(); });
         }
 
         [Fact]

@@ -79,6 +79,12 @@ namespace DevExpress.XtraGrid
         public GridSurface()
         {
             DoubleBuffered = true;
+            // The scroll bars are windows of their own: moving onto one leaves the grid, but the mouse is still in it.
+            foreach (ScrollBar bar in new ScrollBar[] { VerticalScrollBar, HorizontalScrollBar })
+            {
+                bar.MouseEnter += (s, e) => WheelUnderPointer.Enter(this, OnMouseWheel);
+                bar.MouseLeave += (s, e) => WheelUnderPointer.Leave(this);
+            }
         }
 
         // Mono's DataGridView re-binds when its handle is made or its binding context changes, and moves the current
@@ -149,6 +155,13 @@ namespace DevExpress.XtraGrid
         {
             WheelUnderPointer.Leave(this);
             base.OnMouseLeave(e);
+        }
+
+        // Mono's wheel moves the bar, whose value runs on past the last page and keeps the notches there: the wheel moves
+        // the top row instead, as many rows a notch as Mono's, and TopRow stops it at the last full page.
+        protected override void OnMouseWheel(MouseEventArgs e)
+        {
+            TopRow = Math.Max(0, Math.Min(RowCount - 1, TopRow - e.Delta / 120 * SystemInformation.MouseWheelScrollLines));
         }
 
         protected override bool ProcessDialogKey(Keys keyData)
