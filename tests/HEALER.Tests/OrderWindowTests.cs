@@ -222,27 +222,33 @@ namespace HEALER.Tests
             누름(1);                                                                  // C
             Assert.True(현재가보임());
 
+            _f.Ui(() => h.Close());
+
             FrmSiseLog w = Open<FrmSiseLog>("btn시세로그");                          // 창을 줄여 행이 넘치는 그리드: 스크롤바 위에서도 휠은 그리드로, 벗어나면 안 간다
             _f.Ui(() => w.Height = 250);
             GridView sv = _f.View(w, "체결카운트");
             DataGridView sg = LeftFx.Surface(sv);
             ScrollBar bar = _f.Ui(() => (ScrollBar)typeof(DataGridView).GetProperty("VerticalScrollBar", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sg));
-            int first = _f.Ui(() => sv.TopRowIndex);
-            _f.Ui(() =>
-            {
-                LeftFx.All<SimpleButton>(w).Single().Focus();                         // 포커스는 새로고침 단추에
-                마우스(sg, "OnMouseEnter", EventArgs.Empty);
-                마우스(sg, "OnMouseLeave", EventArgs.Empty);                           // 스크롤바(그리드의 자식 창)로 옮기면 그리드는 떠나고 스크롤바에 든다
-                마우스(bar, "OnMouseEnter", EventArgs.Empty);
-            });
+            SimpleButton 새로고침 = _f.Ui(() => LeftFx.All<SimpleButton>(w).Single());
             Assert.True(TestEnv.Until(() => _f.Ui(() => bar.Visible)));
+            void 마우스를(Control c)                                                   // 누르지 않고 마우스를 c 의 가운데로 (X 가 들고 남을 알린다)
+            {
+                _f.Ui(() => Cursor.Position = c.PointToScreen(new Point(c.Width / 2, c.Height / 2)));
+                System.Threading.Thread.Sleep(300);
+            }
+            Point was = Cursor.Position;
+            int first = _f.Ui(() => sv.TopRowIndex);
+            _f.Ui(() => 새로고침.Focus());                                             // 포커스는 새로고침 단추에
+            마우스를(sg);
+            마우스를(bar);                                                            // 스크롤바는 그리드의 자식 창: 그리드는 떠난다
             휠(-120);
             int moved = _f.Ui(() => sv.TopRowIndex);
             Assert.NotEqual(first, moved);
-            _f.Ui(() => 마우스(bar, "OnMouseLeave", EventArgs.Empty));                 // 스크롤바에서 그리드 밖으로
+            마우스를(새로고침);                                                        // 스크롤바에서 그리드 밖으로
             휠(-120);
             Assert.Equal(moved, _f.Ui(() => sv.TopRowIndex));
-            _f.Ui(() => { w.Close(); h.Close(); });
+            _f.Ui(() => w.Close());
+            Cursor.Position = was;
         }
 
         [Fact]

@@ -79,12 +79,10 @@ namespace DevExpress.XtraGrid
         public GridSurface()
         {
             DoubleBuffered = true;
-            // The scroll bars are windows of their own: moving onto one leaves the grid, but the mouse is still in it.
+            // The scroll bars are windows of their own: moving onto one leaves the grid, but the mouse is still in it (moving
+            // off it to the outside leaves the grid once more).
             foreach (ScrollBar bar in new ScrollBar[] { VerticalScrollBar, HorizontalScrollBar })
-            {
                 bar.MouseEnter += (s, e) => WheelUnderPointer.Enter(this, OnMouseWheel);
-                bar.MouseLeave += (s, e) => WheelUnderPointer.Leave(this);
-            }
         }
 
         // Mono's DataGridView re-binds when its handle is made or its binding context changes, and moves the current
