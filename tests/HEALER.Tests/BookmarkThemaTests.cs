@@ -194,7 +194,7 @@ namespace HEALER.Tests
 
             int g = MySocket.GetUserGroupid();
             MySocket.GetLineGroupShcode(g, "000660");
-            MySocket.GetLineTable().Rows.Add(g, "000660", 0, 190000, "일");
+            _f.Ui(() => MySocket.GetLineTable().Rows.Add(g, "000660", 0, 190000, "일"));   // 차트의 선 그리드가 묶인 표: 프로그램처럼 UI 스레드에서
             MySocket.SaveLineGroupShcode();
 
             Assert.True(got.TryTake(out HealerResponse n, 5000));
