@@ -221,12 +221,8 @@ namespace HEALER.Tests
             JM jm = GlobalValue.jmDic["005380"];
             long price = (long)jm.현재가;
             long qty = cash / price + 10;
-            long sent = (long)TestEnv.Ui.Invoke(new Func<long>(() =>              // 프로그램처럼 UI 스레드에서 보낸다 (거부 응답도 그 스레드로 온다)
-            {
-                MaemaeTime.주문전송해야함("", "KRX", jm, 신정취.신규주문, qty, price, "2", "00", "", "000");
-                return Boyoo.Cash;
-            }));
-            Assert.True(sent < cash);                                                // 송신 전에 미리 뺐다
+            MaemaeTime.주문전송해야함("", "KRX", jm, 신정취.신규주문, qty, price, "2", "00", "", "000");
+            Assert.True(Boyoo.Cash < cash);                                          // 송신 전에 미리 뺐다
             Assert.True(TestEnv.Until(() => Boyoo.Cash == cash && Boyoo.운용자금 == 1000000000));
             Assert.Empty(미체결(jm.종목코드));
         }

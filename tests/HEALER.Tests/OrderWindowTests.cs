@@ -282,7 +282,8 @@ namespace HEALER.Tests
             long cash = Boyoo.Cash;
             FrmHoga h = 호가창(jm.종목코드);
             _f.Ui(() => Get<SpinEdit>(h, "spinMsChoice4Cnt").Value = 50_000);        // 5억
-            Assert.True(_f.Ui(() => { Mouse(h, "RaiseDoubleClick", (long)jm.현재가, "cntMsOrd"); return Boyoo.Cash; }) < cash);   // 거부 응답은 UI 스레드로 온다
+            Mouse(h, "RaiseDoubleClick", (long)jm.현재가, "cntMsOrd");
+            Assert.True(Boyoo.Cash < cash);
             Assert.True(TestEnv.Until(() => Boyoo.Cash == cash && Boyoo.운용자금 == 1_000_000_000));
             Assert.Empty(미체결(jm.종목코드));
             Assert.True(TestEnv.Until(() => _f.Ui(() =>                                  // 거부 알림이 뜨고, 닫는다
