@@ -173,6 +173,7 @@ namespace HEALER.Tests
             Boyoo.Cash = 0;
             ClassEbest.RequestToLS_T0424Have();
             Assert.True(TestEnv.Until(() => Boyoo.Cash > 0 && Boyoo.CntHave > 0 && Boyoo.CntNone > 0));
+            Thread.Sleep(300);      // 앞 테스트가 계좌를 고르며 낸 예수금 조회의 답이 먼저 왔을 수 있다: 이 조회의 답(약 50ms 뒤)까지 지나간 뒤
         }
 
         private static NONE[] 미체결(string code) => Boyoo.ArrayNone.Take(Boyoo.CntNone).Where(n => n != null && n.종목코드 == code).ToArray();

@@ -196,7 +196,7 @@ namespace HEALER.Tests
             string dir = Path.Combine(TestEnv.Dir, "RoleBook");
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, "룰북.txt"), "룰북: 20일선 위 눌림목은 매수, 아래는 관망");
-            GlobalCurrent.종목선정("005930");
+            _f.Ui(() => GlobalCurrent.종목선정("005930"));                         // 프로그램에서 종목을 고르듯 UI 스레드에서 (차트가 따라 그린다)
             Assert.True(TestEnv.Until(() => _f.Ui(() => _f.Main.uct.GetVisibleCandleText()) != null));
             var frm = Open<FrmRoleBookTest>(_f.Main.btn룰북);
             Click(Named<SimpleButton>(frm, "btnLoadRoleBook"));
