@@ -167,6 +167,7 @@ namespace HEALER
                 if (lenSq < 1) continue;
 
                 double t = ((mouseX - p1.X) * dx + (mouseY - p1.Y) * dy) / lenSq;
+                t = Math.Max(0, Math.Min(1, t));
                 double projX = p1.X + t * dx;
                 double projY = p1.Y + t * dy;
                 double dist = Math.Sqrt((mouseX - projX) * (mouseX - projX) + (mouseY - projY) * (mouseY - projY));
