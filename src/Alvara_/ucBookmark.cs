@@ -108,7 +108,7 @@ namespace HEALER
 
             for (int i = 0; i < parentList.Count; i++)
             {
-                if (i == e.RowHandle) continue;
+                if (ReferenceEquals(parentList[i], row)) continue;
                 SBookmarkParent other = parentList[i];
                 if (other == null) continue;
 
