@@ -302,6 +302,11 @@ namespace HEALER
             try
             {
                 lock (LockThema) { _themaJmCache.Clear(); _shcodeToThemaIds.Clear(); }
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    try { LoadThemaJmFromServer(); }
+                    catch (Exception ex) { MyLog.WriteNetLog("[HandleNotifyThema] 재로드 에러: " + ex.Message); }
+                });
             }
             catch (Exception) { }
         }

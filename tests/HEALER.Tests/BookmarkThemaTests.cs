@@ -185,6 +185,25 @@ namespace HEALER.Tests
         }
 
         [Fact]
+        public void 테마_변경_알림_뒤에_고른_종목의_종목정보에도_그_종목의_테마가_보인다()
+        {
+            var seen = new ManualResetEventSlim();
+            Action<HealerResponse> h = r => { if (r.cmd == "NOTIFY_THEMA") seen.Set(); };
+            MySocket.Server.OnNotify += h;          // MySocket 의 처리 뒤에 불린다
+            try
+            {
+                ChartUi.SelectDay("005930");
+                _f.Server.Broadcast("NOTIFY_THEMA", new { action = "UPDATE", themaid = 1 });
+                Assert.True(seen.Wait(5000));
+                Assert.True(TestEnv.Until(() => MySocket.GetThemaIdsByShcode("000660").Contains(1)));
+                ChartUi.SelectDay("000660");
+                GridView themas = _f.View(LeftFx.All<ucJmInfor>(_f.Main).Single(), "themaName");
+                Assert.True(TestEnv.Until(() => Rows(themas, "themaName").Contains("반도체")));
+            }
+            finally { MySocket.Server.OnNotify -= h; }
+        }
+
+        [Fact]
         public void 한_클라이언트가_저장한_선이_다른_클라이언트에_NOTIFY_LINE_으로_간다()
         {
             var other = _f.Client("bm-other");
