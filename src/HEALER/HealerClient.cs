@@ -276,10 +276,10 @@ namespace HEALER
         public void FlushRebootQueue()
         {
             int flushCnt = 0;
-            while (_rebootQueue.TryDequeue(out var item))
+            while (_rebootQueue.TryPeek(out var item))
             {
-                try { SendRequest(item.cmd, item.param); flushCnt++; }
-                catch (Exception) { }
+                try { if (SendRequest(item.cmd, item.param) == null) break; _rebootQueue.TryDequeue(out _); flushCnt++; }
+                catch (Exception) { break; }
             }
             if (flushCnt > 0)
                 Console.WriteLine($"[FlushRebootQueue] {flushCnt}건 전송 완료");
