@@ -367,6 +367,8 @@ namespace HEALER
                     else
                     {
                         DateTime nextCandleTime = FullTime[last].AddMinutes(minGap);
+                        DateTime nowTick = DateTime.Now;
+                        while (nextCandleTime < nowTick) nextCandleTime = nextCandleTime.AddMinutes(minGap);
                         if (FullTime[totalCnt - 1] == nextCandleTime) return;
 
                         EnsureFullCapacity(totalCnt + 1);
