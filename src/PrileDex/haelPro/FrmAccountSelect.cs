@@ -34,7 +34,7 @@ namespace HEALER
 
             foreach (string acc in Broker.Current?.GetAccountList() ?? Boyoo.계좌리스트) cboAcc.Properties.Items.Add(acc);
             int sel = cboAcc.Properties.Items.IndexOf(Boyoo.현재계좌번호 ?? Boyoo.마지막계좌번호);
-            cboAcc.SelectedIndex = sel >= 0 ? sel : (cboAcc.Items.Count > 0 ? 0 : -1);
+            cboAcc.SelectedIndex = sel >= 0 ? sel : (cboAcc.Properties.Items.Count > 0 ? 0 : -1);
             if (cboAcc.Text == Boyoo.현재계좌번호) txtPw.Text = Boyoo.현재계좌비밀번호 ?? "";
 
             btnOk.Click += BtnOk_Click;
