@@ -921,7 +921,7 @@ namespace HEALER
                     if (!string.IsNullOrEmpty(ord.신용구분코드) && ord.신용구분코드 != "000")
                     {
                         if (ord.매도수구분 == "2") { crd = "030"; lnDt = DateTime.Today.ToString("yyyyMMdd"); }   // 신용매수: 오늘일자
-                        else if (!string.IsNullOrEmpty(ord.대출일)) { crd = "330"; lnDt = ord.대출일; }         // 신용매도(개별): 잔고 대출일
+                        else if (!string.IsNullOrEmpty(ord.대출일)) { crd = ord.신용구분코드 == "020" ? "220" : "330"; lnDt = ord.대출일; }         // 신용매도(개별): 잔고 대출일
                         else { crd = "990"; lnDt = "99991231"; }                                                 // 신용매도(합산): 오래된 대출부터
                     }
                     Request(TR_ORDER, tran, "",
