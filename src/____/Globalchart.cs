@@ -85,9 +85,9 @@ namespace HEALER
             {
                 KospiDates = Expand(KospiDates, DateTime.Today);
                 KospiClose = Expand(KospiClose, close);
-                KospiOpen = Expand(KospiOpen, open > 0 ? open : close);
-                KospiHigh = Expand(KospiHigh, high > 0 ? high : close);
-                KospiLow = Expand(KospiLow, low > 0 ? low : close);
+                if (KospiOpen != null) KospiOpen = Expand(KospiOpen, open > 0 ? open : close);
+                if (KospiHigh != null) KospiHigh = Expand(KospiHigh, high > 0 ? high : close);
+                if (KospiLow != null) KospiLow = Expand(KospiLow, low > 0 ? low : close);
             }
         }
 
@@ -111,9 +111,9 @@ namespace HEALER
             {
                 KosdaqDates = Expand(KosdaqDates, DateTime.Today);
                 KosdaqClose = Expand(KosdaqClose, close);
-                KosdaqOpen = Expand(KosdaqOpen, open > 0 ? open : close);
-                KosdaqHigh = Expand(KosdaqHigh, high > 0 ? high : close);
-                KosdaqLow = Expand(KosdaqLow, low > 0 ? low : close);
+                if (KosdaqOpen != null) KosdaqOpen = Expand(KosdaqOpen, open > 0 ? open : close);
+                if (KosdaqHigh != null) KosdaqHigh = Expand(KosdaqHigh, high > 0 ? high : close);
+                if (KosdaqLow != null) KosdaqLow = Expand(KosdaqLow, low > 0 ? low : close);
             }
         }
 
