@@ -114,7 +114,7 @@ namespace HEALER
         public static JudgeResult Classify(IList<CandleData> candles)
         {
             var r = ClassifyCore(candles);
-            if (r != null && r.Family == PatternFamily.제외)
+            if (r != null && r.Family == PatternFamily.수평)
             {
                 try
                 {
