@@ -266,12 +266,13 @@ namespace HEALER
                     }
                 }, TaskScheduler.FromCurrentSynchronizationContext());
             }
-            else
+            else if (_jm.종목코드 == "000000")
             {
                 // 헤더 버튼 비활성화
                 btnHdrAdd.Enabled = false;
                 btnHdrDel.Enabled = false;
 
+                currentCode = "000000";
                 jminforList.Clear();
                 reasonViewList.Clear();
                 SetReasonText("");
