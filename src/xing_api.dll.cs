@@ -655,8 +655,9 @@ namespace XingApiLib
                     // 아직 실행 전(0)이면 포기(2)로 표시 → pump 가 나중에 꺼내도 실행하지 않음
                     if (Interlocked.CompareExchange(ref item.State, 2, 0) == 0)
                         return false;
-                    // pump 가 이미 실행을 시작했으면 완료를 한 번 더 기다림
-                    item.Done.Wait(10000);
+                    // pump 가 이미 실행을 시작했으면 완료될 때까지 기다림
+                    item.Done.Wait();
+                    if (item.Error != null) throw item.Error;
                     return true;
                 }
 
