@@ -443,6 +443,7 @@ namespace HEALER
             {
                 cts0424 = "";
                 isNext0424 = false;
+                HaveReceived?.Invoke(true, "");
             }
         }
 
