@@ -121,7 +121,7 @@ namespace HEALER.Tests
                 Assert.Equal("000660", d.shcode.Trim());
                 Assert.Equal(120, d.chartTable.Rows.Count);
 
-                ClassEbest.Get8412("000660", "5", true, DateTime.Today, "100", false, "", "");
+                ClassEbest.Get8412("000660", "5", true, Market.SessionDay, "100", false, "", "");   // 주말이면 마지막 영업일
                 Assert.True(got.TryTake(out ChartItems m, 20000));
                 Assert.Equal(8412, m.xaqNumber);
                 Assert.True(m.chartTable.Rows.Count > 0);
