@@ -8,7 +8,7 @@ using DevExpress.XtraGrid.Views.Grid;
 
 namespace HEALER
 {
-    // 호가창 디자이너 절반: FrmChart.__.cs 의 컨트롤을 만들어 배치하고 디자이너 쪽 이벤트를 잇는다 (나머지 이벤트는 생성자가 잇는다)
+    // 호가창 디자이너 절반: FrmHoga.cs 의 컨트롤을 만들어 배치하고 디자이너 쪽 이벤트를 잇는다 (나머지 이벤트는 생성자가 잇는다)
     public partial class FrmHoga
     {
         private void InitializeComponent()

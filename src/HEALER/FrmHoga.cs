@@ -1,503 +1,589 @@
+using DevExpress.XtraEditors;
+using DevExpress.XtraEditors.Repository;
+using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Columns;
+using DevExpress.XtraGrid.Views.Base;
+using DevExpress.XtraGrid.Views.Grid;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
 namespace HEALER
 {
-    using System;
-    using System.Drawing;
-    using System.Linq;
-    using System.Windows.Forms;
-    using DevExpress.Utils;
-    using DevExpress.XtraEditors;
-    using DevExpress.XtraGrid.Views.Base;
-    using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 
-    public partial class FrmHoga : XtraForm
+    public partial class FrmHoga : DevExpress.XtraEditors.XtraForm
     {
-        private void dgvHoga_DoubleClick(object sender, EventArgs e)
+        private BindingList<HAVE> bindHaveList { get; set; } = new BindingList<HAVE>();
+        private BindingList<HOGAUNITDISP> hogaDspList { get; set; } = new BindingList<HOGAUNITDISP>();
+        private Dictionary<Int64, HOGAUNITDISP> hogaDspDic { get; set; } = new Dictionary<long, HOGAUNITDISP>();
+
+        JM currentJm;
+        bool 종목연동받기 { get; set; } = true;
+        bool 종목연동보내기 { get; set; } = true;
+        HAVE have;
+        BindingList<HAVE> haveBindingList = new BindingList<HAVE>();
+        HOGA hoga;
+        private bool isNxtHoga { get; set; }
+        private bool 호가센터맞춤필요 { get; set; }
+
+        private int exchangeNo = 1;
+
+        private SpinEdit seletedSpinEdit;
+        private GridCell _HotTrackedCell;
+        private GridCell _HogaTrackedCell;
+        private bool 이동;
+
+        private Pen pen1;
+        private Pen pen2;
+        private Pen pen3;
+        private Pen _paintPenWhite;
+        private Pen _paintPenBlue;
+        private Pen _paintPenRed;
+
+        private const int PIC_SLOT = 24;
+        private const int PIC_CHART_TOP = 96;
+        private const int PIC_CHART_BOTTOM_PAD = 24;
+        private bool _picDragging;
+        private int _picDragOffsetY;
+        private int _picViewportTop;
+        private int _picViewportHeight;
+
+        private SolidBrush drawYellow = new SolidBrush(Color.Yellow);
+        private SolidBrush drawBrushBlack = new SolidBrush(Color.Black);
+        private SolidBrush drawBrushWhite = new SolidBrush(Color.White);
+        private StringFormat drawFormat = new StringFormat();
+        private int _BorderWidth = 2;
+        private Point pt1 = new Point(0, 0);
+        private Point pt2 = new Point(0, 0);
+        private int 이동매도매수구분 { get; set; } = -1;
+        private string 이동값 { get; set; } = " ";
+        private Font ft = new Font("굴림", 10f, FontStyle.Regular);
+        private Point p1 = Point.Empty;
+        private Point p2 = Point.Empty;
+        private Pen penGijunLine = new Pen(Color.Gray, 1f) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dash };
+        private SolidBrush brushCandleUp = new SolidBrush(Color.FromArgb(215, 58, 58));
+        private SolidBrush brushCandleDn = new SolidBrush(Color.FromArgb(49, 122, 227));
+        private SolidBrush drawBrush49122227 = new SolidBrush(Color.FromArgb(49, 122, 227));
+        private SolidBrush drawBrush2155858 = new SolidBrush(Color.FromArgb(215, 58, 58));
+        private SolidBrush drawBrush198198198 = new SolidBrush(Color.FromArgb(198, 198, 198));
+        private Pen penYellow = new Pen(Color.Yellow);
+        private Pen penViLine = new Pen(Color.FromArgb(0, 210, 120), 1f);
+
+        private ListBoxControl lbxJm;
+        private IContainer components;
+        private RepositoryItemSpinEdit rItemSpinRate;
+        private LabelControl lblTotalMsCnt;
+        private PanelControl pnlBottom;
+        private LabelControl labelControl5;
+        private SpinEdit spinCntForMd;
+        private CheckEdit rdoCntChoiceFix;
+        private CheckEdit rdoCntChoice50;
+        private CheckEdit rdoCntChoice30;
+        private CheckEdit rdoCntChoice20;
+        private CheckEdit rdoCntChoice5;
+        private CheckEdit rdoCntChoice3;
+        private LabelControl lblCntMdAble;
+        private LabelControl labelControl7;
+        private PanelControl panelControl2;
+        private LabelControl lblTotalMdValue;
+        private PanelControl pnlHoga;
+        private GridControl gridControlHoga;
+        private GridView dgvHoga;
+        private GridColumn gColHogaMd;
+        private RepositoryItemSpinEdit repoSpinPrice;
+        private GridColumn gridColumn2;
+        private GridColumn gridColumnHoga;
+        private GridColumn gridColumn4;
+        private RepositoryItemSpinEdit repoSpinRate;
+        private GridColumn gridColumn11;
+        private GridColumn gridColumn5;
+        private GridColumn gColHogaMs;
+        private LabelControl lblValueProfit;
+        private CheckEdit rdoCntChoice100;
+        private LabelControl labelControl3;
+        private PanelControl panelControl1;
+        private LabelControl lblRateProfit;
+        private LabelControl labelControl2;
+        private LabelControl lblCntHave;
+        private LabelControl labelControl6;
+        private PanelControl panelControl6;
+        private PanelControl panelControl5;
+        private LabelControl labelControl11;
+        private LabelControl labelControl12;
+        private GridControl gridControlHave;
+        private GridView dgvHave;
+        private GridColumn gridColumn10;
+        private GridColumn gridColumn12;
+        private GridColumn gridColumn13;
+        private SidePanel sidePanel3;
+        private PanelControl panelControl7;
+        private PanelControl panelControl8;
+        private PanelControl panelControl11;
+        private LabelControl lblJM;
+        private PanelControl panelControl15;
+        private SimpleButton btnCancelMd;
+        private SimpleButton btnCancelMs;
+        private SimpleButton btnCancelAll;
+        private CheckEdit chkTopMost;
+        private LabelControl labelControl22;
+        private LabelControl lblCntMax;
+        private RepositoryItemCheckEdit repositoryItemCheckEdit1;
+        private RepositoryItemSpinEdit repositoryItemSpinEditPrice;
+        private SidePanel sidePanelHoobo;
+        private PanelControl panelControl3;
+        private LabelControl labelControl9;
+        private LabelControl labelControl10;
+        private LabelControl lblRunningCash;
+        private SpinEdit spinMsChoice0;
+        private LabelControl labelControl4;
+        private SpinEdit spinMsChoice1;
+        private SpinEdit spinMsChoice2;
+        private SpinEdit spinMsChoice3;
+        private CheckEdit rdoCntChoice1;
+        private CheckEdit rdoCntChoice10;
+        private SimpleButton btnKrx;
+        private SimpleButton btnNxt;
+        private PictureEdit pictureScr;
+        private PanelControl panelControl4;
+        private PanelControl panelControl9;
+        private TextEdit txtShcode;
+        private CheckEdit chkConnectionJmFrom;
+        private CheckEdit chkConnectionJmTo;
+        private SpinEdit spinMsChoice4Cnt;
+        private LabelControl labelControl1;
+        private SimpleButton btnU;
+        private LabelControl lbl3;
+        private LabelControl lbl2;
+        private LabelControl lbl1;
+        private CheckEdit chkSinyoung;
+        private LabelControl labelControl8;
+
+
+        public FrmHoga(JM _jm )
         {
-            이동 = false;
+            InitializeComponent();
+            if (Broker.Current != null) this.Text += "  " + Broker.Current.BrokerName;
+            GlobalSetting.ApplyGridColumnMenuAll(this);
+            this.StartPosition = FormStartPosition.CenterScreen;
+            spinMsChoice0.EditValue = (decimal)GlobalSetting.MsChoice0;
+            spinMsChoice1.EditValue = (decimal)GlobalSetting.MsChoice1;
+            spinMsChoice2.EditValue = (decimal)GlobalSetting.MsChoice2;
+            spinMsChoice3.EditValue = (decimal)GlobalSetting.MsChoice3;
+            seletedSpinEdit = spinMsChoice0;
+            spinMsChoice0.BackColor = Color.FromArgb(49, 122, 227); spinMsChoice0.ForeColor = Color.White;
+            chkTopMost.Checked = GlobalSetting.HogaTopMost;
+            this.TopMost = GlobalSetting.HogaTopMost;
+            ft = new Font(this.Font.FontFamily, 8, FontStyle.Regular);
+
+            pen1 = new Pen(drawBrush49122227);
+            pen2 = new Pen(drawBrush2155858);
+            pen3 = new Pen(drawBrush198198198);
+
+            종목검색초기화();
+
+            gridControlHoga.DataSource = hogaDspList;
+
+            gridControlHave.DataSource = bindHaveList;
 
 
-            var e2 = (DXMouseEventArgs)e;
-            var hit = dgvHoga.CalcHitInfo(e2.Location);
+            GlobalCurrent.CurrentJmcodeChanged += OnJmChanged;
+            btnKrx.Click += BtnKrx_Click;
+            btnNxt.Click += BtnNxt_Click;
+            btnU.Click += BtnU_Click;
+            UpdateKrxNxtUButtons();
+            pictureScr.Paint += PictureScr_Paint;
+            pictureScr.MouseDown += PictureScr_MouseDown;
+            pictureScr.MouseMove += PictureScr_MouseMove;
+            pictureScr.MouseUp += PictureScr_MouseUp;
+            dgvHoga.TopRowChanged += (s, ev) => {
+                if (!_picDragging) pictureScr.Invalidate();
+            };
 
-            if ((hit.InRow || hit.InRowCell) == false) { 클릭했던거해제(); return; }
-            if (hit.RowHandle <= -1) { 클릭했던거해제(); return; }
-            if (have == null) { 클릭했던거해제(); return; }
-
-            if (hit.Column == gColHogaMd)
+            dgvHoga.CustomColumnDisplayText += DgvHoga_CustomColumnDisplayText;
+            dgvHave.CustomColumnDisplayText += DgvHave_CustomColumnDisplayText;
+            chkSinyoung.Width = 100;
+            chkSinyoung.Checked = GlobalSetting.HogaSinyoung;
+            chkSinyoung.CheckedChanged += (s, ev) =>
             {
-                // 매도 가능수량 한도 내에서 주문수량만큼 매도분배
-                var havHA = currentJm.통합have;
-                if (havHA.보유수량 <= 0 || havHA.매도가능수량 <= 0) { 클릭했던거해제(); return; }
+                if (!_sinyoungAutoToggle) GlobalSetting.HogaSinyoung = chkSinyoung.Checked;
+            };
 
-                long 선택수량 = 0;
-                if (rdoCntChoiceFix.Checked) 선택수량 = (long)spinCntForMd.Value;
-                else if (rdoCntChoice100.Checked) 선택수량 = havHA.보유수량;
-                else if (rdoCntChoice50.Checked) 선택수량 = havHA.보유수량 * 50 / 100;
-                else if (rdoCntChoice30.Checked) 선택수량 = havHA.보유수량 * 30 / 100;
-                else if (rdoCntChoice20.Checked) 선택수량 = havHA.보유수량 * 20 / 100;
-                else if (rdoCntChoice10.Checked) 선택수량 = havHA.보유수량 * 10 / 100;
-                else if (rdoCntChoice5.Checked) 선택수량 = havHA.보유수량 * 5 / 100;
-                else if (rdoCntChoice3.Checked) 선택수량 = havHA.보유수량 * 3 / 100;
-                else if (rdoCntChoice1.Checked) 선택수량 = havHA.보유수량 / 100;
-                if (선택수량 < 1) 선택수량 = 1;
-                if (선택수량 > havHA.매도가능수량) 선택수량 = havHA.매도가능수량; // 분배 상한
-                if (선택수량 <= 0) { 클릭했던거해제(); return; }
+            ti = new System.Windows.Forms.Timer();
+            ti.Interval = 300;
+            ti.Tick += Ti_Tick; ti.Start();
 
-                var unit = dgvHoga.GetRow(hit.RowHandle) as HOGAUNITDISP;
-                if (unit != null)
+
+            SetJm(_jm);
+        }
+
+
+        private System.Windows.Forms.Timer ti;
+
+        private void FrmHoga_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            GlobalSetting.MsChoice0 = Convert.ToInt64(spinMsChoice0.EditValue);
+            GlobalSetting.MsChoice1 = Convert.ToInt64(spinMsChoice1.EditValue);
+            GlobalSetting.MsChoice2 = Convert.ToInt64(spinMsChoice2.EditValue);
+            GlobalSetting.MsChoice3 = Convert.ToInt64(spinMsChoice3.EditValue);
+            GlobalSetting.HogaTopMost = chkTopMost.Checked;
+            GlobalSetting.SaveAccountSetting();
+            GlobalCurrent.CurrentJmcodeChanged -= OnJmChanged;
+            ti?.Stop();
+            ti?.Dispose();
+            try { ft?.Dispose(); } catch { }
+            try { pen1?.Dispose(); } catch { }
+            try { pen2?.Dispose(); } catch { }
+            try { pen3?.Dispose(); } catch { }
+            try { drawYellow?.Dispose(); } catch { }
+            try { drawBrushBlack?.Dispose(); } catch { }
+            try { drawBrushWhite?.Dispose(); } catch { }
+            try { drawFormat?.Dispose(); } catch { }
+            try { penGijunLine?.Dispose(); } catch { }
+            try { brushCandleUp?.Dispose(); } catch { }
+            try { brushCandleDn?.Dispose(); } catch { }
+            try { drawBrush49122227?.Dispose(); } catch { }
+            try { drawBrush2155858?.Dispose(); } catch { }
+            try { drawBrush198198198?.Dispose(); } catch { }
+            try { penYellow?.Dispose(); } catch { }
+            try { penViLine?.Dispose(); } catch { }
+            try { _paintPenWhite?.Dispose(); } catch { }
+            try { _paintPenBlue?.Dispose(); } catch { }
+            try { _paintPenRed?.Dispose(); } catch { }
+        }
+
+        private void OnJmChanged(JM _jm)
+        {
+            if (this != null && this.Created)
+            {
+                this.BeginInvoke(new MethodInvoker(() =>
                 {
-                    long 슬라이스송신 = TradingOperation.매도분배주문(currentJm, 선택수량, unit.HogaPrice, "00", (isNxtHoga ? 거래소.NXT : 거래소.KRX).ToString(), "");
-                    if (슬라이스송신 <= 0) DevExpress.XtraEditors.XtraMessageBox.Show("매도 송신 0건 — 매도가능수량이 방금 소진되었거나(자동매도/체결) 매도 가능한 슬라이스가 없습니다.");
-                }
+                    if (종목연동받기) SetJm(_jm);
+                }));
             }
-            else if (hit.Column == gColHogaMs)
+        }
+
+        private void BtnKrx_Click(object sender, EventArgs e)
+        {
+            if (exchangeNo == 1) return;
+            exchangeNo = 1;
+            isNxtHoga = false;
+            UpdateKrxNxtUButtons();
+            if (currentJm != null)
             {
-                // 운용자금 기반 금액(만원) 한도로 매수 — 정수 나눗셈
-                long 운용자금 = Boyoo.운용자금;
-
-                if (운용자금 > 0 && hit.RowHandle > -1)
-                {
-                    var unit = dgvHoga.GetRow(hit.RowHandle) as HOGAUNITDISP;
-                    if (unit != null)
-                    {
-                        long hogaP = unit.HogaPrice;
-                        // 가용 97% 한도 — 수수료/호가차이 여유
-                        long 실주문가능 = (long)(운용자금 * 0.97);
-                        long targetAmt = (long)spinMsChoice4Cnt.Value * 10000; // 만원 → 원
-                        if (targetAmt > 실주문가능) targetAmt = 실주문가능;    // 가용 97% 상한
-                        long targetCnt = hogaP > 0 ? targetAmt / hogaP : 0;      // 정수 나눗셈 버림
-                        string dbgMs = string.Format("[호가더블클릭-매수] {0} hoga={1} 매수금액칸={2}만 운용자금={3:#,0} 가용(97%)={4:#,0} 예정금액={5:#,0} → 수량={6}{7}",
-                            currentJm?.종목코드, hogaP, (long)spinMsChoice4Cnt.Value, 운용자금, 실주문가능, targetAmt, targetCnt,
-                            chkSinyoung.Checked ? " [신용]" : "");
-                        MyLog.AddLogMM(dbgMs);
-                        if (Broker.Current is YujinBroker) MyLog.WriteYujinOrder(dbgMs);
-                        string 신용코드 = "000"; // 보통
-                        if (chkSinyoung.Checked && targetCnt > 0)
-                        {
-                            if (currentJm.신용증거금율 <= 0 || currentJm.신용증거금율 >= 100)
-                            {
-                                var yb = Broker.Current as YujinBroker;
-                                if (yb != null) { yb.RequestMargin(currentJm.종목코드); string dt = "[호가더블클릭-매수] 신용증거금율 미수신/불가(" + currentJm.신용증거금율 + ") — OTD4757Q 조회 송신, 재시도 요망 " + currentJm.종목코드; MyLog.AddLogMM(dt); MyLog.WriteYujinOrder(dt); DevExpress.XtraEditors.XtraMessageBox.Show("신용증거금율 조회중(또는 신용불가 종목) — 잠시 후 다시 시도해주세요."); }
-                                else { MyLog.AddLogMM("[호가더블클릭-매수] 신용증거금율 미수신/불가(" + currentJm.신용증거금율 + ") — 신용불가 종목 또는 t1411 스윕 미완료 " + currentJm.종목코드); DevExpress.XtraEditors.XtraMessageBox.Show("신용불가 종목이거나 증거금율 미수신(t1411 스윕 진행중) — 잠시 후 다시 시도해주세요."); }
-                                클릭했던거해제(); return;
-                            }
-                            신용코드 = "003"; // 신용매수
-                        }
-                        if (targetCnt > 0)
-                            신규주문((거래소)(isNxtHoga ? 1 : 0), targetCnt, hogaP, "2", "00", 신용코드);
-                        else
-                            MyLog.AddLogMM($"[호가더블클릭-매수] targetCnt=0 주문안함 (매수예정금액={targetAmt:#,0} hoga={hogaP})");
-                    }
-                    else MyLog.AddLogMM("[호가더블클릭-매수] 조건미충족 unit null");
-                }
-                else MyLog.AddLogMM("[호가더블클릭-매수] 조건미충족 cash<=0");
+                hoga = currentJm.hogaKrx;
+                호가센터맞춤필요 = true;
             }
-
-            클릭했던거해제();
         }
 
-        private void btnCancelAll_Click(object sender, EventArgs e)
+        private void BtnNxt_Click(object sender, EventArgs e)
         {
-            전부취소(MDMSGB.매수);
-            전부취소(MDMSGB.매도);
-        }
-
-        private void btnCnacelAll_Md_Click(object sender, EventArgs e)
-        {
-            전부취소(MDMSGB.매도);
-        }
-
-        private void btnCnacelAll_Ms_Click(object sender, EventArgs e)
-        {
-            전부취소(MDMSGB.매수);
-        }
-
-        private void 신규주문(거래소 _거래소, long _cnt, long _price, string _mmGb, string _priceType, string _신용구분코드 = "000")
-        {
-            MaemaeTime.주문전송해야함("", _거래소.ToString(), currentJm, 신정취.신규주문, _cnt, _price, _mmGb, _priceType, "", _신용구분코드);
-        }
-
-        private static long _가격추출(NONE tmpNone)
-        {
-            long nOrgPrice = tmpNone.주문가격;
-            if (nOrgPrice == 0)
+            if (!(Broker.Current?.SupportsNxt ?? true)) return;
+            if (exchangeNo == 2) return;
+            exchangeNo = 2;
+            isNxtHoga = true;
+            UpdateKrxNxtUButtons();
+            if (currentJm != null)
             {
-                // 시장가 주문(가격=0)은 매수는 상한가, 매도는 하한가로 간주
-                nOrgPrice = tmpNone.매도수구분 == MDMSGB.매수 ? (long)tmpNone.jm.상한가 : (long)tmpNone.jm.하한가;
+                hoga = currentJm.hogaNxt;
+                호가센터맞춤필요 = true;
             }
-            return nOrgPrice;
         }
 
-        private void _미체결1건차감후주문(NONE tmpNone, 신정취 _구분, long _주문가격)
+        private void BtnU_Click(object sender, EventArgs e)
         {
-            long nSoojungCha = tmpNone.수정가능수량;
-            if (nSoojungCha <= 0) return;
-            tmpNone.수정가능수량조정(-1, nSoojungCha);
-            MaemaeTime.주문전송해야함("", tmpNone.거래소구분.ToString(), tmpNone.jm, _구분, nSoojungCha, _주문가격, tmpNone.매도수구분 == MDMSGB.매도 ? "1" : "2", "00", tmpNone.주문번호, "000");
+            if (!(Broker.Current?.SupportsNxt ?? true)) return;
+            if (exchangeNo == 3) return;
+            exchangeNo = 3;
+            isNxtHoga = false;
+            UpdateKrxNxtUButtons();
+            if (currentJm != null)
+            {
+                hoga = currentJm.hogaU;
+                호가센터맞춤필요 = true;
+            }
         }
 
-        // _priceFilter: null=모든 가격, 값=해당 호가만
-        private void _미체결순회(MDMSGB _매도수구분, long? _priceFilter, Action<NONE> _action)
+        private void UpdateKrxNxtUButtons()
+        {
+            bool isKrx = exchangeNo == 1;
+            bool isNxt = exchangeNo == 2;
+            bool isU = exchangeNo == 3;
+            Color selectedColor = Color.FromArgb(49, 122, 227);
+
+            btnKrx.Appearance.BackColor = isKrx ? selectedColor : SystemColors.Control;
+            btnKrx.Appearance.ForeColor = isKrx ? Color.White : SystemColors.ControlText;
+            btnKrx.Appearance.Font = new Font("굴림", isKrx ? 10f : 9f, FontStyle.Bold);
+
+            btnNxt.Appearance.BackColor = isNxt ? selectedColor : SystemColors.Control;
+            btnNxt.Appearance.ForeColor = isNxt ? Color.White : SystemColors.ControlText;
+            btnNxt.Appearance.Font = new Font("굴림", isNxt ? 10f : 9f, FontStyle.Bold);
+
+            btnU.Appearance.BackColor = isU ? selectedColor : SystemColors.Control;
+            btnU.Appearance.ForeColor = isU ? Color.White : SystemColors.ControlText;
+            btnU.Appearance.Font = new Font("굴림", isU ? 10f : 9f, FontStyle.Bold);
+
+            bool nxtSupported = Broker.Current?.SupportsNxt ?? true;
+            btnNxt.Enabled = nxtSupported;
+            btnU.Enabled = nxtSupported;
+        }
+
+        private void UpdateSinyoungCheck()
         {
             if (currentJm == null) return;
-            for (int i = Boyoo.CntNone - 1; i >= 0; i--) // 역순
+
+            long 증거금율 = currentJm.신용증거금율;
+            string caption = $"증거금율 {증거금율}";
+            if (chkSinyoung.Properties.Caption != caption) chkSinyoung.Properties.Caption = caption;
+
+            bool enable = 증거금율 != 100;
+            if (chkSinyoung.Enabled != enable)
             {
-                var tmpNone = Boyoo.ArrayNone[i];
-
-                if (tmpNone == null) continue;
-                if (tmpNone.jm == null) continue;
-                if (tmpNone.jm.종목코드 != currentJm.종목코드) continue;
-                if (tmpNone.매도수구분 != _매도수구분) continue;
-                if (tmpNone.수정가능수량 <= 0) continue;
-
-                if (_priceFilter.HasValue == false || _가격추출(tmpNone) == _priceFilter.Value)
-                    _action(tmpNone);
-            }
-        }
-
-        private void 정정주문(FrmHoga.HOGAUNITDISP _hUnit_1, FrmHoga.HOGAUNITDISP _hUnit_2, MDMSGB _매도수구분)
-        {
-            _미체결순회(_매도수구분, _hUnit_1.HogaPrice, tmpNone =>
-                _미체결1건차감후주문(tmpNone, 신정취.정정주문, _hUnit_2.HogaPrice));
-        }
-
-        private void 전부취소(MDMSGB _매도수구분)
-        {
-            _미체결순회(_매도수구분, null, tmpNone =>
-                _미체결1건차감후주문(tmpNone, 신정취.취소주문, 0));
-        }
-
-        private void 취소주문(HOGAUNITDISP _hUnit, MDMSGB _매도수구분)
-        {
-            _미체결순회(_매도수구분, _hUnit.HogaPrice, tmpNone =>
-                _미체결1건차감후주문(tmpNone, 신정취.취소주문, 0));
-        }
-
-        private void dgvHoga_CustomDrawCell(object sender, DevExpress.XtraGrid.Views.Base.RowCellCustomDrawEventArgs e)
-        {
-        }
-
-        private void DgvHoga_CustomColumnDisplayText(object sender, CustomColumnDisplayTextEventArgs e)
-        {
-            // 호가-매수 컬럼: "미체결/주문" 수량 표시
-            if (e.Column != gColHogaMs) return;
-            if (e.ListSourceRowIndex < 0 || e.ListSourceRowIndex >= hogaDspList.Count) return;
-            var u = hogaDspList[e.ListSourceRowIndex];
-            e.DisplayText = u.cntMsOrd > 0 ? $"{u.cntMsNone:#,0}/{u.cntMsJumun:#,0}" : "";
-        }
-
-        private void DgvHave_CustomColumnDisplayText(object sender, CustomColumnDisplayTextEventArgs e)
-        {
-            if (e.Column.FieldName != "종목명") return;
-            if (e.ListSourceRowIndex < 0 || e.ListSourceRowIndex >= bindHaveList.Count) return;
-            var h = bindHaveList[e.ListSourceRowIndex];
-            if (h != null && h.is신용) e.DisplayText = "*" + h.종목명;
-        }
-
-        private void chkTopMost_CheckedChanged(object sender, EventArgs e)
-        {
-            GlobalSetting.HogaTopMost = chkTopMost.Checked;
-            TopMost = GlobalSetting.HogaTopMost;
-        }
-
-
-        private void spin_Click(object sender, EventArgs e)
-        {
-            var spin = sender as SpinEdit;
-            if (spin != null) spin.SelectAll();
-        }
-
-        private void chkConnectionJm_CheckedChanged(object sender, EventArgs e)
-        {
-            var chkSender = sender as CheckEdit;
-            if (chkSender != null)
-            {
-                if (chkSender == chkConnectionJmFrom)
+                chkSinyoung.Enabled = enable;
+                if (!enable && chkSinyoung.Checked)
                 {
-                    종목연동받기 = chkConnectionJmFrom.Checked;
-                }
-                else if (chkSender == chkConnectionJmTo)
-                {
-                    종목연동보내기 = chkConnectionJmTo.Checked;
+                    _sinyoungAutoToggle = true;
+                    try { chkSinyoung.Checked = false; }
+                    finally { _sinyoungAutoToggle = false; }
                 }
             }
         }
 
-
-        private void spinMsChoice_Click(object sender, EventArgs e)
+        public void SetJm(JM _jm)
         {
-            var spin = sender as SpinEdit;
-            if (spin != null)
+            txtShcode.Text = "";
+            rdoCntChoice30.Checked = true;
+            if (_jm == null)
             {
-                if (seletedSpinEdit != null) { seletedSpinEdit.BackColor = default; seletedSpinEdit.ForeColor = default; }
-                seletedSpinEdit = spin;
-
-                spin.BackColor = System.Drawing.Color.FromArgb(49, 122, 227);
-                spin.ForeColor = System.Drawing.Color.White;
-
-                spin.SelectAll();
-                if (spin != spinMsChoice4Cnt) spinMsChoice4Cnt.EditValue = spin.EditValue;
+                lblJM.Text = "지정 종목 없음";
+                return;
             }
-        }
-
-        private void 센터맞추기()
-        {
-            if (((BaseView)dgvHoga).RowCount < 1) return;
-
-            var info = (GridViewInfo)((BaseView)dgvHoga).GetViewInfo();
-
-            int viewFirstHandle = info.RowsInfo.First().RowHandle;
-            int viewHeight = info.RowsInfo.Last().RowHandle - viewFirstHandle;
-
-            int firstIdx = -1;
-            int lastIdx = -1;
-
-            for (int i = 0; i < ((BaseView)dgvHoga).RowCount; i++)
+            if (currentJm != _jm)
             {
-                var unit = dgvHoga.GetRow(i) as HOGAUNITDISP;
-                if (unit != null && unit.cntMdHogaJan > 0)
-                {
-                    firstIdx = i;
-                    break;
-                }
-            }
-            for (int i = ((BaseView)dgvHoga).RowCount - 1; i >= 0; i--)
-            {
-                var unit = dgvHoga.GetRow(i) as HOGAUNITDISP;
-                if (unit != null && unit.cntMsHogaJan > 0)
-                {
-                    lastIdx = i;
-                    break;
-                }
-            }
+                currentJm = _jm;
+                Broker.Current?.SubscribeReal(currentJm.종목코드);
 
-            if (firstIdx != -1 || lastIdx != -1)
-            {
-                if (firstIdx < 10)
+                lbl1.Text = $"기준가: {currentJm.기준가:#,0}";
+                lbl2.Text = $"상한가: {currentJm.상한가:#,0}";
+                lbl3.Text = $"하한가: {currentJm.하한가:#,0}";
+                UpdateSinyoungCheck();
+                if (Broker.Current is YujinBroker yb)
                 {
-                    dgvHoga.TopRowIndex = 0;
-                    return;
+                    yb.EnsureHogaSelected(currentJm.종목코드);
+                    // 캐시에 유효하지 않은(0 이하 또는 100 이상) 값이 있으면 재요청
+                    if (currentJm.신용증거금율 <= 0 || currentJm.신용증거금율 >= 100)
+                        yb.RequestMargin(currentJm.종목코드);
                 }
 
-                int bullheadHeight = lastIdx - firstIdx;
-                int correction = viewHeight - bullheadHeight;
-                dgvHoga.TopRowIndex = firstIdx - correction / 2;
+                have = currentJm.have;
+
+                haveBindingList.Clear();
+                haveBindingList.Add(have);
+                spinCntForMd.Value = currentJm.통합have.매도가능수량;
+
+                hoga = exchangeNo == 3 ? currentJm.hogaU : exchangeNo == 2 ? currentJm.hogaNxt : currentJm.hogaKrx;
+
+                hogaDspList.Clear();
+                hogaDspDic.Clear();
+                int idx = 0;
+
+                if (currentJm.상한가 > 0.0 && currentJm.하한가 > 0.0)
+                {
+                    Int64 startingPrice = (Int64)currentJm.상한가;
+                    Int64 endingPrice = (Int64)currentJm.하한가;
+                    double gijun = currentJm.기준가;
+
+                    void AddHoga(Int64 _hoga)
+                    {
+                        HOGAUNITDISP hogaDisp = new HOGAUNITDISP
+                        {
+                            cntMdOrd = 0,
+                            cntMdHogaJan = 0,
+                            HogaPrice = _hoga,
+                            HogaRate = gijun > 0 ? _hoga / gijun * 100.0 - 100.0 : 0.0,
+                            cntMsHogaJan = 0,
+                            cntMsOrd = 0,
+                            indexOfGrid = ++idx
+                        };
+                        hogaDspList.Add(hogaDisp);
+                        hogaDspDic[_hoga] = hogaDisp;
+                    }
+
+                    AddHoga(startingPrice);
+                    for (Int64 p = startingPrice; ;)
+                    {
+                        p = HOGASYS.GetDown1(p);
+                        if (p < endingPrice) break;
+                        AddHoga(p);
+                    }
+                }
+
+                호가센터맞춤필요 = true;
             }
         }
 
-
-        private void rdoCntChoiceFix_CheckedChanged(object sender, EventArgs e)
+        // 실행중에 폼이 닫히면 stop/dispose되면서 무한 Error 발생을 방지
+        private void Ti_Tick(object sender, EventArgs e)
         {
-            spinCntForMd.Enabled = rdoCntChoiceFix.Checked;
-            if (rdoCntChoiceFix.Checked) spinCntForMd.Focus();
+            try { Ti_TickCore(); }
+            catch (Exception exc) { MyLog.WriteNetLog("[FrmHoga.Ti_Tick] 예외: " + exc.Message); }
         }
 
-        private void 종목검색초기화()
+        private void Ti_TickCore()
         {
-            lbxJm = new ListBoxControl();
-            lbxJm.Appearance.Font = new System.Drawing.Font("굴림", 9F);
-            lbxJm.Size = new System.Drawing.Size(200, 220);
-            lbxJm.Visible = false;
-            lbxJm.KeyDown += new KeyEventHandler(LbxJm_KeyDown);
-            lbxJm.MouseDown += new MouseEventHandler(LbxJm_MouseDown);
-            pnlHoga.Controls.Add(lbxJm);
-            lbxJm.BringToFront();
+            if (!this.Visible) return;
 
-            txtShcode.TextChanged += new EventHandler(TxtShcode_TextChanged);
-            txtShcode.KeyDown += new KeyEventHandler(TxtShcode_KeyDown);
-        }
+            int cntNone = Boyoo.CntNone;
+            int cntHave = Boyoo.CntHave;
 
-        private void TxtShcode_TextChanged(object sender, EventArgs e)
-        {
-            // 프로그램이 코드를 자동 변경한 경우(대장주/자동모드), 검색 리스트를 다시 띄우지 않음
-            if (!txtShcode.IsEditorActive) return;
+            lblRunningCash.Text = (Boyoo.운용자금 / 10000).ToString("#,0");
 
-            string input = txtShcode.Text.Trim();
-            if (input.Length == 0)
+            UpdateSinyoungCheck();
+
+            if (Boyoo.ArrayHave != null)
             {
-                lbxJm.Visible = false;
+                var 보유집합 = new HashSet<HAVE>();
+                for (int i = 0; i < cntHave; i++)
+                {
+                    var h = Boyoo.ArrayHave[i];
+                    if (h != null) 보유집합.Add(h);
+                }
+                for (int i = bindHaveList.Count - 1; i >= 0; i--)
+                    if (!보유집합.Contains(bindHaveList[i])) bindHaveList.RemoveAt(i);
+                var bindSet = new HashSet<HAVE>(bindHaveList);
+                foreach (var h in 보유집합) if (!bindSet.Contains(h)) bindHaveList.Add(h);
+                dgvHave.RefreshData();
+            }
+
+            if (have == null)
+            {
+                this.Text = "호가 - None";
+                lblRateProfit.Text = "";
+                lblValueProfit.Text = "";
+
+                lblCntHave.Text = "";
+                lblCntMdAble.Text = "";
+                lblCntMax.Text = "";
+                lblTotalMdValue.Text = "";
+                lblTotalMsCnt.Text = "";
+                hogaDspDic.Clear();
+                hogaDspList.Clear();
                 return;
             }
 
-            if (!lbxJm.Visible)
+            foreach (HOGAUNITDISP hd in hogaDspList)
             {
-                System.Drawing.Point txtScreen = txtShcode.Parent.PointToScreen(new System.Drawing.Point(txtShcode.Left, txtShcode.Bottom));
-                System.Drawing.Point lbxLocal = pnlHoga.PointToClient(txtScreen);
-                lbxJm.Location = lbxLocal;
-                lbxJm.Visible = true;
+                hd.cntMdOrd = 0;
+                hd.cntMsOrd = 0;
+                hd.cntMsNone = 0;
+                hd.cntMsJumun = 0;
+                hd.inforPrice = "";
             }
 
-            lbxJm.BeginUpdate();
-            lbxJm.Items.Clear();
+            if (hogaDspDic.TryGetValue((Int64)have.jm.시가, out HOGAUNITDISP 시가aaa)) 시가aaa.inforPrice += "시";
+            if (hogaDspDic.TryGetValue((Int64)have.jm.고가, out HOGAUNITDISP 고가aaa)) 고가aaa.inforPrice += "고";
+            if (hogaDspDic.TryGetValue((Int64)have.jm.저가, out HOGAUNITDISP 저가aaa)) 저가aaa.inforPrice += "저";
 
-            var searchResult = GlobalCurrent.종목타이핑검색(input);
-            if (searchResult != null)
+            for (int i = (cntNone - 1); i >= 0; i--)
             {
-                for (int i = 0; i < searchResult.Length; i++)
+                NONE none = Boyoo.ArrayNone[i];
+                if (none == null) continue;
+                if (none.jm == null) continue;
+                if (none.jm.종목코드 != currentJm.종목코드) continue;
+
+                Int64 hogaPrice = none.주문가격;
+                if (hogaPrice == 0)
                 {
-                    if (searchResult[i]["gb"] == DBNull.Value) continue;
-                    lbxJm.Items.Add(searchResult[i]["code"].ToString() + " " + searchResult[i]["name"].ToString());
-                }
-
-                if (lbxJm.Items.Count > 0) lbxJm.SelectedIndex = 0;
-            }
-
-
-            lbxJm.EndUpdate();
-        }
-
-        private void TxtShcode_KeyDown(object sender, KeyEventArgs e)
-        {
-            if (e.KeyCode == Keys.Return || e.KeyCode == Keys.Space)
-            {
-                string input = txtShcode.Text.Trim();
-
-                if (input.Length == 6)
-                {
-                    lbxJm.Visible = false;
-                    종목선택처리(input); // 공통 처리
-                }
-                else
-                {
-                    int selectedIndex = lbxJm.SelectedIndex;
-                    if (selectedIndex > -1)
+                    if (none.매도수구분 == MDMSGB.매도)
                     {
-                        if (리스트에서종목선택(selectedIndex))
-                        {
-                            lbxJm.Visible = false;
-                        }
+                        hogaPrice = (Int64)none.jm.하한가;
                     }
-                    else
+                    else if (none.매도수구분 == MDMSGB.매수)
                     {
-                        txtShcode.SelectAll();
+                        hogaPrice = (Int64)none.jm.상한가;
+                    }
+                }
+
+                if (hogaDspDic.TryGetValue(hogaPrice, out HOGAUNITDISP hd))
+                {
+                    if (none.매도수구분 == MDMSGB.매도)
+                    {
+                        hd.cntMdOrd += none.수정가능수량;
+                    }
+                    else if (none.매도수구분 == MDMSGB.매수)
+                    {
+                        hd.cntMsOrd += none.수정가능수량;
+                        hd.cntMsNone += none.미체결수량;
+                        hd.cntMsJumun += none.주문수량;
                     }
                 }
             }
-            else if (e.KeyCode == Keys.Up)
+
+            HAVE targetHave = have.jm.통합have;
+
+            double 현재가 = have.jm.현재가U > 0 ? have.jm.현재가U : have.jm.현재가;
+            double profitRate = targetHave.평균매수단가 > 0 && 현재가 > 0
+                ? ((현재가 - targetHave.평균매수단가) * 100 / (double)targetHave.평균매수단가 - GlobalSetting.수수료율)
+                : 0;
+            var profit = (targetHave.보유수량 > 0 && 현재가 > 0)
+                        ? (long)((현재가 - (double)targetHave.평균매수단가) * targetHave.보유수량)
+                        : 0;
+
+            if (profitRate > 0)
             {
-                e.Handled = true;
-                if (lbxJm.Items.Count > 0)
+                lblRateProfit.ForeColor = Color.Red;
+                lblValueProfit.ForeColor = Color.Red;
+            }
+            else if (profitRate == 0)
+            {
+                lblRateProfit.ForeColor = Color.Black;
+                lblValueProfit.ForeColor = Color.Black;
+            }
+            else
+            {
+                lblRateProfit.ForeColor = Color.LightBlue;
+                lblValueProfit.ForeColor = Color.LightBlue;
+            }
+
+            lblRateProfit.Text = profitRate.ToString("0.00");
+            lblValueProfit.Text = (profit / 10000).ToString("#,0");
+
+            lblCntHave.Text = targetHave.보유수량.ToString("#,0");
+            lblCntMdAble.Text = targetHave.매도가능수량.ToString("#,0");
+
+            foreach (HOGAUNITDISP hd in hogaDspList)
+            {
+                hd.cntMdHogaJan = 0;
+                hd.cntMsHogaJan = 0;
+            }
+            for (int i = 0; i < 10; i++)
+            {
+                if (hoga.매도호가[i] > 0 && hogaDspDic.TryGetValue(hoga.매도호가[i], out HOGAUNITDISP hd)) hd.cntMdHogaJan = hoga.매도잔량[i];
+                if (hoga.매수호가[i] > 0 && hogaDspDic.TryGetValue(hoga.매수호가[i], out HOGAUNITDISP hd2)) hd2.cntMsHogaJan = hoga.매수잔량[i];
+            }
+
+
+            dgvHoga.RefreshData();
+            if (!_picDragging)
+            {
+                pictureScr.Invalidate();
+
+                if (호가센터맞춤필요)
                 {
-                    if (lbxJm.SelectedIndex > 0)
-                        lbxJm.SelectedIndex--;
-                    else
-                        lbxJm.SelectedIndex = lbxJm.Items.Count - 1;
+                    호가센터맞춤필요 = false;
+                    센터맞추기();
                 }
             }
-            else if (e.KeyCode == Keys.Down)
-            {
-                e.Handled = true;
-                if (lbxJm.Items.Count > 0)
-                {
-                    if (lbxJm.SelectedIndex < lbxJm.Items.Count - 1)
-                        lbxJm.SelectedIndex++;
-                    else
-                        lbxJm.SelectedIndex = 0;
-                }
-            }
-            else if (e.KeyCode == Keys.Back)
-            {
-                // Backspace 는 입력칸 전체를 지움
-                txtShcode.Text = "";
-            }
-            else if (e.KeyCode == Keys.Escape)
-            {
-                lbxJm.Visible = false;
-            }
 
+            lblJM.Text = currentJm.종목명 + " (" + currentJm.종목코드 + ")";
+            lblTotalMdValue.Text = "매도잔량금액: " + (hoga.총매도금액원단위 / 100000000).ToString("#,0") + "억";
+            lblTotalMsCnt.Text = "매수잔량금액: " + (hoga.총매수금액원단위 / 100000000).ToString("#,0") + "억";
         }
 
-        private void LbxJm_KeyDown(object sender, KeyEventArgs e)
-        {
-            if (e.KeyCode == Keys.Return || e.KeyCode == Keys.Tab)
-            {
-                int selectedIndex = lbxJm.SelectedIndex;
-                if (selectedIndex > -1)
-                {
-                    if (리스트에서종목선택(selectedIndex))
-                    {
-                        lbxJm.Visible = false;
-                    }
-                }
-            }
-        }
 
-        private void LbxJm_MouseDown(object sender, MouseEventArgs e)
-        {
-            int index = lbxJm.IndexFromPoint(e.Location);
-            if (index > -1)
-            {
-                if (리스트에서종목선택(index))
-                {
-                    lbxJm.Visible = false;
-                }
-            }
-        }
+        bool _sinyoungAutoToggle = false;
 
-        private bool 리스트에서종목선택(int index)
-        {
-            string item = lbxJm.Items[index].ToString();
-            int spaceIndex = item.IndexOf(' ');
-            string code = spaceIndex > 0 ? item.Substring(0, spaceIndex) : item.Trim();
-
-            if (!string.IsNullOrEmpty(code))
-            {
-                종목선택처리(code);
-                return true;
-            }
-            return false;
-        }
-
-        private void 종목선택처리(string code)
-        {
-            if (!GlobalValue.jmDic.TryGetValue(code, out JM selected)) return;
-
-            SetJm(selected);
-
-            if (종목연동보내기)
-                GlobalCurrent.종목선정(selected.종목코드);
-        }
-
-        private void dgvHave_MouseDown(object sender, MouseEventArgs e)
-        {
-            var grid = sender as DevExpress.XtraGrid.Views.Grid.GridView;
-            if (grid != null)
-            {
-                var info = grid.CalcHitInfo(e.Location);
-                if (info.HitTest == DevExpress.XtraGrid.Views.Grid.ViewInfo.GridHitTest.RowCell && info.RowHandle > -1)
-                {
-                    grid.Focus();
-                    grid.FocusedRowHandle = info.RowHandle;
-                    grid.FocusedColumn = info.Column;
-
-                    var view = grid.GetRow(info.RowHandle) as HAVE;
-                    if (view != null && view.jm != null && e.Button == MouseButtons.Left)
-                    {
-                        SetJm(view.jm);
-                    }
-                }
-            }
-        }
-
-        private void lblCntMax_DoubleClick(object sender, EventArgs e)
-        {
-        }
-
-        #region Windows 폼 디자이너에서 생성한 코드
-
-        /// <summary>
-        /// 사용 중인 모든 리소스를 정리합니다.
-        /// </summary>
-        /// <param name="disposing">관리되는 리소스를 삭제해야 하면 true이고, 그렇지 않으면 false입니다.</param>
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
-        }
-
-        #endregion
+        private HOGAUNITDISP clickedHogaUnit { get; set; }
     }
 }

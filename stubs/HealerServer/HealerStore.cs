@@ -1,5 +1,5 @@
 // 대역(stand-in): HEALER 서버 (회사 자체 TCP 서버 — 여기서는 구할 수 없다). 이 파일은 명령별 처리와 데이터를 맡는다.
-// 클라이언트(src/DX_OMS2026/MySocket.cs, src/HEALER/HealerClient.cs, ucBookmark/ucJmInfor)가 실제로 보내는 명령만 있다.
+// 클라이언트(src/HEALER/MySocket.cs, src/HEALER/HealerClient.cs, ucBookmark/ucJmInfor)가 실제로 보내는 명령만 있다.
 // 바이너리 레코드 배치는 src/BinParser.cs 와 HealerClient.ParseDayRecord 그대로: little-endian, UTF-8 고정폭 NUL 채움, 날짜 = DateTime.Ticks.
 // 데이터: data/seed.json (처음 상태 + 늘 읽는 참조 데이터), 바뀌는 것은 store.json 에 바뀔 때마다 통째로 쓴다.
 using System;

@@ -2,7 +2,7 @@ namespace HEALER
 {
     partial class ucChartNew
     {
-        /// <summary>필수 디자이너 변수입니다. (Dispose 는 source/M/A_Common/ucChartNew.cs)</summary>
+        /// <summary>필수 디자이너 변수입니다. (Dispose 는 ucChartNew.Export.cs)</summary>
         private System.ComponentModel.IContainer components = null;
 
         #region 구성 요소 디자이너에서 생성한 코드
