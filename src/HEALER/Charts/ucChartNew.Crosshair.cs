@@ -353,7 +353,7 @@ namespace HEALER
 						Date2 = curJm.xDate2,
 						Price2 = curJm.yValue2,
 						Color = ColorToArgbInt(GlobalSetting.ColorDiagonal),
-						Thickness = tickNessDiagonal
+						Thickness = thicknessDiagonal
 					};
 					diag.Id = MySocket.InsertDiagonal(diag);
 					_jisuDiagKosdaq.Add(diag);
@@ -512,7 +512,7 @@ namespace HEALER
 			double xRange = limits.Right - limits.Left;
 			double xFraction = xRange > 0 ? (dataX - limits.Left) / xRange : 0;
 			float dataLeft = 0;
-			float dataWidth = formsPlotVolume.Width - 55;
+			float dataWidth = formsPlotVolume.Width - 우측축폭;
 			int screenX = (int)(dataLeft + xFraction * dataWidth);
 			int pnlX = screenX - lblDateBox.Width / 2;
 			int pnlY = formsPlotVolume.Height - lblDateBox.Height / 2 - 9;

@@ -460,14 +460,14 @@ namespace HEALER
                     DiagonalItem newDiag = new DiagonalItem
                     {
                         GroupId = MySocket.GetUserGroupid(),
-                        Shcode = _jisuChartMode ? "JS0001" : this.currentJmCode,
+                        Shcode = _jisuChartMode ? KOSPI_CODE : this.currentJmCode,
                         Joogi = _jisuChartMode ? "일" : this.joogiStr,
                         Date1 = curJm.xDate1,
                         Price1 = curJm.yValue1,
                         Date2 = curJm.xDate2,
                         Price2 = curJm.yValue2,
                         Color = ColorToArgbInt(GlobalSetting.ColorDiagonal),
-                        Thickness = tickNessDiagonal
+                        Thickness = thicknessDiagonal
                     };
                     newDiag.Id = MySocket.InsertDiagonal(newDiag);
                     diagonalList.Add(newDiag);
@@ -600,7 +600,7 @@ namespace HEALER
 
         private DateTime GetAdjustedDateJisu(DateTime baseDate, int dayDelta, string shcode)
         {
-            DateTime[] axisArray = (shcode == "JS1001") ? GlobalChart.KosdaqDates : GlobalChart.KospiDates;
+            DateTime[] axisArray = (shcode == KOSDAQ_CODE) ? GlobalChart.KosdaqDates : GlobalChart.KospiDates;
             if (axisArray == null || axisArray.Length < 1) return baseDate.AddDays(dayDelta);
             int idx = FindJisuDateIndex(axisArray, baseDate);
             idx += dayDelta;

@@ -18,7 +18,7 @@ namespace HEALER
         {
             // 현재 보이는 구간의 인덱스 계산
             int startIdx = hScrollBar1.Value;
-            int count = (int)hScrollBar1.LargeChange;
+            int count = hScrollBar1.LargeChange;
             int endIdx = startIdx + count - 1;
 
             // 그래프를 넘어가는 오른쪽 끝을 가리키지 않도록 조정
@@ -51,7 +51,7 @@ namespace HEALER
             }
 
             int startIdx = hScrollBar1.Value;
-            int count = (int)hScrollBar1.LargeChange;
+            int count = hScrollBar1.LargeChange;
             int endIdx = startIdx + count - 1;
             if (endIdx >= totalCnt)
             {

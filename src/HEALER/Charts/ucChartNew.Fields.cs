@@ -78,7 +78,7 @@ namespace HEALER
         private int _maxVisibleCount;
         private bool 휠사용중;
 
-        private int tickNessDiagonal = 2;    // 새 사선 두께
+        private int thicknessDiagonal = 2;   // 새 사선 두께
         private DiagonalItem 선택된사선;
         private int 사선시작X, 사선시작Y, 사선끝X, 사선끝Y;
 

@@ -599,7 +599,7 @@ namespace HEALER
                         int xMax = (fullMaxIdx - startFull) + startIdx;
                         double yMin = logScaleCheck && priceMin > 0 ? Math.Log10(priceMin) : priceMin;
                         double yMax = logScaleCheck && priceMax > 0 ? Math.Log10(priceMax) : priceMax;
-                        var drawKey = (GlobalSetting.ColorDiagonal.ToArgb(), tickNessDiagonal);
+                        var drawKey = (GlobalSetting.ColorDiagonal.ToArgb(), thicknessDiagonal);
                         if (!lineGroups.ContainsKey(drawKey)) lineGroups[drawKey] = (new System.Collections.Generic.List<double>(), new System.Collections.Generic.List<double>());
                         var draw = lineGroups[drawKey];
                         draw.Item1.Add(xMin); draw.Item2.Add(yMin);

@@ -82,26 +82,26 @@ namespace HEALER
             _jisuTotalCnt = GlobalChart.KospiDates.Length;
 
             // KOSPI 라인 로드
-            int kospiGid = MySocket.GetUserGroupid();
-            MySocket.GetLineGroupShcode(kospiGid, KOSPI_CODE);
+            int userGroupid = MySocket.GetUserGroupid();
+            MySocket.GetLineGroupShcode(userGroupid, KOSPI_CODE);
             _jisuLineTableKospi = MySocket.GetLineTable().Copy();
 
             // KOSDAQ 라인 로드
-            MySocket.GetLineGroupShcode(kospiGid, KOSDAQ_CODE);
+            MySocket.GetLineGroupShcode(userGroupid, KOSDAQ_CODE);
             _jisuLineTableKosdaq = MySocket.GetLineTable().Copy();
             if (_lineGridKosdaq != null)
                 _lineGridKosdaq.DataSource = _jisuLineTableKosdaq;
 
             // KOSPI는 이미 초기화된 상태이므로 lineTable 전역 변수 복원
-            MySocket.GetLineGroupShcode(kospiGid, KOSPI_CODE);
+            MySocket.GetLineGroupShcode(userGroupid, KOSPI_CODE);
             lineTable = MySocket.GetLineTable();
             lineGgrid.DataSource = lineTable;
 
             // 대각선도 KOSPI/KOSDAQ 각각 로드
             System.Threading.Tasks.Task.Run(() =>
             {
-                var kospiDiag = MySocket.GetDiagonals(kospiGid, KOSPI_CODE, "일");
-                var kosdaqDiag = MySocket.GetDiagonals(kospiGid, KOSDAQ_CODE, "일");
+                var kospiDiag = MySocket.GetDiagonals(userGroupid, KOSPI_CODE, "일");
+                var kosdaqDiag = MySocket.GetDiagonals(userGroupid, KOSDAQ_CODE, "일");
                 return (kospiDiag, kosdaqDiag);
             }).ContinueWith(t =>
             {
@@ -122,11 +122,11 @@ namespace HEALER
             int plotWidth = formsPlotPrice.Width - 55;
             int[] candleWidths = { 16, 14, 12, 10, 7, 5 };
             int candleWidth = 5;
-            foreach (var pair in candleWidths)
+            foreach (var w in candleWidths)
             {
-                if (plotWidth / (pair + 1) >= _jisuTotalCnt)
+                if (plotWidth / (w + 1) >= _jisuTotalCnt)
                 {
-                    candleWidth = pair;
+                    candleWidth = w;
                     break;
                 }
             }
@@ -227,12 +227,12 @@ namespace HEALER
                     DataRow dr = row.Row;
                     if (dr.RowState != DataRowState.Deleted)
                     {
-                        int YTicks = Convert.ToInt32(dr["value"]);
-                        var xLine = formsPlotPrice.Plot.Add.HorizontalLine(YTicks, 2f);
+                        int lineValue = Convert.ToInt32(dr["value"]);
+                        var xLine = formsPlotPrice.Plot.Add.HorizontalLine(lineValue, 2f);
                         xLine.Color = ScottPlot.Color.FromColor(GlobalSetting.ColorLine);
                         xLine.LineStyle.Width = 1;
                         xLine.LineStyle.AntiAlias = false;
-                        var xText = formsPlotPrice.Plot.Add.Text(YTicks.ToString("#,#"), xLabelR, YTicks);
+                        var xText = formsPlotPrice.Plot.Add.Text(lineValue.ToString("#,#"), xLabelR, lineValue);
                         xText.LabelFontSize = 11;
                         xText.LabelFontColor = ScottPlot.Color.FromColor(GlobalSetting.ColorChartText);
                         xText.LabelBackgroundColor = ScottPlot.Colors.Transparent;
@@ -258,7 +258,7 @@ namespace HEALER
                         double xi2p = idx2p - startIdx;
                         var pvLine = formsPlotPrice.Plot.Add.ScatterLine(new double[] { xi1p, xi2p }, new double[] { curJm.yValue1, curJm.yValue2 });
                         pvLine.Color = ScottPlot.Color.FromColor(GlobalSetting.ColorDiagonal);
-                        pvLine.LineWidth = (float)tickNessDiagonal;
+                        pvLine.LineWidth = thicknessDiagonal;
                         pvLine.LineStyle.AntiAlias = false;
                     }
                 }
@@ -282,12 +282,12 @@ namespace HEALER
                     DataRow drQ = rowQ.Row;
                     if (drQ.RowState != DataRowState.Deleted)
                     {
-                        int yTickQ = Convert.ToInt32(drQ["value"]);
-                        var xLineQ = formsPlotVolume.Plot.Add.HorizontalLine(yTickQ, 2f);
+                        int lineValueQ = Convert.ToInt32(drQ["value"]);
+                        var xLineQ = formsPlotVolume.Plot.Add.HorizontalLine(lineValueQ, 2f);
                         xLineQ.Color = ScottPlot.Color.FromColor(GlobalSetting.ColorLine);
                         xLineQ.LineStyle.Width = 1;
                         xLineQ.LineStyle.AntiAlias = false;
-                        var xTextQ = formsPlotVolume.Plot.Add.Text(yTickQ.ToString("#,#"), xLabelQ, yTickQ);
+                        var xTextQ = formsPlotVolume.Plot.Add.Text(lineValueQ.ToString("#,#"), xLabelQ, lineValueQ);
                         xTextQ.LabelFontSize = 11;
                         xTextQ.LabelFontColor = ScottPlot.Color.FromColor(GlobalSetting.ColorChartText);
                         xTextQ.LabelBackgroundColor = ScottPlot.Colors.Transparent;
@@ -313,7 +313,7 @@ namespace HEALER
                         double xi2q = idx2q - startIdx;
                         var pvLineQ = formsPlotVolume.Plot.Add.ScatterLine(new double[] { xi1q, xi2q }, new double[] { curJm.yValue1, curJm.yValue2 });
                         pvLineQ.Color = ScottPlot.Color.FromColor(GlobalSetting.ColorDiagonal);
-                        pvLineQ.LineWidth = (float)tickNessDiagonal;
+                        pvLineQ.LineWidth = thicknessDiagonal;
                         pvLineQ.LineStyle.AntiAlias = false;
                     }
                 }
@@ -378,17 +378,16 @@ namespace HEALER
             if (ohlcs.Count == 0) return ohlcs;
 
             int count = ohlcs.Count;
-            float leftPad = 55f;
-            double plotWidth = formsPlot.Width - leftPad;
+            double plotWidth = formsPlot.Width - 우측축폭;
 
             // 캔들 폭 계산
             int[] candleWidths = { 16, 14, 12, 10, 7, 5 };
             int candleWidth = 5;
-            foreach (var pair in candleWidths)
+            foreach (var w in candleWidths)
             {
-                if (plotWidth / (pair + 1) >= count)
+                if (plotWidth / (w + 1) >= count)
                 {
-                    candleWidth = pair;
+                    candleWidth = w;
                     break;
                 }
             }
@@ -445,7 +444,7 @@ namespace HEALER
             plot.Axes.SetLimitsX(-0.5, count - 0.5 + 2);
 
             // Padding 적용
-            plot.Layout.Fixed(new ScottPlot.PixelPadding(0, leftPad, 20, 0));
+            plot.Layout.Fixed(new ScottPlot.PixelPadding(0, 우측축폭, 날짜축높이, 0));
 
             // 배경색 및 그리드 설정
             plot.FigureBackground.Color = ScottPlot.Color.FromColor(GlobalSetting.ColorChartFigureBg);
@@ -540,9 +539,9 @@ namespace HEALER
                 {
                     int year = viewDates[i].Year;
                     int month = viewDates[i].Month;
-                    bool isDayChunk = viewDates[i - 1].Year != year || viewDates[i - 1].Month != month;
+                    bool monthChanged = viewDates[i - 1].Year != year || viewDates[i - 1].Month != month;
 
-                    if (isDayChunk)
+                    if (monthChanged)
                     {
                         if (year != lastYear)
                         {
@@ -566,7 +565,7 @@ namespace HEALER
 
             if (!showXLabels)
             {
-                plot.Layout.Fixed(new ScottPlot.PixelPadding(0, leftPad, 0, 0));
+                plot.Layout.Fixed(new ScottPlot.PixelPadding(0, 우측축폭, 0, 0));
             }
 
             var jisuLabel = plot.Add.Annotation(title, ScottPlot.Alignment.UpperLeft);

@@ -23,21 +23,21 @@ namespace HEALER
             if (코스피 == null || 코스닥 == null) return;
 
             // 차트에 현재 표시 중인 인덱스 범위
-            int sv = hScrollBar1.Value;
-            int lc = hScrollBar1.LargeChange;
-            int ec = Math.Min(sv + lc, 코스피.Length);
-            int dc = ec - sv;
-            if (dc <= 0) return;
+            int startIdx = hScrollBar1.Value;
+            int largeChange = hScrollBar1.LargeChange;
+            int endIdx = Math.Min(startIdx + largeChange, 코스피.Length);
+            int duration = endIdx - startIdx;
+            if (duration <= 0) return;
 
             // 마우스 X 픽셀 → 캔들 인덱스 (formsPlotPrice 기준)
-            var mc = formsPlotPrice.Plot.GetCoordinates(new ScottPlot.Pixel(mouseX, mouseY));
+            var mouseCoords = formsPlotPrice.Plot.GetCoordinates(new ScottPlot.Pixel(mouseX, mouseY));
             // X는 반올림해서 캔들 인덱스로 계산
-            int ci = (int)Math.Round(mc.X);
-            if (ci < 0 || ci >= dc) return;
+            int candleIdx = (int)Math.Round(mouseCoords.X);
+            if (candleIdx < 0 || candleIdx >= duration) return;
 
-            int ai = sv + ci;
+            int dateIdx = startIdx + candleIdx;
             // 분봉 모드면 "HH:mm" 표시, 일봉이면 "yy.MM.dd"
-            string ds = _jisuMinuteMode ? 코스피[ai].ToString("HH:mm") : 코스피[ai].ToString("yy.MM.dd");
+            string dateStr = _jisuMinuteMode ? 코스피[dateIdx].ToString("HH:mm") : 코스피[dateIdx].ToString("yy.MM.dd");
 
             // 지수차트 십자선을 여기서 그린다
             var cs = GetLastCrosshair(formsPlotPrice.Plot);
@@ -45,8 +45,8 @@ namespace HEALER
             {
                 cs.IsVisible = true;
                 // 마우스 픽셀 → 실제 데이터 좌표 (보간값)
-                double hy = mc.Y;
-                cs.Position = new ScottPlot.Coordinates(mc.X, mc.Y);
+                double hy = mouseCoords.Y;
+                cs.Position = new ScottPlot.Coordinates(mouseCoords.X, mouseCoords.Y);
                 cs.HorizontalLine.IsVisible = true;
                 cs.HorizontalLine.Text = hy.ToString("#,0.00");
                 cs.VerticalLine.IsVisible = true;
@@ -60,7 +60,7 @@ namespace HEALER
                 cs.VerticalLine.LabelFontSize = 11;
                 cs.VerticalLine.LabelPixelPadding = new ScottPlot.PixelPadding(2, 2, 0, 2);
                 cs.VerticalLine.LabelOffsetY = 6;
-                cs.VerticalLine.Text = ds;
+                cs.VerticalLine.Text = dateStr;
                 formsPlotPrice.Refresh();
             }
 
@@ -68,9 +68,9 @@ namespace HEALER
             var cs2 = GetLastCrosshair(formsPlotVolume.Plot);
             if (cs2 != null)
             {
-                var mc2 = formsPlotVolume.Plot.GetCoordinates(new ScottPlot.Pixel(mouseX, formsPlotVolume.Height / 2));
+                var volumeCoords = formsPlotVolume.Plot.GetCoordinates(new ScottPlot.Pixel(mouseX, formsPlotVolume.Height / 2));
                 cs2.IsVisible = true;
-                cs2.Position = new ScottPlot.Coordinates(mc.X, mc2.Y);
+                cs2.Position = new ScottPlot.Coordinates(mouseCoords.X, volumeCoords.Y);
                 cs2.HorizontalLine.IsVisible = false;
                 cs2.HorizontalLine.Text = "";
                 cs2.VerticalLine.IsVisible = true;
@@ -82,7 +82,7 @@ namespace HEALER
             if (_jisuMinuteMode) return;
 
             // 보고서 오버레이
-            DateTime hoverDate = 코스피[ai].Date;
+            DateTime hoverDate = 코스피[dateIdx].Date;
             ShowJisuReportOverlay(hoverDate, mouseX, mouseY, formsPlotPrice);
         }
 
@@ -197,29 +197,29 @@ namespace HEALER
             var 코스피 = _jisuMinuteMode ? _jminKospiDates : GlobalChart.KospiDates;
             if (코스피 == null) return;
 
-            int sv = hScrollBar1.Value;
-            int lc = hScrollBar1.LargeChange;
-            int ec = Math.Min(sv + lc, 코스피.Length);
-            int dc = ec - sv;
-            if (dc <= 0) return;
+            int startIdx = hScrollBar1.Value;
+            int largeChange = hScrollBar1.LargeChange;
+            int endIdx = Math.Min(startIdx + largeChange, 코스피.Length);
+            int duration = endIdx - startIdx;
+            if (duration <= 0) return;
 
             // 거래량 차트의 X 픽셀 → 날짜 인덱스
-            var mc = formsPlotVolume.Plot.GetCoordinates(new ScottPlot.Pixel(mouseX, mouseY));
+            var mouseCoords = formsPlotVolume.Plot.GetCoordinates(new ScottPlot.Pixel(mouseX, mouseY));
             // X는 반올림해서 캔들 인덱스로 계산
-            int ci = (int)Math.Round(mc.X);
-            if (ci < 0 || ci >= dc) return;
+            int candleIdx = (int)Math.Round(mouseCoords.X);
+            if (candleIdx < 0 || candleIdx >= duration) return;
 
-            int ai = sv + ci;
-            string ds = _jisuMinuteMode ? 코스피[ai].ToString("HH:mm") : 코스피[ai].ToString("yy.MM.dd");
+            int dateIdx = startIdx + candleIdx;
+            string dateStr = _jisuMinuteMode ? 코스피[dateIdx].ToString("HH:mm") : 코스피[dateIdx].ToString("yy.MM.dd");
 
             // 거래량 차트 십자선
             var cs2 = GetLastCrosshair(formsPlotVolume.Plot);
             if (cs2 != null)
             {
                 cs2.IsVisible = true;
-                cs2.Position = new ScottPlot.Coordinates(mc.X, mc.Y);
+                cs2.Position = new ScottPlot.Coordinates(mouseCoords.X, mouseCoords.Y);
                 cs2.HorizontalLine.IsVisible = true;
-                cs2.HorizontalLine.Text = mc.Y.ToString("#,0.00");
+                cs2.HorizontalLine.Text = mouseCoords.Y.ToString("#,0.00");
                 cs2.VerticalLine.IsVisible = true;
                 cs2.VerticalLine.Text = "";
                 formsPlotVolume.Refresh();
@@ -241,11 +241,11 @@ namespace HEALER
                 cs1.VerticalLine.LabelFontSize = 11;
                 cs1.VerticalLine.LabelPixelPadding = new ScottPlot.PixelPadding(2, 2, 0, 2);
                 cs1.VerticalLine.LabelOffsetY = 6;
-                cs1.VerticalLine.Text = ds;
+                cs1.VerticalLine.Text = dateStr;
 
                 // 지수차트의 가격축은 그대로 두고, X만 동기화
-                var mc2 = formsPlotPrice.Plot.GetCoordinates(new ScottPlot.Pixel(mouseX, formsPlotPrice.Height / 2));
-                cs1.Position = new ScottPlot.Coordinates(mc.X, mc2.Y);
+                var priceCoords = formsPlotPrice.Plot.GetCoordinates(new ScottPlot.Pixel(mouseX, formsPlotPrice.Height / 2));
+                cs1.Position = new ScottPlot.Coordinates(mouseCoords.X, priceCoords.Y);
                 formsPlotPrice.Refresh();
             }
 
@@ -253,7 +253,7 @@ namespace HEALER
             if (_jisuMinuteMode) return;
 
             // 보고서 오버레이
-            DateTime hoverDate = 코스피[ai].Date;
+            DateTime hoverDate = 코스피[dateIdx].Date;
             ShowJisuReportOverlay(hoverDate, mouseX, mouseY, formsPlotVolume);
         }
 
@@ -379,7 +379,7 @@ namespace HEALER
 
         int 표시개수측정()
         {
-            int Width = formsPlotPrice.Width;
+            int plotWidth = formsPlotPrice.Width;
             라인글자길이 = 0;
             if (isDispLine)
             {
@@ -393,8 +393,7 @@ namespace HEALER
                 }
                 if (max > 0)
                 {
-                    string 단위 = "#,#";
-                    라인글자길이 = max.ToString(단위).Length;
+                    라인글자길이 = max.ToString("#,#").Length;
                 }
             }
 
@@ -417,7 +416,7 @@ namespace HEALER
             }
 
             // 우측 사용 가능 공간 (최소 60px은 항상 보장 — 컨트롤 폭이 좁아도 0으로 가지 않도록)
-            int 가용폭 = Width - 55 - 라벨폭;
+            int 가용폭 = plotWidth - 55 - 라벨폭;
             if (가용폭 < 60) 가용폭 = 60;
 
             // 캔들 너비 결정: 현재 너비에서 가능한 큰 값 선택 (최대 16)

@@ -196,7 +196,7 @@ namespace HEALER
             if (hasData)
             {
                 strB.AppendLine($"[알람] {(AS.사용 ? "ON" : "OFF")}");
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < AlarmSetting.MAX; i++)
                 {
                     if (AS.가격[i] <= 0) continue;
                     strB.AppendLine($"  {AS.가격[i]:N0} {(AS.이상[i] ? "▲ 이상" : "▼ 이하")}");
@@ -264,9 +264,9 @@ namespace HEALER
 
         private void 토큰추가(string _shcode, string _jmName)
         {
-            Control[] apple = flowLayoutPanel1.Controls.Find(_shcode, true);
+            Control[] found = flowLayoutPanel1.Controls.Find(_shcode, true);
 
-            if (apple == null || apple.Length == 0)
+            if (found == null || found.Length == 0)
             {
                 SimpleButton btn = new SimpleButton();
                 btn.AutoSize = true;
@@ -285,7 +285,7 @@ namespace HEALER
             }
             else
             {
-                SimpleButton btn = apple[0] as SimpleButton;
+                SimpleButton btn = found[0] as SimpleButton;
                 if (btn != null)
                     flowLayoutPanel1.Controls.SetChildIndex(btn, 0);
             }
@@ -328,11 +328,11 @@ namespace HEALER
             if (last < 0 || last >= totalCnt) return;
 
             // 상한가/하한가를 벗어난 가격이면 로그
-            double jmHigh0 = curJm?.상한가 ?? 0;
-            double jmLow0 = curJm?.하한가 ?? 0;
-            if ((jmHigh0 > 0 && _price > jmHigh0) || (jmLow0 > 0 && _price < jmLow0))
+            double 상한 = curJm?.상한가 ?? 0;
+            double 하한 = curJm?.하한가 ?? 0;
+            if ((상한 > 0 && _price > 상한) || (하한 > 0 && _price < 하한))
             {
-                MyLog.WriteNetLog($"[차트 이상 price] {currentJmCode} price={_price} high={_high} low={_low} 상한={jmHigh0} 하한={jmLow0} joogiInt={joogiInt} last={last} FullTime[last]={FullTime[last]:HH:mm} FullHigh[last]={FullHigh[last]} _realMinuteHigh={_realMinuteHigh}");
+                MyLog.WriteNetLog($"[차트 이상 price] {currentJmCode} price={_price} high={_high} low={_low} 상한={상한} 하한={하한} joogiInt={joogiInt} last={last} FullTime[last]={FullTime[last]:HH:mm} FullHigh[last]={FullHigh[last]} _realMinuteHigh={_realMinuteHigh}");
             }
 
             switch (joogiInt)
@@ -357,8 +357,8 @@ namespace HEALER
                         if (_price < _realMinuteLow) _realMinuteLow = _price;
 
                         // MinHigh가 상한가보다 높아진 순간 스냅샷
-                        if (jmHigh0 > 0 && _realMinuteHigh > jmHigh0)
-                            MyLog.WriteNetLog($"[MinHigh 이상] {currentJmCode} beforeHigh={preHigh} afterHigh={_realMinuteHigh} _price={_price} 상한={jmHigh0} FullTime[last]={FullTime[last]:HH:mm}");
+                        if (상한 > 0 && _realMinuteHigh > 상한)
+                            MyLog.WriteNetLog($"[MinHigh 이상] {currentJmCode} beforeHigh={preHigh} afterHigh={_realMinuteHigh} _price={_price} 상한={상한} FullTime[last]={FullTime[last]:HH:mm}");
 
                         FullHigh[last] = _realMinuteHigh;
                         FullLow[last] = _realMinuteLow;

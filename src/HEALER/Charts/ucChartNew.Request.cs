@@ -141,11 +141,11 @@ namespace HEALER
             if (!_pendingFmDate.HasValue) return;
 
             // 일봉 차트이고 같은 종목의 데이터가 있을 때만 적용
-            bool sorted = joogiInt == 2 && _pendingFmCode == currentJmCode && FullTime != null && totalCnt > 0;
+            bool canApply = joogiInt == 2 && _pendingFmCode == currentJmCode && FullTime != null && totalCnt > 0;
             DateTime target = _pendingFmDate.Value;
             _pendingFmDate = null;
             _pendingFmCode = null;
-            if (!sorted) return;
+            if (!canApply) return;
 
             int vCnt = hScrollBar1.LargeChange;
             int idx = FindNearestDayIndex(target);

@@ -12,7 +12,7 @@ namespace HEALER
         {
             if (FullTime == null) return; 
 
-            // ★ [V1.4.3 버그픽스] 다른 종목 클릭 시 기존에 열려있던 호가창(lbxJm) 강제 숨김!
+            // ★ 다른 종목 클릭 시 기존에 열려있던 호가창(lbxJm) 강제 숨김!
             if (lbxJm.Visible) lbxJm.Visible = false;
 
             // ★ 초기 로드에서 라벨을 그리기 전에 캐시 초기화
@@ -94,7 +94,7 @@ namespace HEALER
 
             if (currentJmCode == notiShcode)
             {
-                // ★ [V2.1.7] SOCK_LTRDG para에서 진입방향을 통보하므로 행/열 정보는 룩업 폐지
+                // ★ SOCK_LTRDG para에서 진입방향을 통보하므로 행/열 정보는 룩업 폐지
                 int gid = MySocket.GetUserGroupid();
                 string code = notiShcode;
                 string joogi = joogiStr;
@@ -106,7 +106,7 @@ namespace HEALER
                 }).ContinueWith(t => {
                     if (!t.IsFaulted && !IsDisposed)
                     {
-                        // ★ [V2.2.0 버그픽스] 대각선 두 번 갱신 방지 (수신된 패킷 리스트 강제 캐싱!)
+                        // ★ 대각선 두 번 갱신 방지 (수신된 패킷 리스트 강제 캐싱!)
                         diagonalList = t.Result;
                         DrawChart();
                     }
@@ -118,7 +118,7 @@ namespace HEALER
 
         private void SliceViewArrays(int startIndex, int duration)
         {
-            // ★ [V1.6.1 최적화] 슬라이스 파라미터 캐싱 체크
+            // ★ 슬라이스 파라미터 캐싱 체크
             if (startIndex == _lastSliceStart && duration == _lastSliceDuration && _dataVersion == _lastSliceDataVersion)
             {
                 return; // 배열 재할당 및 Array.Copy 6회 생략!
