@@ -238,7 +238,7 @@ namespace HEALER
         }
 
         //슬롯별 계산 헬퍼 — 강조박스/센터라인/캔들이 모두 동일하게 사용
-        public class ay
+        public class PriceScale
         {
             public double sanghan;
             public double hahan;
@@ -247,20 +247,20 @@ namespace HEALER
             public double range { get { return sanghan - hahan; } }
 
             //가격 → 픽셀Y
-            public int pl(double price) { return chartTop + (int)((sanghan - price) / range * drawH); }
+            public int PriceToY(double price) { return chartTop + (int)((sanghan - price) / range * drawH); }
         }
 
         private void PictureScr_Paint(object sender, PaintEventArgs e)
         {
-            ay h = new ay();
+            PriceScale scale = new PriceScale();
 
             Graphics g = e.Graphics;
             int H = pictureScr.Height;
             int W = pictureScr.Width;
 
-            h.chartTop = PIC_CHART_TOP;
-            int chartBottom = H - 24;
-            h.drawH = chartBottom - h.chartTop;
+            scale.chartTop = PIC_CHART_TOP;
+            int chartBottom = H - PIC_CHART_BOTTOM_PAD;
+            scale.drawH = chartBottom - scale.chartTop;
 
             // 슬롯 배경 구분선 및 텍스트 — 고정 3칸 유지
             DrawSlotLabel(g, W, 0, "T");
@@ -268,18 +268,18 @@ namespace HEALER
             DrawSlotLabel(g, W, 2, "B");
             // 위/아래 ▲▼ 클릭버튼 (고정)
             DrawSlotArrow(g, W, 3, true);
-            DrawSlotArrow(g, W, H - 24, false);
+            DrawSlotArrow(g, W, H - PIC_CHART_BOTTOM_PAD, false);
 
-            if (currentJm == null || h.drawH <= 0) return;
+            if (currentJm == null || scale.drawH <= 0) return;
 
-            h.sanghan = currentJm.상한가;
-            h.hahan = currentJm.하한가;
+            scale.sanghan = currentJm.상한가;
+            scale.hahan = currentJm.하한가;
             double baseline = currentJm.기준가;
-            if (h.sanghan <= 0 || h.hahan <= 0 || baseline <= 0) return;
-            if (h.sanghan <= h.hahan) return;
+            if (scale.sanghan <= 0 || scale.hahan <= 0 || baseline <= 0) return;
+            if (scale.sanghan <= scale.hahan) return;
 
             // 센터(기준가) 구분선 — 캔들과 동일한 가격영역 좌표계
-            g.DrawLine(penGijunLine, 0, h.pl(baseline), W, h.pl(baseline));
+            g.DrawLine(penGijunLine, 0, scale.PriceToY(baseline), W, scale.PriceToY(baseline));
 
             // 캔들시각화 — 시가/고가/저가/현재가
             double o = currentJm.시가;
@@ -295,15 +295,15 @@ namespace HEALER
                 SolidBrush fill = up ? brushCandleUp : brushCandleDn;
                 using (Pen wickPen = new Pen(fill.Color, 2))
                 {
-                    g.DrawLine(wickPen, cx, h.pl(hi), cx, h.pl(lo));
-                    int bodyTop = up ? h.pl(c) : h.pl(o);
-                    int bodyBot = up ? h.pl(o) : h.pl(c);
+                    g.DrawLine(wickPen, cx, scale.PriceToY(hi), cx, scale.PriceToY(lo));
+                    int bodyTop = up ? scale.PriceToY(c) : scale.PriceToY(o);
+                    int bodyBot = up ? scale.PriceToY(o) : scale.PriceToY(c);
                     g.FillRectangle(fill, bx, bodyTop, bw, Math.Max(bodyBot - bodyTop, 2));
                 }
             }
 
             // 현재 보고 있는 가격대(화면에 표시된 행 범위) 강조
-            DrawVisibleRange(g, W, H, h.pl);
+            DrawVisibleRange(g, W, H, scale.PriceToY);
         }
 
         private void DrawSlotLabel(Graphics g, int w, int slotIndex, string text)
@@ -312,13 +312,13 @@ namespace HEALER
             using (SolidBrush textBrush = new SolidBrush(Color.FromArgb(200, 255, 255, 255)))
             using (StringFormat sf = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
             {
-                g.DrawString(text, bigFont, textBrush, new Rectangle(0, slotIndex * 24, w, 24), sf);
+                g.DrawString(text, bigFont, textBrush, new Rectangle(0, slotIndex * PIC_SLOT, w, PIC_SLOT), sf);
             }
         }
 
         private void DrawSlotArrow(Graphics g, int w, int yOrSlot, bool isUp)
         {
-            int ctr = isUp ? yOrSlot * 24 + 12 : yOrSlot + 12;
+            int ctr = isUp ? yOrSlot * PIC_SLOT + 12 : yOrSlot + 12;
             int cx = w / 2;
             int size = 6;
             Point[] arrow = isUp ?
@@ -368,7 +368,7 @@ namespace HEALER
             if (currentJm == null) return;
 
             // 위쪽 버튼 영역(고정 0,24,48,72) / 아래쪽 ▼버튼 영역(캔버스 하단 24px)
-            int btnH = 24;
+            int btnH = PIC_SLOT;
             int chartTop = PIC_CHART_TOP;
 
             if (e.Y < chartTop)
@@ -417,7 +417,7 @@ namespace HEALER
             // 드래그된 강조 영역의 중심으로 가격 계산
             int dragTopY = e.Y - _picDragOffsetY;
             int newTopY = PIC_CHART_TOP;
-            int newBottomY = pictureScr.Height - 24;
+            int newBottomY = pictureScr.Height - PIC_CHART_BOTTOM_PAD;
 
             // 이동 가능 범위: 차트 범위 내에 강조 영역 중심이 있어야 함
             int halfVp = _picViewportHeight / 2;
@@ -469,7 +469,7 @@ namespace HEALER
             if (sanghan <= hahan || sanghan <= 0) return;
 
             int chartTopY = PIC_CHART_TOP;
-            int chartBottomY = pictureScr.Height - 24;
+            int chartBottomY = pictureScr.Height - PIC_CHART_BOTTOM_PAD;
             int chartH = chartBottomY - chartTopY;
             if (chartH <= 0) return;
 

@@ -481,9 +481,9 @@ namespace HEALER
                 hd.inforPrice = "";
             }
 
-            if (hogaDspDic.TryGetValue((Int64)have.jm.시가, out HOGAUNITDISP 시가aaa)) 시가aaa.inforPrice += "시";
-            if (hogaDspDic.TryGetValue((Int64)have.jm.고가, out HOGAUNITDISP 고가aaa)) 고가aaa.inforPrice += "고";
-            if (hogaDspDic.TryGetValue((Int64)have.jm.저가, out HOGAUNITDISP 저가aaa)) 저가aaa.inforPrice += "저";
+            if (hogaDspDic.TryGetValue((Int64)have.jm.시가, out HOGAUNITDISP 시가unit)) 시가unit.inforPrice += "시";
+            if (hogaDspDic.TryGetValue((Int64)have.jm.고가, out HOGAUNITDISP 고가unit)) 고가unit.inforPrice += "고";
+            if (hogaDspDic.TryGetValue((Int64)have.jm.저가, out HOGAUNITDISP 저가unit)) 저가unit.inforPrice += "저";
 
             for (int i = (cntNone - 1); i >= 0; i--)
             {
@@ -524,10 +524,10 @@ namespace HEALER
 
             double 현재가 = have.jm.현재가U > 0 ? have.jm.현재가U : have.jm.현재가;
             double profitRate = targetHave.평균매수단가 > 0 && 현재가 > 0
-                ? ((현재가 - targetHave.평균매수단가) * 100 / (double)targetHave.평균매수단가 - GlobalSetting.수수료율)
+                ? ((현재가 - targetHave.평균매수단가) * 100 / targetHave.평균매수단가 - GlobalSetting.수수료율)
                 : 0;
             var profit = (targetHave.보유수량 > 0 && 현재가 > 0)
-                        ? (long)((현재가 - (double)targetHave.평균매수단가) * targetHave.보유수량)
+                        ? (long)((현재가 - targetHave.평균매수단가) * targetHave.보유수량)
                         : 0;
 
             if (profitRate > 0)

@@ -127,9 +127,7 @@ namespace HEALER
             var tos = value % ho;
             if (tos == 0) return (Int64)value;
 
-            double k = (value - tos + ho);
-
-            return (Int64)k;
+            return (Int64)(value - tos + ho);
         }
 
         //VI인 경우의 하락 발동가격호가를 반환
@@ -168,9 +166,7 @@ namespace HEALER
 
             var tos = value % ho;
             if (tos == 0) return (Int64)value;
-            double k = value - tos;
-
-            return (Int64)k;
+            return (Int64)(value - tos);
         }
 
         //입력한 1틱 아래의 값을 내림을 적용하여 호가단위로 변경하여 반환

@@ -17,7 +17,7 @@ namespace HEALER
 
         // 실시간 업데이트 타이밍이 어긋나면 가격은 옛값, 등락률은 새값인 채로
         // 화면에 그려질 수 있어서 시세 필드를 64비트 원자 읽기/쓰기(Interlocked)로 보호한다.
-        private long _현재가Bits, _현재가KrxBits, _현재가NxtBits, _현재가UBits, _등락률Bits, _시가Bits, _고가Bits, _저가Bits, _거래량Bits, _거래대금;
+        private long _현재가Bits, _현재가KrxBits, _현재가NxtBits, _현재가UBits, _등락률Bits, _시가Bits, _고가Bits, _저가Bits, _거래량Bits, _거래대금Bits;
         public string 해외거래소코드 = "";
         public bool 미국주식 => 해외거래소코드.Length > 0;
         public double 현재가 { get => BitConverter.Int64BitsToDouble(Interlocked.Read(ref _현재가Bits)); set => Interlocked.Exchange(ref _현재가Bits, BitConverter.DoubleToInt64Bits(value)); }
@@ -29,7 +29,7 @@ namespace HEALER
         public double 고가 { get => BitConverter.Int64BitsToDouble(Interlocked.Read(ref _고가Bits)); set => Interlocked.Exchange(ref _고가Bits, BitConverter.DoubleToInt64Bits(value)); }
         public double 저가 { get => BitConverter.Int64BitsToDouble(Interlocked.Read(ref _저가Bits)); set => Interlocked.Exchange(ref _저가Bits, BitConverter.DoubleToInt64Bits(value)); }
         public double 거래량 { get => BitConverter.Int64BitsToDouble(Interlocked.Read(ref _거래량Bits)); set => Interlocked.Exchange(ref _거래량Bits, BitConverter.DoubleToInt64Bits(value)); }
-        public double 거래대금 { get => BitConverter.Int64BitsToDouble(Interlocked.Read(ref _거래대금)); set => Interlocked.Exchange(ref _거래대금, BitConverter.DoubleToInt64Bits(value)); }
+        public double 거래대금 { get => BitConverter.Int64BitsToDouble(Interlocked.Read(ref _거래대금Bits)); set => Interlocked.Exchange(ref _거래대금Bits, BitConverter.DoubleToInt64Bits(value)); }
         public double 상장주식수 { get; set; }                // t8419 파일
         public double 시가총액 { get; set; }                  // 현재가 x 상장주식수
         public bool isNxt { get; set; }                      //Nxt 취급종목 여부 (t8430)
