@@ -42,7 +42,7 @@ namespace HEALER
         private const string TR_NONE = "OTD4105Q";       // 계좌별 당일 체결/미체결 array
         private const string TR_ORDER = "OTD1101U";      // 주식 주문
         private const string TR_MODIFY = "OTD1102U";     // 주식 정정/취소 주문
-        private const string TR_MARGIN = "OTD4757Q";     // 종목 신용증거금율 (첫 커밋이 이름만 남김 — 항목은 정한 것)
+        private const string TR_MARGIN = "OTD4757Q";     // 종목 신용증거금율 (항목은 정한 것)
 
         private const int REAL_HOGA = 1;                 // S01 주식 종목 우선호가
         private const int REAL_TICK = 21;                // S00 주식 체결

@@ -345,7 +345,7 @@ namespace XingApiLib
                 rq.ReceiveData?.Invoke(rq._layout?.TrCode ?? "");
         }
 
-        public static void DispatchMessage(int reqId, string trCode, string msg, bool isError)
+        public static void DispatchMessage(int reqId, string msgCode, string msg, bool isError)
         {
             RawQuery rq;
             bool lateCompleted = false;
@@ -361,12 +361,12 @@ namespace XingApiLib
             {
                 HEALER.MyLog.WriteNetLog(string.Format(
                     "[DispatchMessage] reqId={0} 라우팅 실패(고아 메시지) 코드={1} 에러={2} Msg={3}",
-                    reqId, trCode, isError, msg));
+                    reqId, msgCode, isError, msg));
                 return;
             }
 
-            rq.ReceiveMessage?.Invoke(trCode, msg, isError);
-            rq.ReceiveMessageEx?.Invoke(reqId, trCode, msg, isError);
+            rq.ReceiveMessage?.Invoke(msgCode, msg, isError);
+            rq.ReceiveMessageEx?.Invoke(reqId, msgCode, msg, isError);
 
             if (isError && !lateCompleted)
             {

@@ -315,7 +315,7 @@ namespace XingApiLib
             {
                 // 숨김 창 핸들을 DLL 의 메인 창으로 지정한 뒤 접속
                 NativeMethods.ETK_SetMainWnd(_window.Handle);
-                return NativeMethods.ETK_Connect(_window.Handle, ip, port, 1024, timeoutMs, -1);
+                return NativeMethods.ETK_Connect(_window.Handle, ip, port, XM.BASE, timeoutMs, -1);
             });
         }
 
@@ -703,37 +703,37 @@ namespace XingApiLib
 
                 switch (m.Msg)
                 {
-                    case 0x0405: // 1029 : 로그인 응답
+                    case XM.XM_LOGIN: // 1029 : 로그인 응답
                         string loginCode = Marshal.PtrToStringAnsi(m.WParam) ?? "";
                         string loginMsg = Marshal.PtrToStringAnsi(m.LParam) ?? "";
                         _owner.RaiseLogin(loginCode, loginMsg);
                         break;
 
-                    case 0x0403: // 1027 : TR 수신 & 메시지 & 에러
+                    case XM.XM_RECEIVE_DATA: // 1027 : TR 수신 & 메시지 & 에러
                         HandleReceiveData(m);
                         break;
 
-                    case 0x0404: // 1028 : 실시간시세 수신
+                    case XM.XM_RECEIVE_REAL_DATA: // 1028 : 실시간시세 수신
                         var rp = Marshal.PtrToStructure<RECV_REAL_PACKET>(m.LParam);
                         _owner.RaiseReceiveRealData(rp);
                         break;
 
-                    case 0x040B:  // 1035 : 실시간 시세 수신
+                    case XM.XM_RECEIVE_REAL_DATA_SEARCH:  // 1035 : 실시간 시세 수신
                         var rpd = Marshal.PtrToStructure<RECV_REAL_PACKET>(m.LParam);
                         _owner.RaiseReceiveRealData(rpd);
                         break;
 
-                    case 0x0401: // 1025 : API 연결해제 메시지
+                    case XM.XM_DISCONNECT: // 1025 : API 연결해제 메시지
                         _owner.RaiseDisconnected();
                         break;
 
-                    case 0x0408: // 1032 : ADLink 정보 수신
+                    case XM.XM_RECEIVE_LINK_DATA: // 1032 : ADLink 정보 수신
                         var linkMsg = Marshal.PtrToStructure<LINKDATA_RECV_MSG>(m.LParam);
                         _owner.RaiseReceiveLinkData(linkMsg);
                         break;
 
                     // Timeout 시 DLL에 release 명령
-                    case 0x0407: // 1031 : TR 타임아웃
+                    case XM.XM_TIMEOUT: // 1031 : TR 타임아웃
                         int reqId = (int)m.LParam;
                         // 만료 항목 정리 후 타임아웃 해제 기록
                         PurgeTimeoutReleased();
@@ -760,24 +760,24 @@ namespace XingApiLib
                 int recvType = (int)m.WParam;
                 switch (recvType)
                 {
-                    case 1: // 데이터 수신
+                    case XM.REQUEST_DATA: // 데이터 수신
                         var recvPkt = Marshal.PtrToStructure<RECV_PACKET>(m.LParam);
                         _owner.RaiseReceiveData(recvPkt);
                         break;
 
-                    case 2: // 메시지 수신 (시스템 에러 여부는 패킷 플래그)
+                    case XM.MESSAGE_DATA: // 메시지 수신 (시스템 에러 여부는 패킷 플래그)
                         var errPkt = Marshal.PtrToStructure<MSG_PACKET>(m.LParam);
                         _owner.RaiseMessage(errPkt, errPkt.nIsSystemError != 0);
                         NativeMethods.ETK_ReleaseMessageData(m.LParam);
                         break;
 
-                    case 3: // 에러 메시지 수신
+                    case XM.SYSTEM_ERROR: // 에러 메시지 수신
                         var msgPkt = Marshal.PtrToStructure<MSG_PACKET>(m.LParam);
                         _owner.RaiseMessage(msgPkt, true);
                         NativeMethods.ETK_ReleaseMessageData(m.LParam);
                         break;
 
-                    case 4: // WM_RELEASEDATA
+                    case XM.RELEASE_DATA: // WM_RELEASEDATA
                         int reqId = (int)m.LParam;
                         PurgeTimeoutReleased();     // TTL 만료 항목 일괄 제거
                         // 타임아웃에서 이미 해제한 요청은 다시 해제하지 않음

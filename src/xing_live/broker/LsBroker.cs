@@ -273,7 +273,7 @@ namespace HEALER
         public event Action<ChartItems> MinuteChartReceived;
 
         // ============================================================
-        //  Step 3 — 실시간 체결/호가 어댑터
+        //  실시간 체결/호가 어댑터
         // ============================================================
 
         /// <summary>종목에 대한 실시간(체결·호가) 구독</summary>
@@ -298,7 +298,7 @@ namespace HEALER
         public event Action<RealHoga> HogaReceived;
 
         // ============================================================
-        //  Step 4 — 예수금 / 보유 / 미체결 TR 재조회 어댑터
+        //  예수금 / 보유 / 미체결 TR 재조회 어댑터
         // ============================================================
 
         /// <summary>t0424 연속조회 상태와 재요청 타이머</summary>
@@ -334,7 +334,7 @@ namespace HEALER
                 CashReceived?.Invoke(false, ClassEbest.client.GetErrorMessage(rqID));
         }
 
-        private void XAQ_CSPAQ22200_ReceiveMessage(string trCode, string szMessage, bool isError)
+        private void XAQ_CSPAQ22200_ReceiveMessage(string msgCode, string szMessage, bool isError)
         {
             if (isError)
                 CashReceived?.Invoke(false, szMessage);
@@ -383,7 +383,7 @@ namespace HEALER
             XAQ_0424.Request(isNext0424);
         }
 
-        private void XAQ_0424_ReceiveMessage(string trCode, string szMessage, bool isError)
+        private void XAQ_0424_ReceiveMessage(string msgCode, string szMessage, bool isError)
         {
             if (isError)
                 HaveReceived?.Invoke(false, szMessage);
@@ -422,10 +422,10 @@ namespace HEALER
                         string sliceClass = NormalizeJangb(jangb, loandt);
                         if (sliceClass.Length > 0)
                         {
-                            string amth = XAQ_0424.GetFieldData("t0424OutBlock1", "lastdt", i).Trim(); // 만기일
+                            string lastdt = XAQ_0424.GetFieldData("t0424OutBlock1", "lastdt", i).Trim(); // 만기일
                             long sinamt = XAQ_0424.GetFieldDataLong("t0424OutBlock1", "sinamt", i);
                             Boyoo.보유생성신용(Boyoo.현재계좌번호, jm, janqty, mdposqt, pamt, mamt, appamt, dtsunik, sunikrtRatio,
-                                sliceClass, NormalizeLoanDt(loandt), amth, sinamt);
+                                sliceClass, NormalizeLoanDt(loandt), lastdt, sinamt);
                         }
                         else
                         {
@@ -480,20 +480,20 @@ namespace HEALER
             return (marRatio > 0 && marRatio < 100) ? (fullAmount * marRatio / 100) : fullAmount;
         }
 
-        /// <summary>체결 환원용 증거금율 — SC3/SC4 미체결이 신용 식별 전이면 CSPAT 사전차감 율로 보정(P2-1)</summary>
+        /// <summary>체결 환원용 증거금율 — SC3/SC4 미체결이 신용 식별 전이면 CSPAT 사전차감 율로 보정</summary>
         private static long RefundMarginRatio(NONE none, JM jm, string ctx)
         {
-            long magnAar = (jm != null && jm.신용증거금율 > 0 && jm.신용증거금율 < 100) ? jm.신용증거금율 : 0L;
+            long creditMarginRatio = (jm != null && jm.신용증거금율 > 0 && jm.신용증거금율 < 100) ? jm.신용증거금율 : 0L;
             if (none != null)
             {
-                if (none.is신용 && none.적용증거금율 >= 100 && magnAar > 0)
+                if (none.is신용 && none.적용증거금율 >= 100 && creditMarginRatio > 0)
                 {
-                    MyLog.AddLogMM($"[LS.환원율] 복원 신용 미체결 율 100→{magnAar} 보정({ctx}) — 전액 환원 방지(6차 P2-1)");
-                    return magnAar;
+                    MyLog.AddLogMM($"[LS.환원율] 복원 신용 미체결 율 100→{creditMarginRatio} 보정({ctx}) — 전액 환원 방지(6차 P2-1)");
+                    return creditMarginRatio;
                 }
                 return none.적용증거금율;
             }
-            return (magnAar > 0) ? magnAar : 100;
+            return (creditMarginRatio > 0) ? creditMarginRatio : 100;
         }
 
         /// <summary>
@@ -586,19 +586,19 @@ namespace HEALER
                     long price = XAQ_0425.GetFieldDataLong("t0425OutBlock1", "price", i);
                     long cheqty = XAQ_0425.GetFieldDataLong("t0425OutBlock1", "cheqty", i);
                     long remqty = XAQ_0425.GetFieldDataLong("t0425OutBlock1", "ordrem", i);
-                    string ord2 = XAQ_0425.GetFieldData("t0425OutBlock1", "orgordno", i).Trim();
+                    string strOrgOrderNo = XAQ_0425.GetFieldData("t0425OutBlock1", "orgordno", i).Trim();
                     string strHogagb = XAQ_0425.GetFieldData("t0425OutBlock1", "hogagb", i).Trim();
                     거래소 exchName = (XAQ_0425.GetFieldData("t0425OutBlock1", "exchname", i).Trim() == "NXT") ? 거래소.NXT : 거래소.KRX;
 
                     JM jm;
                     if (GlobalValue.jmDic.TryGetValue(strShcode, out jm))
                     {
-                        string debtWire = XAQ_0425.GetFieldData("t0425OutBlock1", "singb", i).Trim();
+                        string singb = XAQ_0425.GetFieldData("t0425OutBlock1", "singb", i).Trim();
                         string loandtNorm = NormalizeLoanDt(XAQ_0425.GetFieldData("t0425OutBlock1", "loandt", i));
-                        NONE none = Boyoo.미체결생성(Boyoo.현재계좌번호, jm, strOrderNo, ord2, gubun, qty, cheqty, remqty, price, strHogagb, exchName);
+                        NONE none = Boyoo.미체결생성(Boyoo.현재계좌번호, jm, strOrderNo, strOrgOrderNo, gubun, qty, cheqty, remqty, price, strHogagb, exchName);
                         // SC3(취소확인)/SC4(거부통보)는 TR에 대출일이 없다 — 원장 t0425 의 SingB+LoanDt 로 슬라이스 식별
-                        if (MgntrnTo슬라이스구분(debtWire).Length > 0)
-                            MarkNoneCredit(none, jm, gubun, debtWire, loandtNorm);
+                        if (MgntrnTo슬라이스구분(singb).Length > 0)
+                            MarkNoneCredit(none, jm, gubun, singb, loandtNorm);
                     }
                 }
             }
@@ -625,7 +625,7 @@ namespace HEALER
         public event Action<bool, string> NoneReceived;
 
         // ============================================================
-        //  Step 5 — 주문 송신 어댑터
+        //  주문 송신 어댑터
         // ============================================================
 
         /// <summary>신규/정정/취소 주문 쿼리(CSPAT00600/00700/00800) 초기화</summary>
@@ -693,21 +693,21 @@ namespace HEALER
                 switch (ord.신규정정취소구분)
                 {
                     case 신정취.신규주문:
-                        string strMagnCode = "000";
-                        string strDebtDt = "";
+                        string strMgntrnCode = "000";
+                        string strLoanDt = "";
                         // 신용 주문 — 매수는 자기융자 신규(003), 매도는 상환(101 유통/103 자기) + 대출일
                         if (!string.IsNullOrEmpty(ord.신용구분코드) && ord.신용구분코드 != "000")
                         {
                             if (ord.매도수구분 == "2")
                             {
-                                strMagnCode = "003"; // 자기융자 신규 매수
+                                strMgntrnCode = "003"; // 자기융자 신규 매수
                             }
                             else
                             {
-                                strMagnCode = (ord.신용구분코드 == "01") ? "101" : "103";
-                                strDebtDt = ord.대출일 ?? "";   // 상환 대상 대출일 (yyyyMMdd)
+                                strMgntrnCode = (ord.신용구분코드 == "01") ? "101" : "103";
+                                strLoanDt = ord.대출일 ?? "";   // 상환 대상 대출일 (yyyyMMdd)
                             }
-                            MyLog.AddLogMM($"[신규주문신용] {ord.종목코드} MgntrnCode={strMagnCode} LoanDt={strDebtDt} (ord구분={ord.신용구분코드} 적용증거금율={ord.적용증거금율})");
+                            MyLog.AddLogMM($"[신규주문신용] {ord.종목코드} MgntrnCode={strMgntrnCode} LoanDt={strLoanDt} (ord구분={ord.신용구분코드} 적용증거금율={ord.적용증거금율})");
                         }
 
                         XAQ_CSPAT00600.SetFieldData("CSPAT00600InBlock1", "AcntNo", 0, strAccNo);         // POST:계좌번호
@@ -717,8 +717,8 @@ namespace HEALER
                         XAQ_CSPAT00600.SetFieldData("CSPAT00600InBlock1", "OrdPrc", 0, ord.주문가격);     // POST:주문가
                         XAQ_CSPAT00600.SetFieldData("CSPAT00600InBlock1", "BnsTpCode", 0, ord.매도수구분); // 매매구분(1:매도 2:매수)
                         XAQ_CSPAT00600.SetFieldData("CSPAT00600InBlock1", "OrdprcPtnCode", 0, ord.호가유형코드); // 호가타입
-                        XAQ_CSPAT00600.SetFieldData("CSPAT00600InBlock1", "MgntrnCode", 0, strMagnCode);  // 신용코드
-                        XAQ_CSPAT00600.SetFieldData("CSPAT00600InBlock1", "LoanDt", 0, strDebtDt);        // 대출일
+                        XAQ_CSPAT00600.SetFieldData("CSPAT00600InBlock1", "MgntrnCode", 0, strMgntrnCode);  // 신용코드
+                        XAQ_CSPAT00600.SetFieldData("CSPAT00600InBlock1", "LoanDt", 0, strLoanDt);        // 대출일
                         XAQ_CSPAT00600.SetFieldData("CSPAT00600InBlock1", "OrdCndiTpCode", 0, "0");
                         XAQ_CSPAT00600.SetFieldData("CSPAT00600InBlock1", "MbrNo", 0, "");
 
