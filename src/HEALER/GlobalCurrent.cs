@@ -160,7 +160,7 @@ namespace HEALER
             return string.Empty;
         }
 
-        public static string[] 종목선정2(string _jmCode)
+        public static string[] 종목정보찾기(string _jmCode)
         {
             lock (jmTableLock)
             {

@@ -973,7 +973,7 @@ namespace HEALER
                 newRow["id"] = Convert.ToInt32(row["id"]);
                 newRow["mydate"] = Convert.ToDateTime(row["mydate"]);
                 newRow["text"] = row["text"].ToString();
-                var jmInfo = GlobalCurrent.종목선정2(row["shcode"].ToString());
+                var jmInfo = GlobalCurrent.종목정보찾기(row["shcode"].ToString());
                 if (jmInfo != null)
                 {
                     newRow["jmName"] = jmInfo[1];
@@ -1048,7 +1048,7 @@ namespace HEALER
                 newRow["id"] = Convert.ToInt32(row["id"]);
                 newRow["mydate"] = Convert.ToDateTime(row["mydate"]);
                 newRow["text"] = row["text"].ToString();
-                var jmInfo = GlobalCurrent.종목선정2(row["shcode"].ToString());
+                var jmInfo = GlobalCurrent.종목정보찾기(row["shcode"].ToString());
                 if (jmInfo != null)
                 {
                     newRow["jmName"] = jmInfo[1];
@@ -1205,9 +1205,9 @@ namespace HEALER
             {
                 { "groupid", item.GroupId },
                 { "shcode", item.Shcode },
-                { "value", (int)0 },
+                { "value", 0 },
                 { "joogi", item.Joogi ?? "" },
-                { "linetype", (int)1 },
+                { "linetype", 1 },
                 { "date1", item.Date1.Ticks },
                 { "price1", item.Price1 },
                 { "date2", item.Date2.Ticks },
@@ -1293,9 +1293,9 @@ namespace HEALER
                 { "id", item.Id },
                 { "groupid", item.GroupId },
                 { "shcode", item.Shcode },
-                { "value", (int)0 },
+                { "value", 0 },
                 { "joogi", item.Joogi ?? "" },
-                { "linetype", (int)1 },
+                { "linetype", 1 },
                 { "date1", item.Date1.Ticks },
                 { "price1", item.Price1 },
                 { "date2", item.Date2.Ticks },

@@ -96,8 +96,7 @@ namespace HEALER
                 _viewJmShcodes.Clear();
                 for (int i = 0; i < viewJmList.Count; i++)
                 {
-                    var jt = viewJmList[i];
-                    var sc = jt?.shcode;
+                    var sc = viewJmList[i]?.shcode;
                     if (!string.IsNullOrEmpty(sc)) _viewJmShcodes.Add(sc);
                 }
             }
@@ -499,7 +498,7 @@ namespace HEALER
                 {
                     foreach (var item in fetched)
                     {
-                        string[] parts = GlobalCurrent.종목선정2(item.shcode);
+                        string[] parts = GlobalCurrent.종목정보찾기(item.shcode);
                         if (parts != null)
                         {
                             item.name = parts[1];

@@ -111,7 +111,7 @@ namespace HEALER
         // ===== (⬇️ 테마 '종목' 필터 행: 해당 그리드+자동필터 행만 체크박스 제거) =====
         void GridViewThema_CustomRowCellEdit_FilterRow(object sender, CustomRowCellEditEventArgs e)
         {
-            if (e.RowHandle == -2147483646)
+            if (e.RowHandle == DevExpress.XtraGrid.GridControl.AutoFilterRowHandle)
             {
                 e.RepositoryItem = _filterRowEdit;
                 return;
@@ -281,8 +281,8 @@ namespace HEALER
                     {
                         var shcode = it.shcode;
 
-                        // 종목선정2 호출(리턴 배열: 0=코드, 1=종목명, etc.)
-                        var info = GlobalCurrent.종목선정2(shcode);
+                        // 종목정보찾기 호출(리턴 배열: 0=코드, 1=종목명, etc.)
+                        var info = GlobalCurrent.종목정보찾기(shcode);
                         if (info != null)
                         {
                             it.name = info[1]; 
