@@ -296,7 +296,7 @@ namespace HEALER
             try { chk종목사용.Checked = a == null || a.사용; }
             finally { _syncingChk = false; }
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < AlarmSetting.MAX; i++)
             {
                 double v = (a != null && a.가격[i] > 0) ? a.가격[i] : 0;
                 spin가격[i].Value = (decimal)v;
@@ -313,7 +313,7 @@ namespace HEALER
             _syncingChk = true;
             try { chk종목사용.Checked = true; }
             finally { _syncingChk = false; }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < AlarmSetting.MAX; i++)
             {
                 spin가격[i].Value = 0;
                 cbo방향[i].SelectedIndex = 0;
@@ -323,7 +323,7 @@ namespace HEALER
 
         private void 편집활성(bool on)
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < AlarmSetting.MAX; i++)
             {
                 spin가격[i].Enabled = on;
                 cbo방향[i].Enabled = on;
@@ -342,7 +342,7 @@ namespace HEALER
             }
             string name = GlobalValue.jmDic.TryGetValue(편집종목코드, out var jm) ? jm.종목명 : 편집종목명;
             var a = new AlarmSetting(편집종목코드, name);
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < AlarmSetting.MAX; i++)
             {
                 double v = (double)spin가격[i].Value;
                 a.가격[i] = v > 0 ? v : 0;        // 0 이하 → 사용 안함

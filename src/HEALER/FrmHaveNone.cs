@@ -170,7 +170,7 @@ namespace HEALER
 
             rdoMdSijangga.CheckedChanged        += (s, e) => { bool fix = !rdoMdSijangga.Checked; txtPriceMdFix.Enabled = fix; txtPriceMdFix.BackColor = fix ? SystemColors.Window : SystemColors.Control; if (fix && 선택종목 != null) txtPriceMdFix.Text = ((long)선택종목.현재가).ToString(); };
             btnMd.Click                         += BtnMd_Click;
-            btnCancel.Click                     += BtnCancel2_Click;
+            btnCancel.Click                     += BtnCancel_Click;
             btnCash2.Click                      += (s, e) =>
             {
                 if (long.TryParse(txtCash2.Text.Replace(",", ""), out long iCash) && iCash > 0)
@@ -364,7 +364,7 @@ namespace HEALER
             }
         }
 
-        private void BtnCancel2_Click(object sender, EventArgs e)
+        private void BtnCancel_Click(object sender, EventArgs e)
         {
             NONE n = 선택미체결;
             if (n == null) { XtraMessageBox.Show("미체결 항목을 선택해주세요."); return; }
@@ -443,7 +443,7 @@ namespace HEALER
         private void RefreshHave()
         {
             int cnt = Boyoo.CntHave;
-            long sonAmt = 0, evalAmt = 0;
+            long buyAmt = 0, evalAmt = 0;
 
             _activeKeysHave.Clear();
             for (int i = 0; i < cnt; i++)
@@ -457,7 +457,7 @@ namespace HEALER
                 long evl = (long)(h.보유수량 * prc) - (h.보유수량 * h.평균매수단가);
                 double rat = h.평균매수단가 > 0 ? ((prc - h.평균매수단가) * 100.0 / h.평균매수단가) - GlobalSetting.수수료율 : 0;
 
-                sonAmt += h.보유수량 * h.평균매수단가;
+                buyAmt += h.보유수량 * h.평균매수단가;
                 evalAmt += evl;
 
                 DataRow row = dtHave.Rows.Find(key);
@@ -479,8 +479,8 @@ namespace HEALER
                 if (!_activeKeysHave.Contains(dtHave.Rows[i]["행키"].ToString()))
                     dtHave.Rows.RemoveAt(i);
 
-            double totalRate = sonAmt > 0 ? ((double)evalAmt / (double)sonAmt) * 100.0 : 0;
-            lblHave.Text = $"보유({cnt})   {sonAmt:#,0}   {evalAmt:#,0}   {totalRate:F2}%";
+            double totalRate = buyAmt > 0 ? ((double)evalAmt / (double)buyAmt) * 100.0 : 0;
+            lblHave.Text = $"보유({cnt})   {buyAmt:#,0}   {evalAmt:#,0}   {totalRate:F2}%";
 
             dgvHave.RefreshData();
         }

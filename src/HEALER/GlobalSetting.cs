@@ -117,7 +117,7 @@ namespace HEALER
                 foreach (var a in HEALER.AlarmOperation.Snapshot())
                 {
                     if (a == null) continue;
-                    for (int i = 0; i < 4; i++)
+                    for (int i = 0; i < AlarmSetting.MAX; i++)
                     {
                         if (a.가격[i] <= 0) continue;
                         sb.Append(a.종목코드).Append('|')
@@ -167,7 +167,7 @@ namespace HEALER
                         groups[code] = s;
                     }
                     s.사용 = use;
-                    for (int i = 0; i < 4; i++)
+                    for (int i = 0; i < AlarmSetting.MAX; i++)
                     {
                         if (s.가격[i] <= 0)
                         {
@@ -294,7 +294,7 @@ namespace HEALER
             catch { }
         }
 
-        private static string SettingFilePath => Path.Combine(HEALER_DIR, "chart_colors.ini");
+        private static string ChartColorsFilePath => Path.Combine(HEALER_DIR, "chart_colors.ini");
 
         public static void SaveChartColors()
         {
@@ -323,16 +323,16 @@ namespace HEALER
             sb.AppendLine($"ChartText={ColorChartText.ToArgb()}");
             sb.AppendLine($"ChartGrid={ColorChartGrid.ToArgb()}");
             sb.AppendLine($"ChartFrame={ColorChartFrame.ToArgb()}");
-            File.WriteAllText(SettingFilePath, sb.ToString());
+            File.WriteAllText(ChartColorsFilePath, sb.ToString());
         }
 
         public static void LoadChartColors()
         {
-            if (!File.Exists(SettingFilePath)) return;
+            if (!File.Exists(ChartColorsFilePath)) return;
             try
             {
                 var argb = new Dictionary<string, int>();
-                foreach (var line in File.ReadAllLines(SettingFilePath))
+                foreach (var line in File.ReadAllLines(ChartColorsFilePath))
                 {
                     var parts = line.Split(new[] { '=' }, 2);
                     if (parts.Length == 2 && int.TryParse(parts[1], out int value))

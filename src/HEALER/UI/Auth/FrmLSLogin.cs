@@ -48,7 +48,7 @@ namespace HEALER
             try { GlobalSetting.LoadAccountSetting(); } catch { }
             try { GlobalSetting.LoadAllBrokerCreds(); } catch { }   // 증권사별 계정·실서버 불러오기
 
-            RoadProperties();
+            LoadProperties();
 
             // 선택 못 하는 증권사로 골라도 무반응 되돌림(기본은 마지막 정상 선택)
             _lastValidBrokerIdx = (cmbBroker != null && cmbBroker.SelectedIndex >= 0) ? cmbBroker.SelectedIndex : 0;
@@ -243,7 +243,7 @@ namespace HEALER
             ClassEbest_EbestLogined(_isLogined);   // 로그인창 후처리(OK 등)도 유지
         }
 
-        private void RoadProperties()
+        private void LoadProperties()
         {
             txtLsId  .Text = GlobalValue.LoginId      ?? "";
             txtLsPw  .Text = GlobalValue.LoginPw      ?? "";

@@ -70,9 +70,9 @@ namespace HEALER
             lblHdr.Appearance.Options.UseForeColor = true;
             Controls.Add(lblHdr);
 
-            spin가격 = new SpinEdit[4];
-            cbo방향 = new ComboBoxEdit[4];
-            for (int i = 0; i < 4; i++)
+            spin가격 = new SpinEdit[AlarmSetting.MAX];
+            cbo방향 = new ComboBoxEdit[AlarmSetting.MAX];
+            for (int i = 0; i < AlarmSetting.MAX; i++)
             {
                 int rowY = 74 + i * 26;
 
@@ -106,7 +106,7 @@ namespace HEALER
                 cbo방향[i] = cbo;
             }
 
-            int btnY = 74 + 4 * 26 + 8;  
+            int btnY = 74 + AlarmSetting.MAX * 26 + 8;  
 
             btn저장 = new SimpleButton { Text = "저장" };
             btn저장.Location = new Point(10, btnY);
@@ -135,7 +135,7 @@ namespace HEALER
             // 기존 알람 설정이 있으면 채워서 편집
             var a = AlarmOperation.알람찾기(_종목코드);
             chk사용.Checked = a == null || a.사용;                                  
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < AlarmSetting.MAX; i++)
             {
                 double v = (a != null && a.가격[i] > 0) ? a.가격[i] : 0;
                 spin가격[i].Value = (decimal)v;
@@ -153,7 +153,7 @@ namespace HEALER
             JM jm;                                                   
             string name = GlobalValue.jmDic.TryGetValue(_종목코드, out jm) ? jm.종목명 : ""; 
             var a = new AlarmSetting(_종목코드, name);
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < AlarmSetting.MAX; i++)
             {
                 double v = (double)spin가격[i].Value;                           
                 a.가격[i] = v > 0 ? v : 0;
