@@ -351,8 +351,7 @@ namespace HEALER
             candidates = new List<ClusterCandidate>();
             if (candles.Count < 30) return null;
 
-            int totalN = candles.Count;
-            int target = totalN - 1;
+            int target = candles.Count - 1;
             var fractals = LocalExtrema(
                 candles.Take(target).ToList(), 5);
             var zigzags  = ZigzagFilter(fractals, 0.055);
@@ -427,12 +426,12 @@ namespace HEALER
             var r = new ResistanceConfidence();
 
             List<ClusterCandidate> cCands;
-            var cIdx = FindClusterCore(candles, out cCands);
-            r.ClusterR    = cIdx.HasValue ? (decimal?)Math.Round((decimal)cIdx.Value) : null;
+            var clusterLevel = FindClusterCore(candles, out cCands);
+            r.ClusterR    = clusterLevel.HasValue ? (decimal?)Math.Round((decimal)clusterLevel.Value) : null;
             r.ClusterScore = cCands.Count > 0 ? cCands[0].Score : 0.0;
 
             List<HResCandidate> hzCands;
-            var hzIdx = HorizontalResistanceDetector.FindCoreWithCandidates(
+            var hzLevel = HorizontalResistanceDetector.FindCoreWithCandidates(
                 candles, out hzCands);
 
             if (hzCands.Count > 0)
@@ -445,8 +444,8 @@ namespace HEALER
                 r.HzTouches  = best.TouchCount;
             }
 
-            r.AgreementPct = (cIdx.HasValue && hzIdx.HasValue && hzIdx.Value != 0)
-                ? Math.Abs(cIdx.Value / hzIdx.Value - 1.0) * 100.0
+            r.AgreementPct = (clusterLevel.HasValue && hzLevel.HasValue && hzLevel.Value != 0)
+                ? Math.Abs(clusterLevel.Value / hzLevel.Value - 1.0) * 100.0
                 : double.NaN;
 
             r.ClusterAgrees = !double.IsNaN(r.AgreementPct)

@@ -49,8 +49,8 @@ public static class DiagonalResistanceDetector
    if(!deepPullback && !controlledPullback && !moderatePullback)continue;
    bool allowHighTouchBeforeBreak=!deepPullback && !controlledPullback;
 
-   var priorHighs=points.Where(p=>p.Index>anchor.Index+5 && (allowTodayEnd?p.Index<=last:p.Index<last));
-   foreach(var second in priorHighs)
+   var secondCandidates=points.Where(p=>p.Index>anchor.Index+5 && (allowTodayEnd?p.Index<=last:p.Index<last));
+   foreach(var second in secondCandidates)
    {
     if(second.Price>=anchor.Price*0.998m)continue;
 

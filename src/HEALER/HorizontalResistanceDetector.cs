@@ -15,7 +15,7 @@ namespace HEALER
         private static void T(string msg) { var tr = Trace; if (tr != null) tr(msg); }
         // true = 최종 선정 이후의 사후 보정(Prefer* 규칙) 을 모두 건너뛴다. 기본값은 false.
         public static bool DisableTestedPeak = false;
-        private const double REACH_PULLBACK = 0.03;      // 후보 접촉(close/wick) 허용 대칭폭(±3%)
+        private const double TOUCH_TOLERANCE = 0.03;     // 후보 접촉(close/wick) 허용 대칭폭(±3%)
         private const double REACH_ZONE_LO = 0.95;       // 회복선 하한(ceil 대비)
         private const double REACH_ZONE_HI = 1.01;       // 회복선 상한
         private const double REACH_EXT_LO = 0.92;        // ext 분기: ceil의 92%+ (회복선보다 넓음)
@@ -81,13 +81,13 @@ namespace HEALER
             if (past.Count < CLUST_WIN) return 0;
             double runHigh = (double)past[0].High;
             int runHighIdx = 0;
-            const double breakBody = 0.15;      // 고점 대비 저가 -15%
+            const double dropRatio = 0.15;      // 고점 대비 저가 -15%
             const double recoverRatio = 1.08;   // 골짜기 대비 종가 +8%
             int trendStart = -1;
             for (int i = 0; i < past.Count; i++)
             {
                 if ((double)past[i].High > runHigh) { runHigh = (double)past[i].High; runHighIdx = i; }
-                if ((double)past[i].Low / runHigh - 1.0 <= -breakBody && i - runHighIdx >= 5)
+                if ((double)past[i].Low / runHigh - 1.0 <= -dropRatio && i - runHighIdx >= 5)
                 {
                     int trough = i; double tv = (double)past[i].Low;
                     for (int k = i + 1; k < past.Count && k < i + 60; k++)
@@ -171,7 +171,7 @@ namespace HEALER
             var hcList = highClosePts.ToList();
             foreach (double v in hcList)
             {
-                var cluster = hcList.Where(x => Math.Abs(x / v - 1.0) <= REACH_PULLBACK).ToList();
+                var cluster = hcList.Where(x => Math.Abs(x / v - 1.0) <= TOUCH_TOLERANCE).ToList();
                 if (cluster.Count < 2) continue;
                 foreach (var mv in new[] { cluster.Min(), Median(cluster), cluster.Max() }) AddRoundedLevels(cands, mv);
             }
@@ -189,7 +189,7 @@ namespace HEALER
             double trendHigh = double.MinValue, recentHigh = double.MinValue;
             for (int i = trendStart; i < past.Count; i++) { if ((double)past[i].High > trendHigh) trendHigh = (double)past[i].High; }
             for (int i = 0; i < past.Count; i++) { if ((double)past[i].High > recentHigh) recentHigh = (double)past[i].High; }
-            int trSlice = Math.Max(0, past.Count - 160);
+            int recentStart = Math.Max(0, past.Count - 160);
             // 후보 채점
             {
                 foreach (double p in CandidateLevels(candles))
@@ -198,28 +198,28 @@ namespace HEALER
                     double highDist = (double)realToday.High / p - 1.0;
                     if (closeDist < -0.25 || closeDist > 0.38) continue;   // 현재가에서 너무 먼 후보 제외
                     if (highDist < -0.25) continue;
-                    var touchIdx = new List<int>(); int localHighTouches = 0, exactTouches = 0, bodyCross = 0, rejectionTouches = 0, recentTouch = 0, trendTouch = 0;
+                    var touchIdx = new List<int>(); int localHighTouches = 0, exactTouches = 0, closeCapTouches = 0, rejectionTouches = 0, recentTouch = 0, trendTouch = 0;
                     for (int i = 0; i < past.Count; i++)
                     {
                         var c = past[i];
-                        bool wickTouch = Math.Abs((double)c.High / p - 1.0) <= REACH_PULLBACK;   // 심지/종가 ±3% 터치
-                        bool closeTouch = Math.Abs((double)c.Close / p - 1.0) <= REACH_PULLBACK;
+                        bool wickTouch = Math.Abs((double)c.High / p - 1.0) <= TOUCH_TOLERANCE;   // 심지/종가 ±3% 터치
+                        bool closeTouch = Math.Abs((double)c.Close / p - 1.0) <= TOUCH_TOLERANCE;
                         if (!(wickTouch || closeTouch)) continue;
                         touchIdx.Add(i);
-                        if (i >= trSlice) recentTouch++;
+                        if (i >= recentStart) recentTouch++;
                         if (i >= trendStart) trendTouch++;
                         if (localIdx.Contains(i)) localHighTouches++;
                         if (Math.Abs((double)c.High - p) <= Math.Max(1.0, p * 0.0015) || Math.Abs((double)c.Close - p) <= Math.Max(1.0, p * 0.0015)) exactTouches++;
                         // High 가 후보에 닿았으나 close 가 후보 근처 이하에서 마감한 날은 rejection 으로 센다.
                         if ((double)c.High >= p * 0.985 && (double)c.Close <= p * 1.025) rejectionTouches++;
-                        if (Math.Abs((double)c.Close / p - 1.0) <= 0.015) bodyCross++;
+                        if (Math.Abs((double)c.Close / p - 1.0) <= 0.015) closeCapTouches++;
                     }
 
                     if (touchIdx.Count < 2) continue;
                     // 3일 이내 연속 터치는 한 번으로 묶는다
-                    var _cl = new List<int>(); int _last = -999;
-                    foreach (int i in touchIdx) { if (i - _last >= 3) { _cl.Add(i); _last = i; } }
-                    if (_cl.Count < 2) continue;
+                    var separatedTouches = new List<int>(); int lastSeparated = -999;
+                    foreach (int i in touchIdx) { if (i - lastSeparated >= 3) { separatedTouches.Add(i); lastSeparated = i; } }
+                    if (separatedTouches.Count < 2) continue;
                     int touchEpisodes = TouchEpisodeCount(touchIdx);
                     int peakRun = MaxPeakRun(past, p);
                     int age = past.Count - 1 - touchIdx[touchIdx.Count - 1];
@@ -229,13 +229,13 @@ namespace HEALER
                     var breakdown = new List<KeyValuePair<string, double>>();
                     double score = 0;
                     Action<string, double> add = (name, val) => { score += val; breakdown.Add(new KeyValuePair<string, double>(name, val)); };
-                    add("separated_touches", Math.Min(_cl.Count, 8) * 2.2);
+                    add("separated_touches", Math.Min(separatedTouches.Count, 8) * 2.2);
                     add("recent_touches", Math.Min(recentTouch, 12) * 0.8);
                     add("trend_touches", Math.Min(trendTouch, 12) * 0.7);
                     add("local_high_touches", Math.Min(localHighTouches, 8) * 2.8);
                     add("exact_touches", Math.Min(exactTouches, 6) * 1.3);
                     add("rejection_touches", Math.Min(rejectionTouches, 10) * 0.8);
-                    add("close_cap_touches", Math.Min(bodyCross, 6) * 1.0);
+                    add("close_cap_touches", Math.Min(closeCapTouches, 6) * 1.0);
                     add("round_strength", RoundStrength(p) * 2.6);
                     if (withinBody) add("body_cross", 10);
                     if (-0.05 <= closeDist && closeDist < 0.03) add("close_distance", 9.0 - Math.Abs(closeDist) * 60);
@@ -258,7 +258,7 @@ namespace HEALER
                     if (age <= 10) add("age", 5.0); else if (age <= 40) add("age", 3.0); else if (age > 160) add("age", -4.0);
 
                     int recentViol = 0, allCloseViol = 0, allHighViol = 0;
-                    for (int i = trSlice; i < past.Count; i++) { if ((double)past[i].Close > p * 1.035) recentViol++; }
+                    for (int i = recentStart; i < past.Count; i++) { if ((double)past[i].Close > p * 1.035) recentViol++; }
                     for (int i = trendStart; i < past.Count; i++) { if ((double)past[i].Close > p * 1.035) allCloseViol++; }
                     for (int i = trendStart; i < past.Count; i++) { if ((double)past[i].High > p * 1.08) allHighViol++; }
                     add("recent_violations", -Math.Min(recentViol, 20) * 2.5);
@@ -267,7 +267,7 @@ namespace HEALER
 
                     candidates.Add(new HResCandidate {
                         Level = p, Score = score, RatioToTrendHigh = ratio,
-                        TouchCount = _cl.Count, EpisodeCount = touchEpisodes,
+                        TouchCount = separatedTouches.Count, EpisodeCount = touchEpisodes,
                         LocalHighTouches = localHighTouches, ExactTouches = exactTouches, RejectionTouches = rejectionTouches,
                         PeakRun = peakRun, Age = age,
                         CloseDistance = closeDist, Breakdown = breakdown,
@@ -392,9 +392,9 @@ namespace HEALER
             if (DisableTestedPeak || selected <= 0 || candidates == null) return selected;
             if ((double)today.Close > (double)today.Open * REACH_ZONE_LO) return selected; // 당일 -5% 이상 음봉만
             if (past == null || past.Count == 0) return selected;
-            int lastSeg = 0; double segMax = 0;
-            for (int i = Math.Max(0, past.Count - 120); i < past.Count; i++) if ((double)past[i].High > segMax) { segMax = (double)past[i].High; lastSeg = i; }
-            if (past.Count - lastSeg > REACH_AGE_MAX) return selected;
+            int segMaxIdx = 0; double segMax = 0;
+            for (int i = Math.Max(0, past.Count - 120); i < past.Count; i++) if ((double)past[i].High > segMax) { segMax = (double)past[i].High; segMaxIdx = i; }
+            if (past.Count - segMaxIdx > REACH_AGE_MAX) return selected;
             double tClose = (double)today.Close;
             var peaks = candidates.Where(u => u.Level >= tClose && u.Level <= segMax && u.TouchCount >= 3 && u.LocalHighTouches >= 2).ToList();
             if (peaks.Count == 0) return selected;

@@ -73,7 +73,7 @@ namespace HEALER
                 den += x * x;
             }
             if (den == 0) return false;
-            if ((num / den / sum * 100.0 * win) >= -3.0) return false;
+            if ((num / den / sum * 100.0 * win) >= (double)HIGHS_TREND_THETA) return false;
             decimal today = c[n - 1].Close;
             decimal ma60 = 0;
             for (int i = n - 60; i < n; i++) ma60 += c[i].Close;
@@ -82,8 +82,8 @@ namespace HEALER
             bool greenMove = false;
             if (n > 21)
             {
-                decimal ref60 = c[n - 21].Close;
-                if (ref60 > 0) greenMove = (today / ref60 - 1m) * 100m > REBOUND_PCT;
+                decimal ref20 = c[n - 21].Close;
+                if (ref20 > 0) greenMove = (today / ref20 - 1m) * 100m > REBOUND_PCT;
             }
             if (above && greenMove) return false;
             return true;
@@ -108,7 +108,7 @@ namespace HEALER
             decimal avgFirst = first / half;
             decimal avgSecond = second / rem;
             if (avgSecond <= 0) return false;
-            return avgFirst > avgSecond * 1.16m;
+            return avgFirst > avgSecond * HALF_MARGIN;
         }
 
         public static JudgeResult Classify(IList<CandleData> candles)
@@ -149,13 +149,13 @@ namespace HEALER
                         if (dgEx.AnchorIndex > 20)
                         {
                             // 앵커 이전 구간(앵커-120 ~ 앵커-20)의 최고가가 앵커보다 뚜렷이 높으면 꼭지 사선으로 보지 않는다.
-                            decimal rbCastle = candles[dgEx.AnchorIndex].High;
-                            decimal castlePriorHi = 0m;
+                            decimal anchorHigh = candles[dgEx.AnchorIndex].High;
+                            decimal anchorPriorHi = 0m;
                             int rbLoC = Math.Max(0, dgEx.AnchorIndex - PatternClassifier.SLINE_RISE_WIN);
                             int rbHiC = dgEx.AnchorIndex - 20;
                             for (int i = rbLoC; i <= rbHiC; i++)
-                                if (candles[i].High > castlePriorHi) castlePriorHi = candles[i].High;
-                            if (castlePriorHi > 0 && rbCastle < castlePriorHi * 1.105m && today.Close < castlePriorHi) archRisingBlock = true;
+                                if (candles[i].High > anchorPriorHi) anchorPriorHi = candles[i].High;
+                            if (anchorPriorHi > 0 && anchorHigh < anchorPriorHi * 1.105m && today.Close < anchorPriorHi) archRisingBlock = true;
                         }
                         if (!archRisingBlock)
                         {
@@ -189,9 +189,9 @@ namespace HEALER
             decimal horizontal = HorizontalResistanceDetector.FindHorizontalResistance(candles) ?? ComputeHorizontalResistance(candles, extrema, recMax, hist);
             decimal tc = today.Close; decimal highToday = today.High;
             bool isNewHigh = highToday >= recMax * 0.999m || tc >= recMax * 0.999m;
-            decimal touch250Hi = recMax;
-            for (int i = recMaxIdx + 1; i < hist; i++) if (candles[i].High < touch250Hi) touch250Hi = candles[i].High;
-            decimal postDrop = (recMax - touch250Hi) / recMax * 100;
+            decimal minHighAfterPeak = recMax;
+            for (int i = recMaxIdx + 1; i < hist; i++) if (candles[i].High < minHighAfterPeak) minHighAfterPeak = candles[i].High;
+            decimal postDrop = (recMax - minHighAfterPeak) / recMax * 100;
             decimal tcVp = (tc - recMax) / recMax * 100;
 
             var dg = new DiagResult { State = DiagState.None, Line = 0 };
@@ -201,20 +201,20 @@ namespace HEALER
             if (dgSc != null && dgSc.AnchorIndex > 0 && horizontal > 0 && dgSc.Line < horizontal
                 && today.Close >= horizontal * 0.90m && today.Close < horizontal)
             {
-                int preRiseLow = -1;
-                for (int i = 0; i < hist; i++) if (candles[i].High >= horizontal * 0.985m) { preRiseLow = i; break; }
-                if (preRiseLow >= 0 && (dgSc.AnchorIndex - preRiseLow) >= 60) dgSc = null;
+                int firstReachIdx = -1;
+                for (int i = 0; i < hist; i++) if (candles[i].High >= horizontal * 0.985m) { firstReachIdx = i; break; }
+                if (firstReachIdx >= 0 && (dgSc.AnchorIndex - firstReachIdx) >= 60) dgSc = null;
             }
             if (dgSc != null && (dgSc.State == DiagState.Touch || dgSc.State == DiagState.Break) && dgSc.Violations == 0
                 && dgSc.AnchorIndex > 20)
             {
-                decimal castle = candles[dgSc.AnchorIndex].High;
-                decimal castlePriorHi = 0m;
+                decimal anchorHigh = candles[dgSc.AnchorIndex].High;
+                decimal anchorPriorHi = 0m;
                 int rbLo = Math.Max(0, dgSc.AnchorIndex - PatternClassifier.SLINE_RISE_WIN);
                 int rbHi = dgSc.AnchorIndex - 20;
                 for (int i = rbLo; i <= rbHi; i++)
-                    if (candles[i].High > castlePriorHi) castlePriorHi = candles[i].High;
-                if (castlePriorHi > 0m && castle < castlePriorHi * 1.105m && today.Close < castlePriorHi) dgSc = null;
+                    if (candles[i].High > anchorPriorHi) anchorPriorHi = candles[i].High;
+                if (anchorPriorHi > 0m && anchorHigh < anchorPriorHi * 1.105m && today.Close < anchorPriorHi) dgSc = null;
             }
 
             decimal slope = (tc - horizontal) / horizontal * 100;
@@ -292,8 +292,8 @@ namespace HEALER
                 if (touchToday || (cloud && slope >= -5m && slope < 3m))
                 {
                     if (!isNewHigh && IsFreshPeakDescent(candles, horizontal, hist)
-                        && DetectSupportThrowback(candles, extrema, recMax, today, hist, out decimal v49S, freshDescent: true))
-                        return Make("지지걸침", PatternFamily.지지, v49S, "꼭지직후하락throwback");
+                        && DetectSupportThrowback(candles, extrema, recMax, today, hist, out decimal throwbackSupport, freshDescent: true))
+                        return Make("지지걸침", PatternFamily.지지, throwbackSupport, "꼭지직후하락throwback");
                     if (RecentCloseAbove(candles, horizontal, hist) && IsFreshPeakDescentBreak(candles, horizontal, hist, tc))
                         return Make("지지걸침", PatternFamily.지지, horizontal, "꼭지직후하락리테스트");
                     if (RecentCloseAbove(candles, horizontal, hist) && IsFreshSelfBreakRetest(candles, horizontal, hist))
@@ -314,8 +314,8 @@ namespace HEALER
                         return Make("해당없음", PatternFamily.제외, horizontal, "장기위체류");
                     return Make("수평", PatternFamily.수평, horizontal, "천장근접watch");
                 }
-                string oh78;
-                if (HasOverheadResistance(candles, tc, horizontal, hist, out oh78)) return Make("수평", PatternFamily.수평, horizontal, oh78);
+                string ohWhy;
+                if (HasOverheadResistance(candles, tc, horizontal, hist, out ohWhy)) return Make("수평", PatternFamily.수평, horizontal, ohWhy);
                 return DiagFallback(candles, dgSc, horizontal, "사선선아래");
             }
 
@@ -332,8 +332,8 @@ namespace HEALER
             {
                 if (!isNewHigh && dg.State == DiagState.Break) return AttachDiag(Make("사선돌파", PatternFamily.사선, dg.Line, "수평걸침×사선돌파"), dg, candles);
                 if (!isNewHigh && IsFreshPeakDescent(candles, horizontal, hist)
-                    && DetectSupportThrowback(candles, extrema, recMax, today, hist, out decimal v49Sc, freshDescent: true))
-                    return Make("지지걸침", PatternFamily.지지, v49Sc, "꼭지직후하락throwback");
+                    && DetectSupportThrowback(candles, extrema, recMax, today, hist, out decimal throwbackSupport, freshDescent: true))
+                    return Make("지지걸침", PatternFamily.지지, throwbackSupport, "꼭지직후하락throwback");
                 if (RecentCloseAbove(candles, horizontal, hist) && IsFreshPeakDescentBreak(candles, horizontal, hist, tc))
                     return Make("지지걸침", PatternFamily.지지, horizontal, "꼭지직후하락리테스트");
                 if (RecentCloseAbove(candles, horizontal, hist) && IsFreshSelfBreakRetest(candles, horizontal, hist))
