@@ -1,5 +1,5 @@
 // 대역(stand-in): HEALER 서버 (회사 자체 TCP 서버 — 여기서는 구할 수 없다). 이 파일은 TCP·프레임·푸시를 맡는다.
-// 프로토콜 (shared/NOTES.md §9, src/HEALER/HealerClient.cs):
+// 프로토콜 (src/HEALER/HealerClient.cs):
 //   요청      int32 LE 길이 + UTF-8 JSON {"cmd":"X","p":{...}}
 //   JSON 응답 int32 LE 길이 + {"cmd":"X","result":"OK"|"ERROR","msg":"","data":...}  (요청 하나에 응답 하나, 순서대로)
 //   바이너리  1바이트 + int32 LE 본문 길이 + 고정 크기 레코드들 (바이너리 명령은 늘 바이너리로, 없으면 길이 0)
