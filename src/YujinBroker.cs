@@ -525,6 +525,7 @@ namespace HEALER
             var items = new ChartItems();
             items.shcode = job.Shcode;
             items.xaqNumber = job.Intraday ? 8412 : 8413;      // LsBroker 와 같은 값
+            items.joogi = job.Term == "6" ? 0 : int.Parse(job.Intraday ? job.Tick : job.Term);   // 일/주/월 2/3/4, 분 단위 (30초 0)
             items.chart_cts_date = next;
             items.chart_cts_time = "";
             bool intraday = job.Intraday;

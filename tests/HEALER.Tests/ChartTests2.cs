@@ -140,6 +140,48 @@ namespace HEALER.Tests
         }
 
         [Fact]
+        public void 일봉_응답_전에_주로_바꾸면_늦은_일봉은_버리고_주봉을_그려_주봉으로_저장한다()
+        {
+            ChartUi.SelectDay("005380");
+            ChartUi.Ui(() => ChartUi.Get<DevExpress.XtraEditors.CheckButton>("btnMin").Checked = true);
+            Assert.True(TestEnv.Until(() => ChartUi.Ui(() => ChartUi.Get<int>("joogiInt") == 1 && ChartUi.Get<int>("_chartExpectJoogi") == -1)));
+            Thread.Sleep(1100);                        // t8410 은 1초에 한 번: 일봉 요청이 곧바로 나가게
+            ChartUi.Ui(() =>
+            {
+                ChartUi.Get<DevExpress.XtraEditors.CheckButton>("btnDay").Checked = true;
+                Thread.Sleep(300);                     // 일봉 요청은 나갔고, 응답은 아직 (UI 스레드가 받는다)
+                ChartUi.Get<DevExpress.XtraEditors.CheckButton>("btnWeek").Checked = true;
+            });
+            Assert.True(TestEnv.Until(() => ChartUi.Ui(() => ChartUi.Get<int>("joogiInt") == 3 && ChartUi.Get<int>("_chartExpectJoogi") == -1
+                && ChartUi.Get<int>("totalCnt") > 0)));
+            ChartUi.Ui(() =>
+            {
+                int n = ChartUi.Get<int>("totalCnt");
+                Func<DateTime, DateTime> monday = d => d.AddDays(-(((int)d.DayOfWeek + 6) % 7));
+                Assert.Equal(n, ChartUi.Get<DateTime[]>("FullTime").Take(n).Select(monday).Distinct().Count());   // 한 주에 봉 하나
+                var cached = GlobalValue.jmDic["005380"].cachedWeekChart;                                           // 주봉 캐시도 주봉
+                Assert.Equal(n, cached.Rows.Cast<System.Data.DataRow>().Select(r => monday((DateTime)r["date"])).Distinct().Count());
+            });
+        }
+
+        [Fact]
+        public void 초30_응답_전에_분으로_바꾸면_늦은_30초봉은_버리고_분봉을_그린다()
+        {
+            ChartUi.SelectDay("051910");
+            Thread.Sleep(1100);                        // t8412 도 1초에 한 번
+            ChartUi.Ui(() =>
+            {
+                ChartUi.Get<DevExpress.XtraEditors.CheckButton>("btn30s").Checked = true;
+                Thread.Sleep(300);
+                ChartUi.Get<DevExpress.XtraEditors.CheckButton>("btnMin").Checked = true;
+            });
+            Assert.True(TestEnv.Until(() => ChartUi.Ui(() => ChartUi.Get<int>("joogiInt") == 1 && ChartUi.Get<int>("_chartExpectJoogi") == -1
+                && ChartUi.Get<int>("totalCnt") > 0)));
+            DateTime[] full = ChartUi.Ui(() => ChartUi.Get<DateTime[]>("FullTime").Take(ChartUi.Get<int>("totalCnt")).ToArray());
+            Assert.DoesNotContain(TimeSpan.FromSeconds(30), full.Zip(full.Skip(1), (a, b) => b - a));   // 30초봉이 분봉 자리에 그려지지 않는다
+        }
+
+        [Fact]
         public void HTS에서_를_켜면_HTS_가_보낸_종목을_고르고_끄면_고르지_않는다()
         {
             ChartUi.SelectDay("005930");

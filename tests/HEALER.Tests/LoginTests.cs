@@ -99,6 +99,7 @@ namespace HEALER.Tests
             b.RequestDailyChart("000660", 차트주기.일, 50, false, ChartCursor.Start);
             Assert.True(charts.TryTake(out ChartItems day, 20000));
             Assert.Equal(50, day.chartTable.Rows.Count);
+            Assert.Equal(2, day.joogi);                 // 차트는 요청한 주기의 응답만 그린다
 
             var reports = new BlockingCollection<OrderReport>();
             b.OrderReported += r => reports.Add(r);

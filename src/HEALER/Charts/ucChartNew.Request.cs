@@ -636,9 +636,9 @@ namespace HEALER
                 catch { }
                 return;
             }
-            // 현재 주기(joogiInt)가 이 응답을 요청한 주기(_chartExpectJoogi)와 다르면 차단한다.
+            // 현재 주기(joogiInt)가 기다리는 주기(_chartExpectJoogi)나 응답이 요청한 주기(_chartItems.joogi)와 다르면 차단한다.
             // joogiInt<=1 이면 Get8410 으로 요청하지 않은 응답 → 차단.
-            if (joogiInt <= 1 || _chartExpectJoogi != joogiInt) return;
+            if (joogiInt <= 1 || _chartExpectJoogi != joogiInt || _chartItems.joogi != joogiInt) return;
 
             bool isFirstBatch = chartDt.Rows.Count == 0;
 
@@ -747,8 +747,8 @@ namespace HEALER
                 this.BeginInvoke(new Action(() => ClassEbest_EbestChartReceive8412(_chartItems)));
                 return;
             }
-            // 분/초(0/1) 차트가 아니거나 요청 주기와 다르면 차단
-            if (joogiInt > 1 || _chartExpectJoogi != joogiInt) return;
+            // 분/초(0/1) 차트가 아니거나 요청 주기·분 단위(joogiMin)와 다르면 차단
+            if (joogiInt > 1 || _chartExpectJoogi != joogiInt || _chartItems.joogi != joogiMin) return;
 
             // 상·하한가를 벗어난 이상 데이터 진단 로그
             {

@@ -67,6 +67,7 @@ namespace HEALER
         public void RequestDailyChart(string _shcode, 차트주기 joogi, int cnt, bool _isNext, ChartCursor cursor)
         {
             string strGubun = ((int)joogi).ToString();
+            _8410Joogi = (int)joogi;
             string strCnt = cnt.ToString();
             string strCursor = cursor?.CtsDate ?? "";
 
@@ -103,6 +104,7 @@ namespace HEALER
             chartItems.shcode = XAQ8410.GetFieldData("t8410OutBlock", "shcode", 0);
             chartItems.chart_cts_date = XAQ8410.GetFieldData("t8410OutBlock", "cts_date", 0);
             chartItems.xaqNumber = 8413;
+            chartItems.joogi = _8410Joogi;
 
             int blockCnt = XAQ8410.GetBlockCount("t8410OutBlock1");
             if (blockCnt > 0)
@@ -155,6 +157,7 @@ namespace HEALER
         public void RequestMinuteChart(string _shcode, int minuteUnit, bool _isToday, DateTime _date, int cnt, bool _isNext, ChartCursor cursor)
         {
             string strNcnt = minuteUnit.ToString();
+            _8412Joogi = minuteUnit;
             string strCnt = cnt.ToString();
             string strCursorDate = cursor?.CtsDate ?? "";
             string strCursorTime = cursor?.CtsTime ?? "";
@@ -200,6 +203,7 @@ namespace HEALER
             chartItems.chart_cts_date = XAQ8412.GetFieldData("t8412OutBlock", "cts_date", 0);
             chartItems.chart_cts_time = XAQ8412.GetFieldData("t8412OutBlock", "cts_time", 0);
             chartItems.xaqNumber = 8412;
+            chartItems.joogi = _8412Joogi;
 
             int blockCnt = XAQ8412.GetBlockCount("t8412OutBlock1");
             // 당일 전일종가(jnilclose 부재) — JM.상한가/하한가로 차트 캔들 검증.
@@ -1684,6 +1688,7 @@ namespace HEALER
         // 차트 쿼리
         private RawQuery XAQ8410; // 일봉
         private RawQuery XAQ8412; // 분봉
+        private int _8410Joogi, _8412Joogi;   // 마지막 요청의 gubun / ncnt (앞 요청의 응답은 DropSupersededResponses 로 버려진다)
 
         // 계좌 쿼리
         private RawQuery XAQ_CSPAQ22200;
